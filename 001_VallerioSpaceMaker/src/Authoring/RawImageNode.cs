@@ -1,0 +1,10 @@
+namespace Vallerio.SpaceMaker.Authoring
+{
+    /// <summary>
+    /// Asset node tagged with the raw image asset type.
+    /// </summary>
+    public class RawImageNode : RectAssetNode
+    {
+        public override AssetType AssetType { get; } = AssetType.RawImage;
+    }
+}

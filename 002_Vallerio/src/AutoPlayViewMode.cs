@@ -1,0 +1,9 @@
+public enum AutoPlayViewMode
+{
+    /// <summary>
+    /// The same scene shown in edit, published or preview context.
+    /// </summary>
+    Edit,
+    Published,
+    Preview,
+}

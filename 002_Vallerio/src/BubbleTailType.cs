@@ -1,0 +1,12 @@
+/// <summary>
+/// Side where a speech bubble's tail points; None draws no tail.
+/// </summary>
+public enum BubbleTailType
+{
+    Left,
+    Up,
+    Right,
+    Down,
+    UpperLeft,
+    None
+}

@@ -1,0 +1,9 @@
+using VallerioUtils;
+
+/// <summary>
+/// Shared switch for world input.
+/// </summary>
+public interface IInputBroker
+{
+    Event<bool> IsWorldInputEnabled { get; set; }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Scene scope keyed by DIComponent.
+/// </summary>
+public class ProjectSceneScope : SceneScope<DIComponent>
+{
+
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Broad category of a 2D asset.
+/// </summary>
+public enum TwoDimensionalAssetGroup
+{
+    Figure,
+    Media,
+    Unknown
+}

@@ -1,0 +1,40 @@
+using TMPro;
+using UniRx;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Vallerio.SpaceMaker
+{
+    /// <summary>
+    /// Shows the bound image URL and starts URL editing through the tracker when the browse button
+    /// is pressed.
+    /// </summary>
+    public class ImageURLBehaviour : MonoBehaviour, IPropertyTrackerBinder
+    {
+        [SerializeField] private Button fileBrowserButton;
+        [SerializeField] private TMP_InputField inputField;
+
+        private ImageURLTracker imageURLTracker;
+
+        private void Start()
+        {
+            // A press before ToBind has run finds no tracker, since the field is assigned only
+            // there.
+            fileBrowserButton.onClick.AddListener(() =>
+            {
+                imageURLTracker.StartEdit();
+            });
+        }
+
+        public void ToBind(PropertyTracker tracker)
+        {
+            imageURLTracker = tracker as ImageURLTracker;
+            // This subscription is not tied to the object's lifetime, so it keeps writing to the
+            // field after the object is destroyed.
+            imageURLTracker.URL.Subscribe(value =>
+            {
+                inputField.text = value;
+            });
+        }
+    }
+}
