@@ -203,7 +203,7 @@ namespace Vallerio.SpaceMaker.Authoring
             parentNode?.Childs.Add(node);
             document.Mapping(node);
 
-            foreach (Transform child in gameObject.transform)
+            foreach (UnityEngine.Transform child in gameObject.transform)
             {
                 await ToExplain(document, child.gameObject, node, null);
             }

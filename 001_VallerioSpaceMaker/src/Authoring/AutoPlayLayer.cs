@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using UniToolBox.IO;
-using UniToolBox.Threading.Tasks;
-using UniToolBox.Utility;
 using UnityEngine;
 using UnityEngine.Events;
 using Match = System.Text.RegularExpressions.Match;

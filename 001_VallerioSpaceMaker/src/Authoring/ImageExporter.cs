@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Vallerio.SpaceMaker.Assets;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using Cysharp.Threading.Tasks;
-using vallerioAR;
 using Newtonsoft.Json;
 using Retrofit;
 using Retrofit.Parameters;

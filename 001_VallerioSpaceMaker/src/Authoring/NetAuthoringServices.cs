@@ -1,11 +1,9 @@
 using Cysharp.Threading.Tasks;
-using vallerioAR;
 using Vallerio.SpaceMaker.Authoring;
 using Newtonsoft.Json;
 using Retrofit;
 using Retrofit.Methods;
 using Retrofit.Parameters;
-using Runtime.Extensions;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -76,7 +76,7 @@ namespace Vallerio.SpaceMaker.Authoring
         /// </summary>
         public static Node CreateNode(GameObject gameObject)
         {
-            return gameObject.GetComponent<RectTransform>() != null ? new RectTransformNode() : new TransformNode();
+            return gameObject.GetComponent<UnityEngine.RectTransform>() != null ? new RectTransformNode() : new TransformNode();
         }
     }
 }

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using UniToolBox;
-using UniToolBox.Threading.Tasks;
-using UniToolBox.Utility;
 using UnityEngine;
 
 namespace Vallerio.SpaceMaker.Authoring

@@ -2,16 +2,9 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using Cysharp.Threading.Tasks;
-using Vallerio.SpaceMaker.Offline;
 using UniRx;
-using UniToolBox.AddressableAssets;
-using UniToolBox.Extentions;
-using UniToolBox.IO;
-using UniToolBox.Threading.Tasks;
 using UnityEngine;
-using Passport;
 using Debug = UnityEngine.Debug;
-using File = UniToolBox.IO.File;
 
 namespace Vallerio.SpaceMaker.Authoring
 {

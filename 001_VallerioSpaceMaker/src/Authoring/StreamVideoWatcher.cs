@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UniRx;
 using UniRx.Triggers;
-using UniToolBox.Extentions;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Serialization;
@@ -30,7 +29,7 @@ namespace Vallerio.SpaceMaker.Authoring
         {
         }
 
-        public bool TryAddObserver(Component key, UnityAction<int> value)
+        public bool TryAddObserver(UnityEngine.Component key, UnityAction<int> value)
         {
             if (!key)
             {
@@ -51,7 +50,7 @@ namespace Vallerio.SpaceMaker.Authoring
             return false;
         }
 
-        public void Remove(Component key)
+        public void Remove(UnityEngine.Component key)
         {
             if (!key)
             {
@@ -66,7 +65,7 @@ namespace Vallerio.SpaceMaker.Authoring
         /// Observers that throw are collected and removed after the loop, because the dictionary
         /// cannot change during enumeration.
         /// </summary>
-        public void Notify(Component component)
+        public void Notify(UnityEngine.Component component)
         {
             var removingKeys = new List<int>();
             foreach (var item in players)

@@ -10,7 +10,7 @@ namespace Vallerio.SpaceMaker.Authoring
 		public override ComponentType ComponentType { get; } = ComponentType.TMP_InputField;
 		public override bool NeedToBinding { get; } = true;
 
-		public ComponentBinder<RectTransform> textViewportBinder = new ComponentBinder<RectTransform>();
+		public ComponentBinder<UnityEngine.RectTransform> textViewportBinder = new ComponentBinder<UnityEngine.RectTransform>();
 		public ComponentBinder< TMP_Text> textComponentBinder = new ComponentBinder<TMP_Text>();
 		public ComponentBinder<Graphic> targetGraphicBinder = new ComponentBinder<Graphic>();
 		public ComponentBinder<Graphic> placeholderBinder = new ComponentBinder<Graphic>();

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.Video;
 using UnityEngine.UI;
 using TMPro;
-using Runtime.Extensions;
 using Vallerio.SpaceMaker.Graphics;
 
 namespace Vallerio.SpaceMaker.Authoring

@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using Vallerio.MapData;
-using UniToolBox;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Serialization;
@@ -117,7 +115,7 @@ namespace Vallerio.SpaceMaker.Authoring
                 return;
             }
 
-            var rt = viewGameObject.GetComponent<RectTransform>();
+            var rt = viewGameObject.GetComponent<UnityEngine.RectTransform>();
 
             targetViewSizeDelta = rt.sizeDelta;
 
@@ -177,7 +175,7 @@ namespace Vallerio.SpaceMaker.Authoring
             Vector2 screenSize = new Vector2(CameraEX.FrustumWidth(Camera.main) * targetWidthRatio,
                 CameraEX.FrustumHeight(Camera.main) * targetHeightRatio);
 
-            RectTransform rt = viewGameObject.GetComponent<RectTransform>();
+            UnityEngine.RectTransform rt = viewGameObject.GetComponent<UnityEngine.RectTransform>();
 
             MeasureTargetScale(texture, mapUrl);
 
@@ -189,7 +187,7 @@ namespace Vallerio.SpaceMaker.Authoring
         
         void ConfigRectTransform()
         {
-            RectTransform rt = viewGameObject.GetComponent<RectTransform>();
+            UnityEngine.RectTransform rt = viewGameObject.GetComponent<UnityEngine.RectTransform>();
 
             rt.sizeDelta = targetViewSizeDelta;
         }

@@ -6,7 +6,7 @@ namespace Vallerio.SpaceMaker.Authoring
     /// <summary>
     /// Finds a saved node by id and passes its component of type T to finder.
     /// </summary>
-    public class ComponentBinder<T> : TypeBinder<T> where T : Component
+    public class ComponentBinder<T> : TypeBinder<T> where T : UnityEngine.Component
     {
         internal override void Solve(Document document, ref bool result, UnityAction<T> finder)
         {

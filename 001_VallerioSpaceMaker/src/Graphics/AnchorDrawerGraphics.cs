@@ -171,7 +171,7 @@ namespace Vallerio.SpaceMaker.Graphics
             // Storing the target relative to the rect centre keeps the pointer on the target when
             // the panel is resized; the target must carry a RectTransform, otherwise GetComponent
             // returns null and this line throws.
-            this.offset = anchorObject.GetComponent<RectTransform>().anchoredPosition - rect.center;
+            this.offset = anchorObject.GetComponent<UnityEngine.RectTransform>().anchoredPosition - rect.center;
             this.SetVerticesDirty();
         }
 
@@ -541,7 +541,7 @@ namespace Vallerio.SpaceMaker.Graphics
             Vector2 outCrossPos = Vector2.zero;
             // This reads the panel's own anchored position, not the rect centre, so the tested
             // line runs from the panel's pivot placement out to the target.
-            Vector2 cubeAnchorPos = this.GetComponent<RectTransform>().anchoredPosition;
+            Vector2 cubeAnchorPos = this.GetComponent<UnityEngine.RectTransform>().anchoredPosition;
 
             // anchorCenter is the pointer tip in local rect space: the stored offset measured from
             // the rect centre.

@@ -126,7 +126,7 @@ namespace Vallerio.SpaceMaker.Graphics
 
             // Width is kept equal to the shaft thickness, applied later because a RectTransform
             // change inside mesh population would rebuild again.
-            if(GetComponent<RectTransform>().sizeDelta.x != height)
+            if(GetComponent<UnityEngine.RectTransform>().sizeDelta.x != height)
             StartUpdateRectTransform(height);
 
             Changed.Value = !Changed.Value;
@@ -177,7 +177,7 @@ namespace Vallerio.SpaceMaker.Graphics
             float angle = t.end.AngleTo(t.start);
             // Local rect is shaft-wide and as long as the anchor distance; the root is then
             // centred between anchors and turned to their angle.
-            GetComponent<RectTransform>().SetSizeDelta(thickness * sclar, t.distance);
+            GetComponent<UnityEngine.RectTransform>().SetSizeDelta(thickness * sclar, t.distance);
             t.rootRectTransform.position = ((t.end + t.start) * 0.5f);
             t.rootRectTransform.rotation = Quaternion.Euler(0, 0, angle);
             t.bottomRectTransform.position = t.start;
@@ -205,7 +205,7 @@ namespace Vallerio.SpaceMaker.Graphics
         private IEnumerator UpdateRectTransform(float height)
         {
             yield return new WaitForEndOfFrame();
-            GetComponent<RectTransform>().SetSizeDelta(height);
+            GetComponent<UnityEngine.RectTransform>().SetSizeDelta(height);
         }
     }
 }

@@ -109,7 +109,7 @@ namespace Vallerio.SpaceMaker.Graphics
                         break;
                     // Centre splits the width, shrinking the fill by half and growing the border
                     // by half, so a width of 4 straddles the outline by 2 each way.
-                    case BorderMode.Center:
+                    case BorderMode.Boundary:
                     default:
                         MeasureStyle(figureRect, ref arrowStyle, -borderWidth * 0.5f);
                         MeasureBorderStyle(figureRect, ref arrowStyle, borderWidth * 0.5f);

@@ -61,7 +61,7 @@ namespace Vallerio.SpaceMaker.Graphics
                         DrawBorderFigure(vh, ref style, BorderColor);
                         DrawFigure(vh, ref style, this.color);
                         break;
-                    case BorderMode.Center:
+                    case BorderMode.Boundary:
                     default:
                         MeasureStyle(figureRect, ref style, -borderWidth * 0.5f);
                         MeasureBorderStyle(figureRect, ref style, borderWidth * 0.5f);
