@@ -13,7 +13,8 @@ namespace Vallerio.SpaceMaker
             Wait,
             Playing,
             Pause,
-            Stop
+            Stop,
+            None
         }
 
         [SerializeField] public Image stateImage;
@@ -46,7 +47,7 @@ namespace Vallerio.SpaceMaker
         {
             if (canRotate)
             {
-                var angle = transform.rotation;
+                var angle = stateImage.transform.rotation;
                 angle *= Quaternion.Euler(0, 0, speed * Time.deltaTime);
                 stateImage.transform.rotation = angle;
                 isResetRotate = false;

@@ -45,7 +45,7 @@ public class AllSpaceDetailView : DetailView, IEnhancedScrollerDelegate
     public readonly Event<SpaceDetailAction> OnSpaceDetailAction = new(SpaceDetailAction.None);
     public readonly Event<Place> OnSelectedPlace = new(null);
 
-    [DI(scope = DIScope.Studio, component = DIComponent.StudioScene)]
+    [DI(scope: DIScope.Studio, component: DIComponent.StudioScene)]
     // ViewModel Properties
     private SpaceViewModel spaceViewModel { get; }
 

@@ -4,44 +4,6 @@ using UniRx;
 using UnityEngine;
 
 /// <summary>
-/// Values are compared against basicAnim.Type, so None = 0 must stay the default and Count must
-/// stay last as the number of real types.
-/// </summary>
-public enum AnimType
-{
-    None = 0,
-    Shake, //흔들기
-    Pulse, //펼싹펼싹
-    Shift, //좌우 이동
-    Pick, //열렸닫혔
-    Throw, //던지기
-    Fade, //페이드인/아웃
-    Count
-}
-
-/// <summary>
-/// Numbering starts at 1, so a zero AnimEaseType is not a named member.
-/// </summary>
-public enum AnimEaseType
-{
-    Ease = 1,
-    Pow2In,
-    Pow2Out,
-    Pow2InOut,
-    EaseCount
-}
-
-// 0 => normal, 1 => reverse, 2 => yoyo, 3 => reverseYoyo
-public enum AnimDirection
-{
-    Normal = 0,
-    Reverse,
-    Yoyo,
-    ReverseYoyo,
-    DirectionCount
-}
-
-/// <summary>
 /// Mirrors one PlacedAssetAnimation on the same GameObject and forwards panel edits to it; several
 /// trackers may sit on one object.
 /// </summary>
@@ -49,13 +11,13 @@ public class AnimationTracker : PropertyTracker
 {
     #region PropertyTrackerComponents
 
-    public ReactiveProperty<AnimType> Type { get; } = new ReactiveProperty<AnimType>(AnimType.None);
+    public ReactiveProperty<AnimType> Type { get; } = new ReactiveProperty<AnimType>(AnimType.Position);
     public ReactiveProperty<string> Name { get; } = new ReactiveProperty<string>("Animation");
-    public ReactiveProperty<AnimEaseType> EaseType { get; } = new ReactiveProperty<AnimEaseType>(AnimEaseType.Ease);
+    public ReactiveProperty<AnimEaseType> EaseType { get; } = new ReactiveProperty<AnimEaseType>(AnimEaseType.Linear);
     public ReactiveProperty<float> Duration { get; } = new ReactiveProperty<float>(3.0f);
     public ReactiveProperty<float> Delay { get; } = new ReactiveProperty<float>(0.0f);
     public ReactiveProperty<bool> Iteration { get; } = new ReactiveProperty<bool>(false);
-    public ReactiveProperty<AnimDirection> Direction { get; } = new ReactiveProperty<AnimDirection>(AnimDirection.Normal);
+    public ReactiveProperty<AnimDirection> Direction { get; } = new ReactiveProperty<AnimDirection>(AnimDirection.Forward);
 
     #endregion
 

@@ -22,7 +22,7 @@ public class AssetDecoratorSO : ScriptableObject
     private const string LAYER_STRUCTURE = "structure";
     private const string LAYER_GROUND = "ground";
 
-    private Transform placedAssetLayer;
+    private UnityEngine.Transform placedAssetLayer;
 
     public void SetMainCamera(Camera mainCamera)
     {
@@ -146,11 +146,11 @@ public class AssetDecoratorSO : ScriptableObject
         rootAssetGO.GetComponentsInChildren<TMP_InputField>(true).ToList()
             .ForEach((inputField) =>
             {
-                inputField.GetComponentsInChildren<Transform>().ToList()
+                inputField.GetComponentsInChildren<UnityEngine.Transform>().ToList()
                     .ForEach((t) => exportIgnoreExcepts.Add(t.transform.GetInstanceID()));
             });
 
-        rootAssetGO.GetComponentsInChildren<Transform>().ToList()
+        rootAssetGO.GetComponentsInChildren<UnityEngine.Transform>().ToList()
             .ForEach((child) =>
             {
                 if(!exportIgnoreExcepts.Contains(child.GetInstanceID()))
@@ -412,7 +412,7 @@ public class AssetDecoratorSO : ScriptableObject
         if (is2DAsset)
         {
             var boxCollider = go.GetOrAddComponent<BoxCollider>();
-            var rectTransform = go.GetComponent<RectTransform>();
+            var rectTransform = go.GetComponent<UnityEngine.RectTransform>();
             boxCollider.size = new Vector3(rectTransform.rect.width, rectTransform.rect.height, 0);
         }
         else
@@ -429,7 +429,7 @@ public class AssetDecoratorSO : ScriptableObject
     /// </summary>
     private void AddColliderAroundChildren(GameObject assetModel)
     {
-        Transform parent = assetModel.transform.parent;
+        UnityEngine.Transform parent = assetModel.transform.parent;
         int childNumber = assetModel.transform.GetSiblingIndex();
 
         // Calculate the bounds by encapsulating the renderers
@@ -450,7 +450,7 @@ public class AssetDecoratorSO : ScriptableObject
             totalBounds = rootRenderer.bounds;
         }
 
-        var childTransforms = assetModel.GetComponentsInChildren<Transform>();
+        var childTransforms = assetModel.GetComponentsInChildren<UnityEngine.Transform>();
         foreach (var childTransform in childTransforms)
         {
             // Stops at the first nested PlacedAsset, so items placed inside do not enlarge the

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using EnhancedUI.EnhancedScroller;
 using Vallerio.SpaceMaker.Authoring;
-using VallerioXR.Contents.Authoring;
 using VallerioXR.Extension;
 using TMPro;
 using UnityEngine;

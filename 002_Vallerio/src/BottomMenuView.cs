@@ -18,7 +18,7 @@ public class BottomMenuView : InjectorBehaviour
 
     private RectTransform rectTf;
 
-    [DI] private SceneViewModel SceneViewModel { get; }
+    [DI(DIScope.Singleton)] private SceneViewModel SceneViewModel { get; }
     [DI(DIScope.GlobalScene)] private SpaceViewModel spaceViewModel { get; }
 
     void Awake()

@@ -4,13 +4,8 @@ using System.IO;
 using System.Threading;
 using Cysharp.Threading.Tasks;
 using DG.Tweening;
-using Vallerio.Map.Config;
-using Vallerio.Place.Model;
 using Vallerio.SpaceMaker;
 using Vallerio.SpaceMaker.Authoring;
-using VallerioAR;
-using VallerioXR.AR.Authoring.Asset.Event;
-using VallerioXR.Authoring.Asset.Event;
 using VallerioXR.Place;
 using UnityEngine;
 using UnityEngine.Events;
@@ -19,7 +14,6 @@ using UnityEngine.Networking;
 using UnityEngine.UI;
 using EnhancedUI.EnhancedScroller;
 using VallerioXR.Extension;
-using VallerioXR.Foundation;
 using UniRx;
 using Debug = UnityEngine.Debug;
 using TMPro;
@@ -28,7 +22,7 @@ using UnityEngine.Serialization;
 using VContainer;
 using EventSystem = UnityEngine.EventSystems.EventSystem;
 
-using static VallerioXR.AR.Authoring.Asset.AuthoringResourceHolder;
+using ContentStudio;
 
 // ReSharper disable PossibleUnintendedReferenceComparison
 
@@ -37,7 +31,7 @@ public class MakeAutoPlayView : InjectorBehaviour, IEnhancedScrollerDelegate
     [DI(DIScope.XRStudioScene, DIComponent.XRStudioScene)]
     MakeAutoPlayViewModel viewModel { get; }
     
-    [DI(DIScope.XRStudioScene, DIComponent.Place)]
+    [DI(DIScope.XRStudioScene)]
     SceneViewModel SceneViewModel { get; }
 
     UniversalStateBroker universalStateBroker => UniversalStateBroker.Instance(gameObject);
@@ -67,13 +61,13 @@ public class MakeAutoPlayView : InjectorBehaviour, IEnhancedScrollerDelegate
 
     // MetaData Container
 
-    [SerializeField] private RectTransform scrollBgViewRect;
+    [SerializeField] private UnityEngine.RectTransform scrollBgViewRect;
     [SerializeField] private EnhancedScroller scroller;
     [SerializeField] private EnhancedScrollerCellView cellViewPrefab;
     [SerializeField] private DraggableComponent draggableComponent;
     [SerializeField] private Button addFrameButton;
 
-    private RectTransform scrollContainerRect;
+    private UnityEngine.RectTransform scrollContainerRect;
     [SerializeField] private GameObject previewStateView;
     
     [SerializeField] private Button previewAutoPlayButton;
@@ -84,8 +78,8 @@ public class MakeAutoPlayView : InjectorBehaviour, IEnhancedScrollerDelegate
 
     [SerializeField] private Button deleteAllButton;
 
-    [SerializeField] private RectTransform bottomBgViewRect;
-    [SerializeField] private RectTransform stateButtomBgViewRect;
+    [SerializeField] private UnityEngine.RectTransform bottomBgViewRect;
+    [SerializeField] private UnityEngine.RectTransform stateButtomBgViewRect;
 
     [SerializeField] private GameObject blockEventsView;
 
@@ -152,7 +146,7 @@ public class MakeAutoPlayView : InjectorBehaviour, IEnhancedScrollerDelegate
     {
         scroller.Delegate = this;
         Binding();
-        scrollContainerRect = scroller.Container.GetComponent<RectTransform>();
+        scrollContainerRect = scroller.Container.GetComponent<UnityEngine.RectTransform>();
         var layout = scroller.Container.GetComponent<HorizontalLayoutGroup>();
         layout.spacing = leftPadding;
         layout.padding.left = leftPadding;
@@ -235,7 +229,7 @@ public class MakeAutoPlayView : InjectorBehaviour, IEnhancedScrollerDelegate
         viewModel.currentViewMode
                 .Subscribe(viewMode =>
                 {
-                    var previewButtonRect = previewAutoPlayButton.GetComponent<RectTransform>();
+                    var previewButtonRect = previewAutoPlayButton.GetComponent<UnityEngine.RectTransform>();
                     var bottomViewSizeDelta = bottomBgViewRect.sizeDelta;
                     
                     switch (viewMode)
@@ -555,7 +549,7 @@ public class MakeAutoPlayView : InjectorBehaviour, IEnhancedScrollerDelegate
             await UniTask.WaitUntil(() => !isToGoFowardScroll && !isToGoBackSCroll);
 
             EnhancedScrollerCellView targetCell = null;
-            RectTransform targetCellRectTR = null;
+            UnityEngine.RectTransform targetCellRectTR = null;
 
             // The cell at the target index may not exist yet after a reload, so this polls each
             // frame and falls back to the next index. targetCell is dereferenced without a null
@@ -568,7 +562,7 @@ public class MakeAutoPlayView : InjectorBehaviour, IEnhancedScrollerDelegate
                     targetCell = scroller.GetCellViewAtDataIndex(moveingTargetIndex + 1);
                 }
 
-                targetCellRectTR = targetCell.GetComponent<RectTransform>();
+                targetCellRectTR = targetCell.GetComponent<UnityEngine.RectTransform>();
 
                 return targetCellRectTR != null;
             });

@@ -41,9 +41,7 @@ public class MakerConfigView : MonoBehaviour
     private string UsePublishedKey = "MakerUsePublishedKey";
     private void Start()
     {
-        // This deletes "UsePublishedKey", not the key stored in UsePublishedKey, so the saved
-        // value stays.
-        PlayerPrefs.DeleteKey("UsePublishedKey");
+        PlayerPrefs.DeleteKey(UsePublishedKey);
         
         // The toggle always starts on; Done saves usePublishedUI, not usePublished.isOn.
         usePublished.isOn = true;

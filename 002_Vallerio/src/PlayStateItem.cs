@@ -16,6 +16,10 @@ public class PlayStateItem : ScriptableObject
         Miniature,
         FloorPlan,
         Mesh,
-        FloorSelection
+        FloorSelection,
+        Floor,
+        Walk,
+        Watch,
+        Picture
     }
 }

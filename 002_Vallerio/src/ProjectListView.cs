@@ -8,6 +8,7 @@ using UnityEngine.UI;
 using VallerioXR.Place;
 using Vallerio;
 using Space = VallerioXR.Place.Space;
+using ContentStudio;
 
 /// <summary>
 /// Built from either a Space or a Place; the other is left null.

@@ -1,15 +1,14 @@
 using System;
 using System.Collections.Generic;
 using Cysharp.Threading.Tasks;
-using Vallerio.Passport.PassportInternal;
 using Vallerio.Settings;
 using Vallerio.SpaceMaker.Authoring;
 using VallerioXR.Place;
-using UI.Display;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UniRx;
+using ContentStudio;
 
 public class ProjectLoadSceneView : InjectorBehaviour, IQuickGuideTriggerHandler
 {
@@ -83,7 +82,7 @@ public class ProjectLoadSceneView : InjectorBehaviour, IQuickGuideTriggerHandler
     #endregion
     #region property
 
-    [DI(scope: DIScope.Scene, id: DIComponent.ProjectLoadScene)]
+    [DI(scope: DIScope.Scene, component: DIComponent.ProjectLoadScene)]
     private ProjectLoadSceneViewModel viewModel { get; }
 
     UnityEvent<int> IQuickGuideTriggerHandler.guideCompleteEvent { get; set; }
@@ -452,14 +451,14 @@ public class ProjectLoadSceneView : InjectorBehaviour, IQuickGuideTriggerHandler
             studioTokenManager.UserLoginProperty.Value, loginView.ShowLoginView);
     }
 
-    public void ShowLoadingPopup(Transform parent)
+    public void ShowLoadingPopup(UnityEngine.Transform parent)
     {
         loadingPopupView = Instantiate(loadingPopupViewPrefab, parent);
 
         // Cancelling just destroys the popup, and both init callbacks later use loadingPopupView
         // again.
         loadingPopupView.OnClickCancelBtn = () => { Destroy(loadingPopupView.gameObject); };
-        loadingPopupView.Config("Loading");
+        loadingPopupView.Config("Loading", null, false);
     }
 
     public void InitQuickGuideTrigger()
@@ -479,15 +478,15 @@ public class ProjectLoadSceneView : InjectorBehaviour, IQuickGuideTriggerHandler
         guideTargetAreas.Add(new GuideTargetArea(null));
 
         // NOTE : Maarlonnire button
-        var areaA = new List<RectTransform>();
+        var areaA = new List<UnityEngine.RectTransform>();
         // This highlights the first place button in the list.
-        areaA.Add(GetToProjectButton(0).GetComponent<RectTransform>());
+        areaA.Add(GetToProjectButton(0).GetComponent<UnityEngine.RectTransform>());
         guideTargetAreas.Add(new GuideTargetArea(areaA));
 
         // NOTE : InputField, Create button on create new project popup
-        var areaB = new List<RectTransform>();
-        areaB.Add(createProjectView.NameInput.GetComponent<RectTransform>());
-        areaB.Add(createProjectView.CreateButton.GetComponent<RectTransform>());
+        var areaB = new List<UnityEngine.RectTransform>();
+        areaB.Add(createProjectView.NameInput.GetComponent<UnityEngine.RectTransform>());
+        areaB.Add(createProjectView.CreateButton.GetComponent<UnityEngine.RectTransform>());
         guideTargetAreas.Add(new GuideTargetArea(areaB));
     }
 

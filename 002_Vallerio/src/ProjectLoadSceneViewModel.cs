@@ -6,7 +6,9 @@ using System.Linq;
 using System.Threading;
 using Vallerio.SpaceMaker.Authoring;
 using VallerioXR.Place;
+using Space = VallerioXR.Place.Space;
 using UnityEngine;
+using ContentStudio;
 
 /// <summary>
 /// Holds project lists for the load screen and starts new, saved or published projects through the
@@ -15,10 +17,10 @@ using UnityEngine;
 /// </summary>
 public class ProjectLoadSceneViewModel : Injector
 {
-    [DI(VallerioXR.Place.DIScope.Singleton)]
+    [DI(DIScope.Singleton)]
     SceneViewModel SceneViewModel { get; }
 
-    [DI(VallerioXR.Place.DIScope.Singleton)]
+    [DI(DIScope.Singleton)]
     CustomerRepo CustomerRepo { get; }
 
     public List<ProjectListViewModel> mapList { get; private set; }

@@ -2,51 +2,6 @@ using System.Collections.Generic;
 using Vallerio.SpaceMaker;
 using UnityEngine;
 
-public enum TrackerType
-{
-    Transform,
-    Style,
-    Style3D,
-    Text,
-    Animation,
-    RectTransform,
-    Image,
-    VideoURL
-};
-
-/// <summary>
-/// One entry per editable field in the panel; PropertyVisibility pairs an entry with whether it is
-/// shown.
-/// </summary>
-public enum PropertyItemType
-{
-    Position,
-    EulerAngle,
-    Scale,
-    Color,
-    TextContent,
-    TextColor,
-    FontSize,
-    FontStyle,
-    FontType,
-    TextAlignment,
-    AnimType,
-    AnimName,
-    AnimDuration,
-    AnimDelay,
-    AnimEaseType,
-    AnimLoop,
-    AnimDirection,
-    ImagePath,
-    VideoURL,
-};
-
-public enum VisibilityState
-{
-    Visible,
-    Hidden
-};
-
 [System.Serializable]
 public class PropertyVisibility
 {

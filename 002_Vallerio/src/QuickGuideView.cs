@@ -6,6 +6,7 @@ using DG.Tweening;
 using System;
 using TMPro;
 using Castle.Core.Internal;
+using ContentStudio;
 
 /// <summary>
 /// Speech-bubble guide step: text, one tail, a pulsing focus marker and control buttons. Configure

@@ -51,7 +51,7 @@ public class SampleAsset : MonoBehaviour
 
     private void SetPositionAndRotationAsMainCamera()
     {
-        var isUI = GetComponent<RectTransform>() != null;
+        var isUI = GetComponent<UnityEngine.RectTransform>() != null;
         var layerMask = LayerMask.GetMask(LAYER_STRUCTURE, LAYER_GROUND);
         var halfHeight = GetComponent<Collider>().bounds.extents.y;
 

@@ -74,7 +74,7 @@ public class SelectedObjectDragDropBehaviour : MPStateMachine
                 {
                     selectedState.IsIntoDropArea();
                 }
-                else if(currentGizmoType == GizmoType.DRAG_AND_DROP)
+                else if(currentGizmoType == GizmoType.Select)
                 {
                     GameObject target = component.TargetObject;
                     // A click on a child with a Renderer selects that child's parent, so the whole

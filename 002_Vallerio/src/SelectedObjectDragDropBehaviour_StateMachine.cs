@@ -248,7 +248,7 @@ public class UnSelectedState : MPBaseState
         base.UpdateLogic();
         // Picking up happens here: the waiting object is lifted under the cursor and handed to
         // SelectedState in the same frame.
-        if(sm.WaitingObject != null && sm.CurrentGizmoType == GizmoType.DRAG_AND_DROP)
+        if(sm.WaitingObject != null && sm.CurrentGizmoType == GizmoType.Select)
         {
             var selectedObjectPosZ = Camera.main.WorldToScreenPoint(sm.WaitingObject.transform.position).z;
             var mousePosition = new Vector3(Input.mousePosition.x, Input.mousePosition.y, selectedObjectPosZ);

@@ -13,6 +13,7 @@ using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.ResourceManagement.ResourceLocations;
 using UnityEngine.UI;
+using ContentStudio;
 
 /// <summary>
 /// Scans WaitingUploadResourcePath for build folders, uploads each catalog and its bundle files to
@@ -136,7 +137,7 @@ public class StudioResourceView : MonoBehaviour
         studioTokenManager.UserLoginProperty.Subscribe(state =>
         {
             var userInfo = "Let's go logIn.";
-            if (state == UserLoginState.LoggedIn)
+            if (state == UserLoginState.Login)
             {
                 // If reading the user name fails, the error is logged and the status keeps the
                 // login prompt.

@@ -42,11 +42,11 @@ public class StudioSceneView : InjectorBehaviour
 
     private RectTransform detailBackgroundRT;
 
-    [DI(scope = DIScope.Studio, component = DIComponent.StudioScene)]
+    [DI(scope: DIScope.Studio, component: DIComponent.StudioScene)]
     // ViewModel Properties
     private StudioSceneViewModel studioScnenViewModel { get; }
 
-    [DI(scope = DIScope.Studio, component = DIComponent.StudioScene)]
+    [DI(scope: DIScope.Studio, component: DIComponent.StudioScene)]
     // ViewModel Properties
     private SpaceViewModel spaceViewModel { get; }
 

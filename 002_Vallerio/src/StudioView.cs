@@ -3,6 +3,7 @@ using Vallerio.Settings;
 using Vallerio.SpaceMaker;
 using VallerioUtils;
 using UnityEngine.Serialization;
+using ContentStudio;
 
 /// <summary>
 /// Holds the asset button and toolbar, and creates assets under assetRoot when an asset item is

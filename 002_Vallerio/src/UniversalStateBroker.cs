@@ -29,6 +29,7 @@ public class UniversalStateBroker : InSceneUniqueBehaviour, IStateBroker
     [SerializeField] private SmoothCameraManager smoothCameraManager;
     private Coroutine keyControlCoroutine;
     public static UniversalStateBroker Instance(GameObject go) => Instance<UniversalStateBroker>(go);
+    public UniversalStateBroker() => InjectorImpl.ProcessInject(this);
 
     private Gizmo gizmo => Gizmo.Instance(gameObject);
 
@@ -46,7 +47,7 @@ public class UniversalStateBroker : InSceneUniqueBehaviour, IStateBroker
     /// </summary>
     public StateMachine TargetMachine => targetMachines.Values.ToList()[0];
 
-    Event<bool> IStateBroker.IsPlayAnimation { get; set; }
+    public Event<bool> IsPlayAnimation { get; set; }
     Event<bool> IStateBroker.IsPlayPreview { get; set; }
 
     private static BaseState Build()

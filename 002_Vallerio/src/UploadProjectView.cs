@@ -7,6 +7,7 @@ using UnityEngine.UI;
 using UnityEngine;
 using TMPro;
 using Vallerio;
+using ContentStudio;
 
 /// <summary>
 /// Panel for entering a project's creator name, name, description and cover image, deciding which
@@ -19,7 +20,7 @@ public class UploadProjectView : InjectorBehaviour
 
     [Header("InfoPanel")]
     [SerializeField] GameObject panel;
-    [SerializeField] RectTransform panelRT;
+    [SerializeField] UnityEngine.RectTransform panelRT;
     [SerializeField] TextMeshProUGUI titleText;
 
     [Header("Buttons")]
@@ -89,7 +90,7 @@ public class UploadProjectView : InjectorBehaviour
 
     private void Awake()
     {
-        panelRT = panel.GetComponent<RectTransform>();
+        panelRT = panel.GetComponent<UnityEngine.RectTransform>();
         selectedImage.preserveAspect = true;
         titleText.text = studioSceneEnvSO.SpaceName;
 
@@ -99,7 +100,7 @@ public class UploadProjectView : InjectorBehaviour
     private void Start()
     {
         titleText.ForceMeshUpdate();
-        var height = titleText.GetComponent<RectTransform>().rect.height;
+        var height = titleText.GetComponent<UnityEngine.RectTransform>().rect.height;
         // A single-line title shifts the panel down by a quarter of the title height, otherwise by
         // half. For a 40-unit title that is 10 or 20 units.
         var distance = (titleText.textInfo.lineCount < 2) ? height / 4f : height / 2f;
@@ -325,10 +326,10 @@ public class UploadProjectView : InjectorBehaviour
         characterCount.text = str.Length.ToString();
     }
 
-    public void ShowLoadingPopup(Transform parent)
+    public void ShowLoadingPopup(UnityEngine.Transform parent)
     {
         uploadingPopupView = Instantiate(uploadingPopupViewPrefab, parent);
-        uploadingPopupView.Config("Uploading");
+        uploadingPopupView.Config("Uploading", null, false);
     }
 
     public void HideLoadingPopup()

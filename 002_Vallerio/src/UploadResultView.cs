@@ -5,6 +5,7 @@ using TMPro;
 using Vallerio.Passport;
 using System.Collections.Generic;
 using Vallerio;
+using ContentStudio;
 
 /// <summary>
 /// Shows the outcome of an upload with the cover image, project name and a coloured success or

@@ -18,18 +18,18 @@ public class ValueChecker
     /// <summary>
     /// float 값 체크
     /// </summary>
-    public void Check(string text, UnityAction<float> complete, UnityAction error)
+    public void Check(string text, UnityAction<float> onSucceed, UnityAction onFailed)
     {
         // Parsing uses the current culture, so the accepted decimal separator depends on the
         // system locale.
         bool isNum = float.TryParse(text, out float num);
         if (isNum)
         {
-            complete?.Invoke(num);
+            onSucceed?.Invoke(num);
         }
         else
         {
-            error?.Invoke();
+            onFailed?.Invoke();
         }
     }
 
@@ -52,13 +52,13 @@ public class ValueChecker
     /// <summary>
     /// Vector3 입력 값 체크
     /// </summary>
-    public void Check(string text, UnityAction<float?, float?, float?> complete, UnityAction error)
+    public void Check(string text, UnityAction<float?, float?, float?> onSucceed, UnityAction onFailed)
     {
         // comfirm input is vector 3 type only
         string[] vector3 = text.Split(", ");
         if (vector3.Length != 3)
         {
-            error?.Invoke();
+            onFailed?.Invoke();
             return;
         }
 
@@ -70,11 +70,11 @@ public class ValueChecker
         // All three parts must parse, or nothing is passed on.
         if (correctValueOfV3_X && correctValueOfV3_Y && correctValueOfV3_Z)
         {
-            complete?.Invoke(x, y, z);
+            onSucceed?.Invoke(x, y, z);
         }
         else
         {
-            error?.Invoke();
+            onFailed?.Invoke();
         }
     }
 

@@ -20,6 +20,7 @@ using Debug = UnityEngine.Debug;
 using Vallerio.SpaceMaker.Authoring;
 using Vallerio.SpaceMaker;
 using UnityEngine.Serialization;
+using ContentStudio;
 
 public class XRStudioSceneView : InjectorBehaviour,
 	IQuickGuideTriggerHandler,
@@ -81,7 +82,7 @@ public class XRStudioSceneView : InjectorBehaviour,
 	
 	[Header("Guick Guide")] 
 	[SerializeField] QuickGuideSO quickGuideSO;
-	[SerializeField] RectTransform worldAreaRT;
+	[SerializeField] UnityEngine.RectTransform worldAreaRT;
 	
 	[DI(DIScope.Inject, DIComponent.XRStudioScene, null)]
 	private XRStudioSceneViewModel viewModel { get; }
@@ -145,7 +146,7 @@ public class XRStudioSceneView : InjectorBehaviour,
 		viewModel.CheckLoading().Forget();
 		SceneAsyncInit().Forget();
 
-		if (studioSceneEnvSO.currentState == XRStudioSceneEnvSO.ProjectState.Create)
+		if (studioSceneEnvSO.currentState == XRStudioSceneEnvSO.ProjectState.New)
 		{
 			Instantiate(toastSO.projectCreated, transform);
 		}
@@ -200,7 +201,7 @@ public class XRStudioSceneView : InjectorBehaviour,
 		ub.IsPlayAnimation.RemoveAllObserver(this);
 	}
 	
-	public void ShowLoadingPopup(Transform parent)
+	public void ShowLoadingPopup(UnityEngine.Transform parent)
 	{
 		var loadingPopupViewObject = Instantiate(loadingPopupViewPrefab, parent);
 		loadingPopupView = loadingPopupViewObject.GetComponent<LoadingPopupView>();
@@ -289,7 +290,7 @@ public class XRStudioSceneView : InjectorBehaviour,
 
 	private async UniTask LoadPlacedAssets()
 	{
-		placedAssetLayer = await viewModel.LoadToPlacedAssetAsync();
+		placedAssetLayer = await viewModel.LoadToPlacedAssetAsync(null);
 		
 		// When no saved layer exists, an empty root is created so that placing assets still has a
 		// parent.
@@ -331,7 +332,7 @@ public class XRStudioSceneView : InjectorBehaviour,
 	{
 		var isPublishedMode = studioSceneEnvSO.currentState == XRStudioSceneEnvSO.ProjectState.Publish;
 		
-		var autoPlayLayerObject = await viewModel.LoadAutoPlayLayerAsync();
+		var autoPlayLayerObject = await viewModel.LoadAutoPlayLayerAsync(null);
 		// When no saved auto-play layer exists, an empty root is created with an AutoPlayLayer
 		// component.
 		if (autoPlayLayerObject == null)
@@ -521,7 +522,7 @@ public class XRStudioSceneView : InjectorBehaviour,
 				assetMeta.subCategory, 
 				assetMeta.name
 				);
-			var decorationObj = assetDecoratorSO.AssetComponentDecoration(instantiateTargetObj, resourceMeta, placedAssetMeta);
+			var decorationObj = assetDecoratorSO.AssetComponentDecoration(instantiateTargetObj, resourceMeta, placedAssetMeta, false);
 			assetDecoratorSO.AttachExportIgnore(decorationObj);
 
 			assetDecoratorSO.SetPositionAndRotationAsMainCamera(decorationObj, assetMeta);
@@ -981,9 +982,9 @@ public class XRStudioSceneView : InjectorBehaviour,
 	{
 		worldAreaRT.gameObject.SetActive(true);
 		
-		var worldAreaTargetUIs = new List<RectTransform>();
+		var worldAreaTargetUIs = new List<UnityEngine.RectTransform>();
 		
-		foreach (RectTransform target in worldAreaRT.transform)
+		foreach (UnityEngine.RectTransform target in worldAreaRT.transform)
 		{
 			worldAreaTargetUIs.Add(target);
 		}
@@ -993,11 +994,11 @@ public class XRStudioSceneView : InjectorBehaviour,
 		// not list positions.
 		guideTargetAreas.Add(new GuideTargetArea(worldAreaTargetUIs)); 		// Index : 0 RotateScreen
 		guideTargetAreas.Add(new GuideTargetArea(worldAreaTargetUIs)); 		// Index : 3 DragScreen
-		guideTargetAreas.Add(new GuideTargetArea(new List<RectTransform>()
+		guideTargetAreas.Add(new GuideTargetArea(new List<UnityEngine.RectTransform>()
 		{ 
-			GetAssetInfoCellView(7).GetComponent<RectTransform>() 
+			GetAssetInfoCellView(7).GetComponent<UnityEngine.RectTransform>() 
 		})); 	// Index : 5 SelectToolBar
-		guideTargetAreas.Add(new GuideTargetArea(new List<RectTransform> { propertyView.AddPropertiesBtn.GetComponent<RectTransform>() })); 																	// Index : 6 AddProperties
+		guideTargetAreas.Add(new GuideTargetArea(new List<UnityEngine.RectTransform> { propertyView.AddPropertiesBtn.GetComponent<UnityEngine.RectTransform>() })); 																	// Index : 6 AddProperties
 		// This step has no highlighted UI area, so null is passed.
 		guideTargetAreas.Add(new GuideTargetArea(null)); 																					// Index : 4 , TouchWorldScreen
 	}

@@ -12,6 +12,7 @@ using UnityEngine;
 using Object = UnityEngine.Object;
 using System.Threading.Tasks;
 using Debug = UnityEngine.Debug;
+using ContentStudio;
 
 public class XRStudioSceneViewModel : Injector
 {
@@ -142,7 +143,7 @@ public class XRStudioSceneViewModel : Injector
                 var imageExporters = placedAssetLayer.GetComponentsInChildren<ImageExporter>();
                 foreach (ImageExporter imageExporter in imageExporters)
                 {
-                    if (imageExporter.CurrentType == ExportType.StudioAsset)
+                    if (imageExporter.CurrentType == (int)ImageExporter.Type.LocalPath)
                     {
                         imageExporter.SetRequestUpload(true);
                     }
@@ -207,9 +208,7 @@ public class XRStudioSceneViewModel : Injector
             await UniTask.Delay(2000);
         }
 
-        // This folder name differs in case from the "history" folder used by saves, so on
-        // case-sensitive file systems a different directory is forced to be deleted.
-        string savedHistoryFilePath = Path.Combine(savedFilePath, "History");
+        string savedHistoryFilePath = Path.Combine(savedFilePath, historyDirectoryName);
         CleanUPHistoryDirectory(savedHistoryFilePath, true, isForce : true);
     }
 

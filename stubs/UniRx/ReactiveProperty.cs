@@ -1,8 +1,7 @@
-// Stand-in for UniRx: Unit, ReactiveProperty and ReactiveDictionary, on System.Reactive subjects.
+// Stand-in for UniRx: Unit, ReactiveProperty and ReactiveDictionary (with its change events), on System.Reactive subjects.
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Reactive.Subjects;
 
 namespace UniRx
 {
@@ -61,6 +60,13 @@ namespace UniRx
             }
         }
 
+        // Sets and notifies even when the value is unchanged.
+        public void SetValueAndForceNotify(T value)
+        {
+            this.value = value;
+            changed.OnNext(value);
+        }
+
         public IDisposable Subscribe(IObserver<T> observer)
         {
             observer.OnNext(value);
@@ -84,32 +90,111 @@ namespace UniRx
         bool TryGetValue(TKey key, out TValue value);
     }
 
+    public struct DictionaryAddEvent<TKey, TValue>
+    {
+        public DictionaryAddEvent(TKey key, TValue value)
+        {
+            Key = key;
+            Value = value;
+        }
+
+        public TKey Key { get; }
+        public TValue Value { get; }
+    }
+
+    public struct DictionaryRemoveEvent<TKey, TValue>
+    {
+        public DictionaryRemoveEvent(TKey key, TValue value)
+        {
+            Key = key;
+            Value = value;
+        }
+
+        public TKey Key { get; }
+        public TValue Value { get; }
+    }
+
+    public struct DictionaryReplaceEvent<TKey, TValue>
+    {
+        public DictionaryReplaceEvent(TKey key, TValue oldValue, TValue newValue)
+        {
+            Key = key;
+            OldValue = oldValue;
+            NewValue = newValue;
+        }
+
+        public TKey Key { get; }
+        public TValue OldValue { get; }
+        public TValue NewValue { get; }
+    }
+
+    // Add, Remove, a replacing indexer set and Clear each raise their event.
     public class ReactiveDictionary<TKey, TValue> : IDictionary<TKey, TValue>, IReadOnlyReactiveDictionary<TKey, TValue>
     {
         readonly Dictionary<TKey, TValue> inner = new Dictionary<TKey, TValue>();
+        readonly Subject<DictionaryAddEvent<TKey, TValue>> added = new Subject<DictionaryAddEvent<TKey, TValue>>();
+        readonly Subject<DictionaryRemoveEvent<TKey, TValue>> removed = new Subject<DictionaryRemoveEvent<TKey, TValue>>();
+        readonly Subject<DictionaryReplaceEvent<TKey, TValue>> replaced = new Subject<DictionaryReplaceEvent<TKey, TValue>>();
+        readonly Subject<Unit> reset = new Subject<Unit>();
 
         public TValue this[TKey key]
         {
             get => inner[key];
-            set => inner[key] = value;
+            set
+            {
+                if (inner.TryGetValue(key, out var old))
+                {
+                    inner[key] = value;
+                    replaced.OnNext(new DictionaryReplaceEvent<TKey, TValue>(key, old, value));
+                }
+                else
+                {
+                    inner[key] = value;
+                    added.OnNext(new DictionaryAddEvent<TKey, TValue>(key, value));
+                }
+            }
         }
+
+        public IObservable<DictionaryAddEvent<TKey, TValue>> ObserveAdd() => added;
+        public IObservable<DictionaryRemoveEvent<TKey, TValue>> ObserveRemove() => removed;
+        public IObservable<DictionaryReplaceEvent<TKey, TValue>> ObserveReplace() => replaced;
+        public IObservable<Unit> ObserveReset() => reset;
 
         public ICollection<TKey> Keys => inner.Keys;
         public ICollection<TValue> Values => inner.Values;
         public int Count => inner.Count;
         public bool IsReadOnly => false;
 
-        public void Add(TKey key, TValue value) => inner.Add(key, value);
+        public void Add(TKey key, TValue value)
+        {
+            inner.Add(key, value);
+            added.OnNext(new DictionaryAddEvent<TKey, TValue>(key, value));
+        }
+
         public bool ContainsKey(TKey key) => inner.ContainsKey(key);
-        public bool Remove(TKey key) => inner.Remove(key);
+
+        public bool Remove(TKey key)
+        {
+            if (!inner.TryGetValue(key, out var old))
+                return false;
+            inner.Remove(key);
+            removed.OnNext(new DictionaryRemoveEvent<TKey, TValue>(key, old));
+            return true;
+        }
+
         public bool TryGetValue(TKey key, out TValue value) => inner.TryGetValue(key, out value);
-        public void Clear() => inner.Clear();
+
+        public void Clear()
+        {
+            inner.Clear();
+            reset.OnNext(Unit.Default);
+        }
         public IEnumerator<KeyValuePair<TKey, TValue>> GetEnumerator() => inner.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => inner.GetEnumerator();
 
         void ICollection<KeyValuePair<TKey, TValue>>.Add(KeyValuePair<TKey, TValue> item) => Add(item.Key, item.Value);
         bool ICollection<KeyValuePair<TKey, TValue>>.Contains(KeyValuePair<TKey, TValue> item) => ((ICollection<KeyValuePair<TKey, TValue>>)inner).Contains(item);
         void ICollection<KeyValuePair<TKey, TValue>>.CopyTo(KeyValuePair<TKey, TValue>[] array, int index) => ((ICollection<KeyValuePair<TKey, TValue>>)inner).CopyTo(array, index);
-        bool ICollection<KeyValuePair<TKey, TValue>>.Remove(KeyValuePair<TKey, TValue> item) => ((ICollection<KeyValuePair<TKey, TValue>>)inner).Remove(item);
+        bool ICollection<KeyValuePair<TKey, TValue>>.Remove(KeyValuePair<TKey, TValue> item) => ((ICollection<KeyValuePair<TKey, TValue>>)inner).Contains(item) && Remove(item.Key);
     }
 }

@@ -56,6 +56,35 @@ namespace Cysharp.Threading.Tasks
             return new UniTask(source.Task);
         }
 
+        // Counts frame time (unscaled when ignoreTimeScale) in each Update from the next frame on.
+        public static UniTask Delay(int millisecondsDelay, bool ignoreTimeScale = false)
+        {
+            return Delay(TimeSpan.FromMilliseconds(millisecondsDelay), ignoreTimeScale);
+        }
+
+        public static UniTask Delay(TimeSpan delayTimeSpan, bool ignoreTimeScale = false)
+        {
+            var source = new TaskCompletionSource<bool>();
+            double elapsed = 0;
+            PlayerLoop.AddUpdate(() =>
+            {
+                elapsed += ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
+                if (elapsed < delayTimeSpan.TotalSeconds)
+                {
+                    return true;
+                }
+                source.TrySetResult(true);
+                return false;
+            });
+            return new UniTask(source.Task);
+        }
+
+        // There is no physics step: the next frame's Update stands for the next FixedUpdate.
+        public static UniTask WaitForFixedUpdate()
+        {
+            return Yield();
+        }
+
         // Polls the predicate once a frame, from the next frame's Update on.
         public static UniTask WaitUntil(Func<bool> predicate)
         {

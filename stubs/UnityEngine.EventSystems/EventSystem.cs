@@ -115,7 +115,7 @@ namespace UnityEngine.EventSystems
         }
 
         // Host-side pointer (not Unity API): sends what the standalone input module would for a
-        // mouse over the given object, without a raycast. Positions are screen pixels.
+        // mouse over the given object, without a raycast. Positions are screen pixels; Input's mouse follows it.
         public static PointerEventData pointer
         {
             get
@@ -150,6 +150,8 @@ namespace UnityEngine.EventSystems
             data.button = button;
             data.delta = position - data.position;
             data.position = position;
+            Input.SetMousePosition(position);
+            Input.SetMouseButton((int)button, true);
             data.Reset();
             data.pointerCurrentRaycast = RaycastOf(go, position);
             SetPointerOver(data, go);
@@ -190,8 +192,14 @@ namespace UnityEngine.EventSystems
             var data = pointer;
             data.delta = position - data.position;
             data.position = position;
+            Input.SetMousePosition(position);
             data.pointerCurrentRaycast = RaycastOf(over, position);
             SetPointerOver(data, over);
+            if (data.IsPointerMoving())
+            {
+                foreach (var hovered in data.hovered.ToArray())
+                    ExecuteEvents.Execute(hovered, data, ExecuteEvents.pointerMoveHandler);
+            }
             if (data.pointerDrag == null || !data.IsPointerMoving())
                 return;
 
@@ -217,6 +225,7 @@ namespace UnityEngine.EventSystems
         public static void PointerUp(GameObject over)
         {
             var data = pointer;
+            Input.SetMouseButton((int)data.button, false);
             ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
             var clickHandler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(over);
             if (data.pointerClick == clickHandler && data.eligibleForClick)

@@ -203,7 +203,12 @@ namespace UnityEngine.UI
                 return;
             m_VertsDirty = true;
             CanvasUpdateRegistry.RegisterCanvasElementForGraphicRebuild(this);
+            m_OnDirtyVertsCallback?.Invoke();
         }
+
+        [NonSerialized] private UnityEngine.Events.UnityAction m_OnDirtyVertsCallback;
+        public void RegisterDirtyVerticesCallback(UnityEngine.Events.UnityAction action) => m_OnDirtyVertsCallback += action;
+        public void UnregisterDirtyVerticesCallback(UnityEngine.Events.UnityAction action) => m_OnDirtyVertsCallback -= action;
 
         public virtual void SetMaterialDirty()
         {

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (Unity engine core): Application, Debug (to stderr), PlayerPrefs (in memory, saved as JSON under persistentDataPath) and Screen.
+// Stand-in for UnityEngine (Unity engine core): Application, Debug (to stderr), PlayerPrefs (in memory, saved as JSON under persistentDataPath), Screen and Gizmos.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -73,6 +73,15 @@ namespace UnityEngine
             Application.Log(exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "", LogType.Exception);
         }
 
+        // Scene-view lines are not drawn.
+        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f)
+        {
+        }
+
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f)
+        {
+        }
+
         static void Write(LogType type, object message)
         {
             var text = message?.ToString() ?? "Null";
@@ -125,10 +134,61 @@ namespace UnityEngine
         public static void Save() => File.WriteAllText(FilePath, JsonConvert.SerializeObject(Values, Formatting.Indented));
     }
 
+    public enum FullScreenMode
+    {
+        ExclusiveFullScreen = 0,
+        FullScreenWindow = 1,
+        MaximizedWindow = 2,
+        Windowed = 3
+    }
+
+    public struct Resolution
+    {
+        public int width { get; set; }
+        public int height { get; set; }
+        public int refreshRate { get; set; }
+    }
+
+    // A 1920x1080 display; SetResolution changes the window's size and mode.
     public static class Screen
     {
-        public static int width => 1920;
-        public static int height => 1080;
-        public static bool fullScreen { get; set; } = true;
+        public static int width { get; private set; } = 1920;
+        public static int height { get; private set; } = 1080;
+        public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
+        public static Resolution currentResolution => new Resolution { width = 1920, height = 1080, refreshRate = 60 };
+
+        public static bool fullScreen
+        {
+            get => fullScreenMode != FullScreenMode.Windowed;
+            set => fullScreenMode = value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed;
+        }
+
+        public static void SetResolution(int width, int height, FullScreenMode fullscreenMode)
+        {
+            Screen.width = width;
+            Screen.height = height;
+            fullScreenMode = fullscreenMode;
+        }
+
+        internal static void Reset() => SetResolution(1920, 1080, FullScreenMode.FullScreenWindow);
+    }
+
+    // Editor gizmos are not drawn.
+    public static class Gizmos
+    {
+        public static Color color { get; set; } = Color.white;
+        public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
+
+        public static void DrawLine(Vector3 from, Vector3 to)
+        {
+        }
+
+        public static void DrawSphere(Vector3 center, float radius)
+        {
+        }
+
+        public static void DrawWireCube(Vector3 center, Vector3 size)
+        {
+        }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (Unity engine core): asset objects kept as plain data — textures (size read from PNG/JPEG headers), sprites, shaders, materials (property table) and meshes.
+// Stand-in for UnityEngine (Unity engine core): asset objects kept as plain data — textures (size read from PNG/JPEG headers, kept pixels written as PNG), render textures, sprites, shaders, materials (property table) and meshes.
 using System;
 using System.Collections.Generic;
 
@@ -10,17 +10,71 @@ namespace UnityEngine
         public virtual int height { get; set; }
     }
 
+    public enum TextureFormat
+    {
+        RGB24 = 3,
+        RGBA32 = 4,
+        ARGB32 = 5
+    }
+
+    // Pixels set with SetPixels32 are kept; nothing renders, so ReadPixels and decoded images leave them blank.
     public class Texture2D : Texture
     {
         static Texture2D white;
+        Color32[] pixels;
 
-        public Texture2D(int width, int height)
+        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true)
+        {
+        }
+
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height, textureFormat, mipChain, false)
+        {
+        }
+
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear)
+        {
+            this.width = width;
+            this.height = height;
+            format = textureFormat;
+        }
+
+        public TextureFormat format { get; private set; }
+
+        public static Texture2D whiteTexture => white ?? (white = new Texture2D(4, 4) { name = "UnityWhite" });
+
+        public void ReadPixels(Rect source, int destX, int destY)
+        {
+        }
+
+        // Row by row from the bottom, as Unity keeps them.
+        public Color32[] GetPixels32()
+        {
+            if (pixels == null || pixels.Length != width * height)
+                pixels = new Color32[width * height];
+            return (Color32[])pixels.Clone();
+        }
+
+        public void SetPixels32(Color32[] colors)
+        {
+            if (colors.Length != width * height)
+                throw new ArgumentException("Array size must be at least width*height");
+            pixels = (Color32[])colors.Clone();
+        }
+
+        public void Apply()
+        {
+        }
+    }
+
+    public class RenderTexture : Texture
+    {
+        public RenderTexture(int width, int height, int depth)
         {
             this.width = width;
             this.height = height;
         }
 
-        public static Texture2D whiteTexture => white ?? (white = new Texture2D(4, 4) { name = "UnityWhite" });
+        public static RenderTexture active { get; set; }
     }
 
     public static class ImageConversion
@@ -36,6 +90,67 @@ namespace UnityEngine
             }
             tex.width = tex.height = 8;
             return false;
+        }
+
+        // A PNG of the texture's size, channels and kept pixels (top row first).
+        public static byte[] EncodeToPNG(this Texture2D tex)
+        {
+            int channels = tex.format == TextureFormat.RGB24 ? 3 : 4;
+            var raw = new byte[(tex.width * channels + 1) * tex.height];
+            var pixels = tex.GetPixels32();
+            for (int y = 0; y < tex.height; y++)
+            {
+                for (int x = 0; x < tex.width; x++)
+                {
+                    var c = pixels[(tex.height - 1 - y) * tex.width + x];
+                    int at = y * (tex.width * channels + 1) + 1 + x * channels;
+                    raw[at] = c.r;
+                    raw[at + 1] = c.g;
+                    raw[at + 2] = c.b;
+                    if (channels == 4)
+                        raw[at + 3] = c.a;
+                }
+            }
+            var idat = new System.IO.MemoryStream();
+            using (var z = new System.IO.Compression.ZLibStream(idat, System.IO.Compression.CompressionLevel.Fastest, true))
+                z.Write(raw, 0, raw.Length);
+            var png = new System.IO.MemoryStream();
+            png.Write(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10 }, 0, 8);
+            var header = new byte[13];
+            WriteInt(header, 0, tex.width);
+            WriteInt(header, 4, tex.height);
+            header[8] = 8;
+            header[9] = (byte)(channels == 3 ? 2 : 6);
+            WriteChunk(png, "IHDR", header);
+            WriteChunk(png, "IDAT", idat.ToArray());
+            WriteChunk(png, "IEND", new byte[0]);
+            return png.ToArray();
+        }
+
+        static void WriteInt(byte[] b, int at, int v)
+        {
+            b[at] = (byte)(v >> 24);
+            b[at + 1] = (byte)(v >> 16);
+            b[at + 2] = (byte)(v >> 8);
+            b[at + 3] = (byte)v;
+        }
+
+        static void WriteChunk(System.IO.Stream s, string type, byte[] data)
+        {
+            var chunk = new byte[data.Length + 12];
+            WriteInt(chunk, 0, data.Length);
+            for (int i = 0; i < 4; i++)
+                chunk[4 + i] = (byte)type[i];
+            Array.Copy(data, 0, chunk, 8, data.Length);
+            uint crc = 0xFFFFFFFF;
+            for (int i = 4; i < 8 + data.Length; i++)
+            {
+                crc ^= chunk[i];
+                for (int k = 0; k < 8; k++)
+                    crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
+            }
+            WriteInt(chunk, 8 + data.Length, (int)~crc);
+            s.Write(chunk, 0, chunk.Length);
         }
 
         static bool TryReadSize(byte[] d, out int w, out int h)

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (Unity engine core): Camera (projection math on a 1920x1080 screen), Renderer materials (per-instance copies as Unity makes them) and a plain AudioSource.
+// Stand-in for UnityEngine (Unity engine core): Camera (projection math on a 1920x1080 screen), Renderer materials (per-instance copies as Unity makes them) and bounds and a plain AudioSource.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -11,6 +11,7 @@ namespace UnityEngine
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
         public float nearClipPlane { get; set; } = 0.3f;
+        public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
         public float farClipPlane { get; set; } = 1000f;
         public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
@@ -74,6 +75,11 @@ namespace UnityEngine
         [System.NonSerialized] readonly HashSet<Material> instances = new HashSet<Material>();
 
         public bool enabled { get; set; } = true;
+        public int sortingOrder { get; set; }
+
+        // The drawn geometry's box in the object's space (nothing is drawn, so the host or scene data sets it).
+        public Bounds localBounds { get; set; }
+        public Bounds bounds => Physics.WorldBounds(localBounds, transform.localToWorldMatrix);
 
         public Material sharedMaterial
         {

@@ -59,6 +59,14 @@ namespace UnityEngine
         public override bool keepWaiting => !predicate();
     }
 
+    public sealed class WaitWhile : CustomYieldInstruction
+    {
+        readonly Func<bool> predicate;
+
+        public WaitWhile(Func<bool> predicate) => this.predicate = predicate;
+        public override bool keepWaiting => predicate();
+    }
+
     // Long-running engine operation; subclasses (web requests...) call SetDone when finished.
     public class AsyncOperation : YieldInstruction
     {

@@ -39,6 +39,22 @@ namespace UnityEngine
         public Scene scene => new Scene(transform.root.gameObjectRef.sceneData);
         public bool CompareTag(string tag) => this.tag == tag;
 
+        // An active object by name, or by a path from a root ("Root/Child").
+        public static GameObject Find(string name)
+        {
+            var path = name.TrimStart('/');
+            int slash = path.IndexOf('/');
+            foreach (var go in FindAll<GameObject>())
+            {
+                var t = slash < 0 ? (go.name == path ? go.transform : null) : (go.transform.parent == null && go.name == path.Substring(0, slash) ? go.transform.Find(path.Substring(slash + 1)) : null);
+                if (t != null && t.gameObject.activeInHierarchy)
+                    return t.gameObject;
+            }
+            return null;
+        }
+
+        public static GameObject FindGameObjectWithTag(string tag) => FindAll<GameObject>().Find(go => go.CompareTag(tag));
+
         public void SetActive(bool value)
         {
             if (activeSelfFlag == value)
@@ -150,6 +166,17 @@ namespace UnityEngine
                 child.gameObjectRef.Collect(includeInactive, results);
         }
 
+        public T[] GetComponentsInParent<T>(bool includeInactive = false)
+        {
+            var results = new List<T>();
+            for (var t = transform; t != null; t = t.parentRef)
+            {
+                if (includeInactive || t.gameObjectRef.activeInHierarchy)
+                    results.AddRange(t.gameObjectRef.GetComponents<T>());
+            }
+            return results.ToArray();
+        }
+
         public T GetComponentInParent<T>(bool includeInactive = false)
         {
             for (var t = transform; t != null; t = t.parentRef)
@@ -197,6 +224,7 @@ namespace UnityEngine
         public void GetComponentsInChildren<T>(List<T> results) => gameObjectRef.GetComponentsInChildren(false, results);
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) => gameObjectRef.GetComponentsInChildren(includeInactive, results);
         public T GetComponentInParent<T>(bool includeInactive = false) => gameObjectRef.GetComponentInParent<T>(includeInactive);
+        public T[] GetComponentsInParent<T>(bool includeInactive = false) => gameObjectRef.GetComponentsInParent<T>(includeInactive);
     }
 
     public class Behaviour : Component
@@ -234,9 +262,13 @@ namespace UnityEngine
     {
         public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
 
+        // The asset's data, when it ships as <output>/Assets/<TypeName>.json, is read into the new instance before Awake.
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            var data = System.IO.Path.Combine(AppContext.BaseDirectory, "Assets", type.Name + ".json");
+            if (System.IO.File.Exists(data))
+                JsonUtility.FromJsonOverwrite(System.IO.File.ReadAllText(data), so);
             Host.Send(so, "Awake");
             Host.Send(so, "OnEnable");
             return so;

@@ -62,6 +62,7 @@ namespace UnityEngine
                 Raise(LateUpdate);
                 SendToAll("LateUpdate");
                 Raise(PostLateUpdate);
+                UnityEngine.Rendering.RenderPipelineManager.RenderCameras();
                 int posted = context.Pump();
                 inEndOfFrame = true;
                 Raise(EndOfFrame);
@@ -127,6 +128,8 @@ namespace UnityEngine
             suspend = 0;
             initialized = false;
             Time.Reset();
+            Input.Reset();
+            Screen.Reset();
             SceneManager.Reset();
         }
 
@@ -467,6 +470,8 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static int frameCount { get; private set; }
+        public static float timeSinceLevelLoad => time - levelLoadTime;
+        internal static float levelLoadTime;
 
         internal static void Advance()
         {
@@ -478,7 +483,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             frameCount = 0;
-            time = unscaledTime = 0f;
+            time = unscaledTime = levelLoadTime = 0f;
             timeScale = 1f;
         }
     }

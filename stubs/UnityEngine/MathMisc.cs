@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (Unity engine core): Mathf, LayerMask, AnimationCurve, Keyframe, Random.
+// Stand-in for UnityEngine (Unity engine core): Mathf, LayerMask, AnimationCurve, Keyframe, Random (with HSV colours).
 using System;
 using System.Collections.Generic;
 
@@ -192,6 +192,26 @@ namespace UnityEngine
         {
             if (maxExclusive <= minInclusive) return minInclusive;
             lock (rng) return rng.Next(minInclusive, maxExclusive);
+        }
+
+        public static Color ColorHSV() => ColorHSV(0f, 1f, 0f, 1f, 0f, 1f);
+
+        // Hue, saturation and value each drawn from its range, turned into an opaque RGB colour.
+        public static Color ColorHSV(float hueMin, float hueMax, float saturationMin, float saturationMax, float valueMin, float valueMax)
+        {
+            float h = Mathf.Lerp(hueMin, hueMax, value), s = Mathf.Lerp(saturationMin, saturationMax, value), v = Mathf.Lerp(valueMin, valueMax, value);
+            float f = (h * 6f) % 6f;
+            int sector = (int)f;
+            float frac = f - sector, p = v * (1f - s), q = v * (1f - s * frac), t = v * (1f - s * (1f - frac));
+            switch (sector)
+            {
+                case 0: return new Color(v, t, p, 1f);
+                case 1: return new Color(q, v, p, 1f);
+                case 2: return new Color(p, v, t, 1f);
+                case 3: return new Color(p, q, v, 1f);
+                case 4: return new Color(t, p, v, 1f);
+                default: return new Color(v, p, q, 1f);
+            }
         }
     }
 }

@@ -55,6 +55,7 @@ namespace UnityEngine.SceneManagement
                 Host.DestroyNow(root.gameObject);
             old.loaded = false;
             active = new SceneData { name = sceneName };
+            Time.levelLoadTime = Time.time;
             OnBuildScene?.Invoke(sceneName);
         }
 

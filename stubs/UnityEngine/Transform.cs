@@ -163,6 +163,24 @@ namespace UnityEngine
 
         public Vector3 TransformPoint(Vector3 position) => localToWorldMatrix.MultiplyPoint3x4(position);
         public Vector3 InverseTransformPoint(Vector3 position) => worldToLocalMatrix.MultiplyPoint3x4(position);
+        public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
+        public Vector3 TransformVector(Vector3 vector) => localToWorldMatrix.MultiplyVector(vector);
+
+        // True until set false, and again once the world matrix (or a RectTransform's rect) differs from what it was then.
+        public bool hasChanged
+        {
+            get => changed || !localToWorldMatrix.Equals(changeMatrix) || (this is RectTransform rt && !rt.rect.Equals(changeRect));
+            set
+            {
+                changed = value;
+                changeMatrix = localToWorldMatrix;
+                changeRect = this is RectTransform rt ? rt.rect : default(Rect);
+            }
+        }
+
+        bool changed = true;
+        Matrix4x4 changeMatrix;
+        Rect changeRect;
 
         public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
         {
@@ -174,6 +192,21 @@ namespace UnityEngine
         }
 
         public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo = Space.Self) => Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
+
+        // By angle degrees about axis, given in this object's space (Self) or the world's.
+        public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
+        {
+            var q = Quaternion.AngleAxis(angle, axis);
+            if (relativeTo == Space.Self)
+                localRot = localRot * q;
+            else
+                rotation = q * rotation;
+        }
+
+        public void Translate(Vector3 translation, Space relativeTo = Space.Self)
+        {
+            position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
+        }
 
         internal virtual void CopyLocalTo(Transform other)
         {
@@ -262,6 +295,28 @@ namespace UnityEngine
         public Vector2 pivot { get => m_Pivot; set => SetRectValue(ref m_Pivot, value); }
         public Vector2 anchoredPosition { get => m_AnchoredPosition; set => m_AnchoredPosition = value; }
 
+        public Vector2 offsetMin
+        {
+            get => m_AnchoredPosition - m_SizeDelta * m_Pivot;
+            set
+            {
+                var offset = value - offsetMin;
+                sizeDelta = m_SizeDelta - offset;
+                m_AnchoredPosition += offset * (Vector2.one - m_Pivot);
+            }
+        }
+
+        public Vector2 offsetMax
+        {
+            get => m_AnchoredPosition + m_SizeDelta * (Vector2.one - m_Pivot);
+            set
+            {
+                var offset = value - offsetMax;
+                sizeDelta = m_SizeDelta + offset;
+                m_AnchoredPosition += offset * m_Pivot;
+            }
+        }
+
         public Vector3 anchoredPosition3D
         {
             get => new Vector3(m_AnchoredPosition.x, m_AnchoredPosition.y, localPos.z);
@@ -339,6 +394,13 @@ namespace UnityEngine
             var local = rect.InverseTransformPoint(ray.origin + ray.direction * distance);
             localPoint = new Vector2(local.x, local.y);
             return true;
+        }
+
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) => RectangleContainsScreenPoint(rect, screenPoint, null);
+
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
+        {
+            return ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out var local) && rect.rect.Contains(local);
         }
 
         // No pixel snapping: the rect as it is.

@@ -37,6 +37,8 @@ namespace Vallerio.SpaceMaker.Authoring
         IconArrow,
         IconUI,
         Asset2DText,
+        PlacedAsset,
+        None,
     }
 
     public interface ICheckSheetIdentity

@@ -9,6 +9,10 @@ namespace Vallerio.SpaceMaker.Authoring
     public enum AutoPlayFrameTransitionMode
     {
         WalkThrough,
-        SlideShow
+        SlideShow,
+        MoveInstant,
+        MoveAnimation,
+        Keep,
+        Initialize
     }
 }

@@ -9,4 +9,15 @@ public static class Vector3Ex
     {
         return new Vector3(n / v.x, n / v.y, n / v.z);
     }
+
+    /// <summary>
+    /// The length of v along direction (the dot product; with normalize the direction counts as a
+    /// unit vector whatever its length).
+    /// </summary>
+    public static float MagnitudeInDirection(Vector3 v, Vector3 direction, bool normalize = true)
+    {
+        if (normalize)
+            direction = direction.normalized;
+        return Vector3.Dot(v, direction);
+    }
 }

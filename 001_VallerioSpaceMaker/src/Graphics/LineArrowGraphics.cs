@@ -140,10 +140,10 @@ namespace Vallerio.SpaceMaker.Graphics
                 var tailorInfo = tailorMeasure.Get();
                 if (tailorInfo == null) return;
 
-                // Mirrors the live anchors each draw. Bottom feeds end and top feeds start here,
-                // the reverse of ToTranslation.
-                endTailorPosition = tailorInfo.bottomRectTransform.position;
-                startTailorPosition = tailorInfo.topRectTransform.position;
+                // Mirrors the live anchors each draw: bottom is the start and top the end, as in
+                // ToTranslation.
+                startTailorPosition = tailorInfo.bottomRectTransform.position;
+                endTailorPosition = tailorInfo.topRectTransform.position;
                 tailorDistance = tailorInfo.distance;
             }
 

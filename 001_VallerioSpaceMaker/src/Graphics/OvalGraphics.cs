@@ -40,8 +40,8 @@ namespace Vallerio.SpaceMaker.Graphics
             switch (borderMode)
             {
                 default:
-                    // Centered mode: the fill shrinks by a quarter of the border width, since
-                    // MeasureStyle halves what it is given.
+                    // Centered mode: the fill shrinks by half the border width and the ring
+                    // grows outward by the other half.
                     MeasureStyle(rect, ref style, borderWidth * -0.5f);
                     MeasureBorderStyle(rect, ref style, borderWidth * 0.5f);
                     break;
@@ -83,8 +83,8 @@ namespace Vallerio.SpaceMaker.Graphics
             ref OvalStyle style,
             float borderWidth = 0)
         {
-            // Halves its argument: a border of 10 in Inside mode moves the fill edge 5 inward.
-            style.inOut.x = borderWidth * 0.5f;
+            // A border of 10 in Inside mode moves the fill edge 10 inward.
+            style.inOut.x = borderWidth;
         }
 
         private void MeasureBorderStyle(

@@ -1,4 +1,3 @@
-using VallerioXR.Content;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -52,7 +52,7 @@ namespace Vallerio.SpaceMaker
             InteractionEnv.CurrentGizmoType.RemoveAllObserver(this);
         }
 
-        [DI(scope = DIScope.Inject, key = DIComponent.Gizmo)]
+        [DI(scope: DIScope.Inject, component: DIComponent.Gizmo)]
         InteractionEnv InteractionEnv { get; }
 
         private void Update()

@@ -11,7 +11,7 @@ namespace Vallerio.SpaceMaker
     public class GizmoControl : InjectorBehaviour
     {
         [SerializeField] private ToggleGroup toggleGroup;
-        [DI(scope = DIScope.Inject, key = DIComponent.Gizmo)]
+        [DI(scope: DIScope.Inject, component: DIComponent.Gizmo)]
         InteractionEnv InteractionEnv { get; }
         
         [SerializeField] private List<Toggle> toggles = new List<Toggle>();
@@ -42,8 +42,8 @@ namespace Vallerio.SpaceMaker
             var type = index switch
             {
                 1 => GizmoType.Position,
-                2 => GizmoType.Rotation,
-                3 => GizmoType.Scale,
+                2 => GizmoType.Scale,
+                3 => GizmoType.Rotation,
                 _ => GizmoType.Select
             };
             InteractionEnv.CurrentGizmoType.Post(type);

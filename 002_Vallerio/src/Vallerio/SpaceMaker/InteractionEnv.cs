@@ -1,5 +1,4 @@
 using ContentStudio;
-using DI;
 using VallerioUtils;
 using UnityEngine;
 

@@ -23,7 +23,7 @@ namespace Vallerio.SpaceMaker
 
         private MediaStateView mediaStateView;
 
-        private RectTransform rectTransform;
+        private UnityEngine.RectTransform rectTransform;
 
         public string rscURL;
 
@@ -61,7 +61,7 @@ namespace Vallerio.SpaceMaker
         protected override void Start()
         {
             base.Start();
-            rectTransform = GetComponent<RectTransform>();
+            rectTransform = GetComponent<UnityEngine.RectTransform>();
             // The mediaType may have been set earlier through ConfigMediaType, so Start must run
             // after that call to pick the right branch.
             switch (mediaType)
@@ -77,7 +77,7 @@ namespace Vallerio.SpaceMaker
                         streamVideo.StreamUrl = url;
                     };
                     streamVideo = GetComponentInChildren<StreamVideo>();
-                    mediaStateView.UpdateState(MediaStateView.State.LoadFile);
+                    mediaStateView.UpdateState(MediaStateView.State.PlaceHolder);
                     // A URL already on the StreamVideo wins over rscURL. rscURL only fills it in
                     // when it is empty.
                     if (string.IsNullOrEmpty(streamVideo.ResourceURL))
@@ -105,25 +105,25 @@ namespace Vallerio.SpaceMaker
         }
 
         /// <summary>
-        /// Only WebMedia assets subscribe to the play-animation flag. Other asset types return
+        /// Only RawImage (video) assets subscribe to the play-animation flag. Other asset types return
         /// without observing.
         /// </summary>
         public void Bind(AssetType assetType)
         {
-            if (assetType != AssetType.WebMedia) return;
+            if (assetType != AssetType.RawImage) return;
             isInteractable = StateBroker.IsPlayAnimation;
             isInteractable.AddObserver(this, isPlay =>
             {
                 ConfigInteractability(isPlay);
-                // With no stream URL, the view shows LoadFile whatever the play flag is. Pausing
+                // With no stream URL, the view shows PlaceHolder whatever the play flag is. Pausing
                 // happens only when a URL exists and play is off.
                 if (string.IsNullOrEmpty(streamVideo.StreamUrl))
                 {
-                    mediaStateView.UpdateState(MediaStateView.State.LoadFile);
+                    mediaStateView.UpdateState(MediaStateView.State.PlaceHolder);
                 }
                 else if (isPlay)
                 {
-                    mediaStateView.UpdateState(MediaStateView.State.Play);
+                    mediaStateView.UpdateState(MediaStateView.State.Playing);
                 }
                 else
                 {
@@ -137,10 +137,10 @@ namespace Vallerio.SpaceMaker
         {
             switch (assetType)
             {
-                case AssetType.WebMedia:
+                case AssetType.RawImage:
                     mediaType = MediaType.Video;
                     break;
-                case AssetType.WebImage:
+                case AssetType.InteriorFrame:
                     mediaType = MediaType.Image;
                     break;
             }
@@ -182,7 +182,7 @@ namespace Vallerio.SpaceMaker
                 BoxCollider boxCollider = GetComponent<BoxCollider>();
                 // Converts the collider size to canvas units at 100 per unit, less a 5-unit
                 // margin. For example, a 2 x 1 collider gives 195 x 95.
-                imageExporter.GetComponent<RectTransform>().sizeDelta = new Vector2(boxCollider.size.x * 100 - 5, boxCollider.size.y * 100 - 5);
+                imageExporter.GetComponent<UnityEngine.RectTransform>().sizeDelta = new Vector2(boxCollider.size.x * 100 - 5, boxCollider.size.y * 100 - 5);
 
                 imageExporter.gameObject.SetActive(true);
                 imageExporter.LoadLocalImage(path);

@@ -359,7 +359,7 @@ namespace Vallerio.SpaceMaker
         /// "Cube(2)", the result is "Cube(3)". If only "Cube" exists, the result is "Cube(1)". With
         /// no match, the plain name is returned.
         /// </summary>
-        public string GetUniqueObjectNameFromParent(Transform parent = null)
+        public string GetUniqueObjectNameFromParent(UnityEngine.Transform parent = null)
         {
             var name = gameObject.name;
 
@@ -370,7 +370,7 @@ namespace Vallerio.SpaceMaker
             int maxAppendNum = 0;
             // The loop covers this object too when it sits under the same parent, so the
             // original's own name counts as a match.
-            foreach (Transform child in parent == null ? gameObject.transform.parent : parent)
+            foreach (UnityEngine.Transform child in parent == null ? gameObject.transform.parent : parent)
             {
                 if (child.TryGetComponent(out PlacedAsset asset))
                 {

@@ -1,5 +1,4 @@
 using ContentStudio;
-using DI;
 using ExtensionUtils;
 using VallerioUtils;
 using UnityEngine;

@@ -1,0 +1,441 @@
+// Stand-in for the Unity player: builds a scene from its root classes (filling serialized references as the scene
+// file would), runs frames, and reads typed commands on stdin as the user's mouse and keyboard.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+
+public sealed class Player : IDisposable
+{
+    // Scene name → its root classes, each on its own GameObject named after the first class: "A+B" puts B on
+    // A's object too; "?A" is left out when A is not a component in the build.
+    public static readonly Dictionary<string, string[]> Scenes = new Dictionary<string, string[]>
+    {
+        { "ProjectLoadScene", new[] { "?ProjectSceneScope", "ProjectLoadSceneView" } },
+        { "XRStudioScene", new[] { "?ProjectSceneScope", "XRStudioSceneView", "UniversalStateBroker", "Gizmo", "InputBroker", "CameraCaptureComponent", "RecycleBin", "XRStudioController", "MapEventDispatcher", "StudioCameraCanvas", "SmoothCameraManager" } },
+        { "PlaceSDKDeinitScene", new[] { "PlaceSDKDeinitScene" } },
+        { "StudioSceneView", new[] { "?ProjectSceneScope", "StudioSceneView" } },
+        { "SceneControllerBehaviour", new[] { "?ProjectSceneScope", "SceneControllerBehaviour+SelectedObjectDragDropBehaviour", "UIBehaviour", "GridCreatorUI", "ObjectListUIBehaviour", "ScreenInputTrigger", "GizmoBehaviour", "GizmoControl", "HierarchyUIBehaviour" } },
+        { "StudioView", new[] { "?ProjectSceneScope", "StudioView", "Gizmo" } },
+        { "StudioResourceView", new[] { "StudioResourceView" } },
+        { "StudioResourceCaptureView", new[] { "StudioResourceCaptureView" } },
+    };
+
+    // "Class.field" of a GameObject field → the components the code reads from that object; null leaves it empty.
+    public static readonly Dictionary<string, string[]> FieldObjects = new Dictionary<string, string[]>();
+
+    // "Class.field" of prefabs whose names don't say so (fields named *Prefab*, under a "Prefab" header, or of an
+    // asset are prefabs too): made outside the scene, never awake, for the code to Instantiate.
+    public static readonly HashSet<string> PrefabFields = new HashSet<string> { "SceneControllerBehaviour.plane", "UndoRedoHistory.undoRedoActionItem", "FloorSelectionButton.floorButton" };
+
+    // Stand-in classes a scene holds once, so that fields share them (the project's own classes always are).
+    public static readonly HashSet<string> SharedStandIns = new HashSet<string> { "Camera", "XRStudioController", "MapEventDispatcher", "StudioCameraCanvas", "SmoothCameraManager" };
+
+    static readonly Dictionary<Type, Type> concrete = new Dictionary<Type, Type>
+    {
+        { typeof(TMP_Text), typeof(TextMeshProUGUI) }, { typeof(Graphic), typeof(Image) }, { typeof(MaskableGraphic), typeof(Image) }
+    };
+
+    static readonly Assembly[] assemblies = { Assembly.Load("Studio"), typeof(Host).Assembly };
+
+    public TextWriter Out { get; set; }
+    public int SettleFrames { get; set; } = 60;
+    public int MaxDepth { get; set; } = 5;
+    public readonly List<string> Errors = new List<string>();
+
+    readonly Dictionary<Type, ScriptableObject> assets = new Dictionary<Type, ScriptableObject>();
+    readonly Dictionary<string, Object> prefabs = new Dictionary<string, Object>();
+    readonly List<Component> parts = new List<Component>();
+    GameObject prefabRoot;
+    bool built;
+
+    public Player(TextWriter output = null)
+    {
+        Out = output ?? Console.Out;
+        SceneManager.OnBuildScene = name => built = Build(name);
+        Application.logMessageReceived += OnLog;
+    }
+
+    public void Dispose()
+    {
+        SceneManager.OnBuildScene = null;
+        Application.logMessageReceived -= OnLog;
+    }
+
+    // Errors and exceptions logged through Debug (the stand-in prints them on stderr as they come).
+    void OnLog(string condition, string stackTrace, LogType type)
+    {
+        if (type != LogType.Log && type != LogType.Warning)
+            Errors.Add(condition);
+    }
+
+    public static int Main(string[] args)
+    {
+        using (var player = new Player())
+        {
+            player.Load(args.Length > 0 ? args[0] : "ProjectLoadScene");
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                if (Console.IsInputRedirected)
+                    Console.WriteLine("> " + line);
+                if (!player.Run(line))
+                    break;
+            }
+        }
+        return 0;
+    }
+
+    // Runs one typed command; false once the user quits or the app calls Application.Quit.
+    public bool Run(string line)
+    {
+        var words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+        var arg = words.Length > 1 ? words[1] : null;
+        try
+        {
+            switch (words.Length > 0 ? words[0] : "")
+            {
+                case "": break;
+                case "click": Click(arg); break;
+                case "type": TypeInto(arg, words.Length > 2 ? words[2] : ""); break;
+                case "key": Key(arg); break;
+                case "frames": Frames(int.Parse(arg)); break;
+                case "show": Out.Write(Show(arg)); break;
+                case "scene": Load(arg); break;
+                case "login": Login(arg); break;
+                case "quit": return false;
+                default: Out.WriteLine("commands: click <path> | type <path> <text> | key <KeyCode>[+<KeyCode>] | frames <n> | show [path] | scene <name> | login <user> | quit"); break;
+            }
+        }
+        catch (Exception e)
+        {
+            Out.WriteLine((e is TargetInvocationException ? e.InnerException : e).Message);
+        }
+        return !Host.QuitRequested;
+    }
+
+    // Frames run with a short sleep when idle, so that replies from other threads can arrive.
+    public void Frames(int n) => Host.RunUntil(() => false, n);
+
+    void Settle() => Frames(SettleFrames);
+
+    // Loads a scene as SceneManager.LoadScene does, through the scene table, and runs it; false if it couldn't be built.
+    public bool Load(string sceneName)
+    {
+        built = false;
+        SceneManager.LoadScene(sceneName);
+        Host.Frame();
+        var ok = built;
+        Settle();
+        return ok;
+    }
+
+    // Builds the named scene into the active scene: objects made inactive, references filled, then activated so that
+    // Awake sees them. Every scene has a main camera and an event system; each root object is a canvas.
+    public bool Build(string sceneName)
+    {
+        if (!Scenes.TryGetValue(sceneName, out var entries))
+            return Fail(sceneName, "it is not in the scene table");
+        var roots = new List<Type[]>();
+        foreach (var entry in entries)
+        {
+            var names = entry.TrimStart('?').Split('+');
+            var types = names.Select(FindType).ToArray();
+            var missing = Array.FindIndex(types, t => t == null || t.IsAbstract || !typeof(Component).IsAssignableFrom(t));
+            if (missing < 0)
+                roots.Add(types);
+            else if (!entry.StartsWith("?"))
+                return Fail(sceneName, "class " + names[missing] + " is not in the build");
+        }
+        parts.Clear();
+        var objects = new List<GameObject> { NewObject("Main Camera", null, false), NewObject("EventSystem", null, false) };
+        objects[0].tag = "MainCamera";
+        parts.Add(objects[0].AddComponent<Camera>());
+        objects[1].AddComponent<EventSystem>();
+        foreach (var types in roots)
+        {
+            var go = NewObject(types[0].Name, null, true);
+            go.AddComponent<Canvas>();
+            go.AddComponent<GraphicRaycaster>();
+            parts.AddRange(types.Select(t => go.AddComponent(t)));
+            objects.Add(go);
+        }
+        foreach (var part in parts.ToArray())
+            Fill(part, false, 0);
+        foreach (var go in objects)
+            go.SetActive(true);
+        Out.WriteLine("scene " + sceneName);
+        return true;
+    }
+
+    bool Fail(string sceneName, string why)
+    {
+        Out.WriteLine("Scene '" + sceneName + "' can't be built: " + why + ".");
+        return false;
+    }
+
+    static Type FindType(string name)
+    {
+        foreach (var a in assemblies)
+        {
+            var t = a.GetType(name) ?? a.GetTypes().FirstOrDefault(x => x.Name == name && !x.IsNested);
+            if (t != null)
+                return t;
+        }
+        return null;
+    }
+
+    // A new object, inactive until the scene is filled; a child is active under its inactive root.
+    static GameObject NewObject(string name, Transform parent, bool ui)
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        if (ui)
+            go.AddComponent<RectTransform>();
+        if (parent == null)
+            return go;
+        go.transform.SetParent(parent, false);
+        go.SetActive(true);
+        return go;
+    }
+
+    // Prefab assets stay out of the scenes, under an inactive holder, so they never wake.
+    Transform PrefabRoot
+    {
+        get
+        {
+            if (prefabRoot == null)
+            {
+                prefabRoot = new GameObject("Prefabs");
+                prefabRoot.SetActive(false);
+                Object.DontDestroyOnLoad(prefabRoot);
+            }
+            return prefabRoot.transform;
+        }
+    }
+
+    static bool IsEngine(Type t)
+    {
+        var ns = t.Namespace ?? "";
+        return t == typeof(object) || t == typeof(Object) || t == typeof(MonoBehaviour) || t == typeof(ScriptableObject) || ns.StartsWith("UnityEngine") || ns == "TMPro";
+    }
+
+    // Fills the empty serialized fields of a project object as its scene or asset file would.
+    void Fill(Object owner, bool asset, int depth)
+    {
+        var taken = new List<Object>();
+        for (var t = owner.GetType(); !IsEngine(t); t = t.BaseType)
+        {
+            foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                var value = f.GetValue(owner);
+                if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || (value is Object o ? o != null : value != null))
+                    continue;
+                var made = !typeof(Object).IsAssignableFrom(f.FieldType) ? Plain(f.FieldType)
+                    : depth < MaxDepth ? Make(f, t, owner, asset, depth, taken) : null;
+                if (made == null)
+                    continue;
+                f.SetValue(owner, made);
+                if (made is Object m)
+                    taken.Add(m);
+            }
+        }
+    }
+
+    // What Unity's serializer gives an empty field: "" for a string, an empty list or array, a new serializable object.
+    static object Plain(Type type)
+    {
+        if (type == typeof(string))
+            return "";
+        if (type.IsArray)
+            return Array.CreateInstance(type.GetElementType(), 0);
+        bool list = type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>);
+        bool serializable = type.IsClass && !type.IsAbstract && type.IsDefined(typeof(SerializableAttribute), false)
+            && !(type.Namespace ?? "").StartsWith("System") && type.GetConstructor(Type.EmptyTypes) != null;
+        return list || serializable ? Activator.CreateInstance(type) : null;
+    }
+
+    // A scene object (a child named after the field, or the scene's one instance of a shared class), a prefab
+    // (made once, outside the scene) or an asset for an empty reference field.
+    Object Make(FieldInfo f, Type declaring, Object owner, bool asset, int depth, List<Object> taken)
+    {
+        var type = f.FieldType;
+        if (typeof(ScriptableObject).IsAssignableFrom(type))
+            return type.IsAbstract ? null : Asset(type);
+        var key = declaring.Name + "." + f.Name;
+        var header = f.GetCustomAttribute<HeaderAttribute>()?.header ?? "";
+        bool prefab = owner is ScriptableObject || PrefabFields.Contains(key) || NamedPrefab(f.Name + " " + header);
+        if (prefab && prefabs.TryGetValue(key, out var cached) && cached != null)
+            return cached;
+        var parent = prefab ? PrefabRoot : ((Component)owner).transform;
+        Object made;
+        if (type == typeof(GameObject))
+        {
+            if (FieldObjects.TryGetValue(key, out var names) && names == null)
+                return null;
+            var go = NewObject(f.Name, parent, true);
+            foreach (var component in (names ?? new string[0]).Select(FindType).Where(t => t != null))
+                Fill(go.AddComponent(component), asset || prefab, depth + 1);
+            made = go;
+        }
+        else if (typeof(Component).IsAssignableFrom(type) && (type = type.IsAbstract ? concrete.GetValueOrDefault(type) : type) != null)
+        {
+            if (!asset && !prefab && (type.Assembly != typeof(Host).Assembly || SharedStandIns.Contains(type.Name)))
+            {
+                var shared = parts.FirstOrDefault(p => p != null && type.IsInstanceOfType(p) && !taken.Contains(p));
+                if (shared != null)
+                    return shared;
+            }
+            var c = NewObject(f.Name, parent, type.Namespace != "UnityEngine" || type == typeof(RectTransform)).AddComponent(type);
+            if (!asset && !prefab)
+                parts.Add(c);
+            Fill(c, asset || prefab, depth + 1);
+            made = c;
+        }
+        else
+            return null;
+        if (prefab)
+            prefabs[key] = made;
+        return made;
+    }
+
+    static bool NamedPrefab(string names) => names.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 || names.IndexOf("perfab", StringComparison.OrdinalIgnoreCase) >= 0;
+
+    // The one instance of an asset type: its own static Instance where it has one, else one made in this run.
+    ScriptableObject Asset(Type type)
+    {
+        if (assets.TryGetValue(type, out var so) && so != null)
+            return so;
+        var instance = type.GetProperties(BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy)
+            .FirstOrDefault(p => p.Name == "Instance" && type.IsAssignableFrom(p.PropertyType));
+        so = instance?.GetValue(null) as ScriptableObject;
+        if (so == null)
+        {
+            so = ScriptableObject.CreateInstance(type);
+            so.name = type.Name;
+        }
+        assets[type] = so;
+        Fill(so, true, 0);
+        return so;
+    }
+
+    // The roots of the active scene, then those kept across loads (DontDestroyOnLoad), but not the prefabs.
+    IEnumerable<GameObject> Roots()
+    {
+        return SceneManager.GetActiveScene().GetRootGameObjects()
+            .Concat(PrefabRoot.gameObject.scene.GetRootGameObjects().Where(g => g != prefabRoot));
+    }
+
+    // An object by its path from its scene root, e.g. "ProjectLoadSceneView/loginButton".
+    public GameObject Find(string path)
+    {
+        var names = (path ?? "").Trim('/').Split(new[] { '/' }, 2);
+        var root = Roots().FirstOrDefault(g => g.name == names[0]);
+        var t = root == null ? null : names.Length == 1 ? root.transform : root.transform.Find(names[1]);
+        return t == null ? null : t.gameObject;
+    }
+
+    // The object at path if the user can see it; otherwise says why not.
+    GameObject Shown(string path)
+    {
+        var go = Find(path);
+        if (go != null && go.activeInHierarchy)
+            return go;
+        Out.WriteLine(go == null ? "no object at " + path : path + " is not shown");
+        return null;
+    }
+
+    // A mouse click: pointer events through the EventSystem, and the button and position as Input reads them.
+    public bool Click(string path)
+    {
+        var go = Shown(path);
+        if (go == null)
+            return false;
+        Input.SetMousePosition(go.transform.position);
+        Input.SetMouseButton(0, true);
+        EventSystem.Click(go);
+        Host.Frame();
+        Input.SetMouseButton(0, false);
+        Settle();
+        return true;
+    }
+
+    static PropertyInfo TextOf(Type type) => type.GetProperties(BindingFlags.Public | BindingFlags.Instance).FirstOrDefault(p => p.Name == "text" && p.PropertyType == typeof(string));
+
+    // Typing into an input field: a click focuses it, each character changes its text, leaving it ends the edit.
+    public bool TypeInto(string path, string text)
+    {
+        var go = Shown(path);
+        var field = go == null ? null : go.GetComponents<Selectable>().FirstOrDefault(s => TextOf(s.GetType())?.CanWrite == true);
+        if (field == null)
+        {
+            if (go != null)
+                Out.WriteLine("no input field at " + path);
+            return false;
+        }
+        EventSystem.Click(go);
+        for (int i = text.Length == 0 ? 0 : 1; i <= text.Length; i++)
+            TextOf(field.GetType()).SetValue(field, text.Substring(0, i));
+        if (EventSystem.current != null)
+            EventSystem.current.SetSelectedGameObject(null);
+        Settle();
+        return true;
+    }
+
+    // Presses the keys (held together as in "LeftControl+C") for a frame, then releases them.
+    public void Key(string keys)
+    {
+        var codes = keys.Split('+').Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k, true)).ToArray();
+        foreach (var k in codes)
+            Input.SetKey(k, true);
+        Host.Frame();
+        foreach (var k in codes.Reverse())
+            Input.SetKey(k, false);
+        Settle();
+    }
+
+    // Completes the sign-in stand-in's browser login as the user.
+    public void Login(string user)
+    {
+        var complete = FindType("OpenIDConnectAdapter")?.GetMethod("CompleteLogin", new[] { typeof(string) });
+        if (complete == null)
+        {
+            Out.WriteLine("no sign-in yet");
+            return;
+        }
+        complete.Invoke(null, new object[] { user });
+        Settle();
+    }
+
+    // The hierarchy in place of a screen: indented names, [inactive], and the texts shown.
+    public string Show(string path = null)
+    {
+        var text = new StringBuilder();
+        foreach (var go in path == null ? Roots() : new[] { Find(path) ?? throw new ArgumentException("no object at " + path) })
+            Describe(go, 0, text);
+        return text.ToString();
+    }
+
+    static void Describe(GameObject go, int depth, StringBuilder text)
+    {
+        text.Append(' ', depth * 2).Append(go.name);
+        if (!go.activeSelf)
+            text.Append(" [inactive]");
+        foreach (var c in go.GetComponents<Component>())
+        {
+            if (TextOf(c.GetType())?.GetValue(c) is string s && s.Length > 0)
+                text.Append(" \"").Append(s.Replace("\n", "\\n")).Append('"');
+        }
+        text.AppendLine();
+        foreach (Transform child in go.transform)
+            Describe(child.gameObject, depth + 1, text);
+    }
+}

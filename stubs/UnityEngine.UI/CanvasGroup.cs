@@ -1,0 +1,11 @@
+// Stand-in for UnityEngine (Unity UI module): CanvasGroup, a group's alpha and interaction switches held as state.
+namespace UnityEngine
+{
+    public sealed class CanvasGroup : Behaviour
+    {
+        public float alpha { get; set; } = 1f;
+        public bool interactable { get; set; } = true;
+        public bool blocksRaycasts { get; set; } = true;
+        public bool ignoreParentGroups { get; set; }
+    }
+}

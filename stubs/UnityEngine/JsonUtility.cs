@@ -1,0 +1,101 @@
+// Stand-in for UnityEngine (Unity engine core): JsonUtility, on Newtonsoft.Json with Unity's serialization rules.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
+
+namespace UnityEngine
+{
+    // Fields only, as Unity serializes them: public or [SerializeField], not static, readonly or [NonSerialized], of a
+    // serializable type; UnityEngine.Object references are left out. A serializable dictionary (SerializableDictionary)
+    // reads and writes as a plain JSON object, enum keys by name.
+    public static class JsonUtility
+    {
+        static readonly JsonSerializer serializer = JsonSerializer.Create(new JsonSerializerSettings { ContractResolver = new UnityFieldResolver() });
+
+        public static string ToJson(object obj) => ToJson(obj, false);
+
+        public static string ToJson(object obj, bool prettyPrint)
+        {
+            var text = new StringWriter();
+            using (var writer = new JsonTextWriter(text) { Formatting = prettyPrint ? Formatting.Indented : Formatting.None, Indentation = 4 })
+                serializer.Serialize(writer, obj);
+            return text.ToString();
+        }
+
+        public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
+
+        public static object FromJson(string json, Type type)
+        {
+            using (var reader = new JsonTextReader(new StringReader(json)))
+                return serializer.Deserialize(reader, type);
+        }
+
+        public static void FromJsonOverwrite(string json, object objectToOverwrite)
+        {
+            using (var reader = new JsonTextReader(new StringReader(json)))
+                serializer.Populate(reader, objectToOverwrite);
+        }
+
+        class UnityFieldResolver : DefaultContractResolver
+        {
+            protected override List<MemberInfo> GetSerializableMembers(Type objectType)
+            {
+                var members = new List<MemberInfo>();
+                var names = new HashSet<string>();
+                for (var t = objectType; t != null && t != typeof(object) && !IsEngineBase(t); t = t.BaseType)
+                {
+                    // Stand-in types keep all their fields: they hold what Unity keeps natively.
+                    bool stub = t.Assembly == typeof(Object).Assembly;
+                    foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        if (f.IsInitOnly || f.IsNotSerialized || !IsSerializable(f.FieldType) || !names.Add(f.Name))
+                            continue;
+                        if (stub || f.IsPublic || f.IsDefined(typeof(SerializeField), false))
+                            members.Add(f);
+                    }
+                }
+                return members;
+            }
+
+            protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+            {
+                var property = base.CreateProperty(member, memberSerialization);
+                property.Readable = property.Writable = true;
+                return property;
+            }
+
+            protected override JsonObjectContract CreateObjectContract(Type objectType)
+            {
+                var contract = base.CreateObjectContract(objectType);
+                if (typeof(ISerializationCallbackReceiver).IsAssignableFrom(objectType))
+                {
+                    contract.OnSerializingCallbacks.Add((o, c) => ((ISerializationCallbackReceiver)o).OnBeforeSerialize());
+                    contract.OnDeserializedCallbacks.Add((o, c) => ((ISerializationCallbackReceiver)o).OnAfterDeserialize());
+                }
+                return contract;
+            }
+
+            static bool IsEngineBase(Type t) => typeof(Object).IsAssignableFrom(t) && t.Assembly == typeof(Object).Assembly;
+
+            static bool IsSerializable(Type t)
+            {
+                if (t.IsArray)
+                    return t.GetArrayRank() == 1 && IsSerializable(t.GetElementType());
+                if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+                    return IsSerializable(t.GetGenericArguments()[0]);
+                if (typeof(Object).IsAssignableFrom(t) || typeof(Delegate).IsAssignableFrom(t) || Nullable.GetUnderlyingType(t) != null)
+                    return false;
+                if (t.IsPrimitive || t.IsEnum || t == typeof(string))
+                    return true;
+                if (t.Assembly == typeof(Object).Assembly)
+                    return true;
+                // System collections (Dictionary...) only through a class of the project that takes Unity's callbacks.
+                return !t.IsAbstract && t.IsDefined(typeof(SerializableAttribute), false)
+                    && (typeof(ISerializationCallbackReceiver).IsAssignableFrom(t) || !(t.Namespace ?? "").StartsWith("System"));
+            }
+        }
+    }
+}
