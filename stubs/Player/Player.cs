@@ -20,11 +20,11 @@ public sealed class Player : IDisposable
     public static readonly Dictionary<string, string[]> Scenes = new Dictionary<string, string[]>
     {
         { "ProjectLoadScene", new[] { "?ProjectSceneScope", "ProjectLoadSceneView" } },
-        { "XRStudioScene", new[] { "?ProjectSceneScope", "XRStudioSceneView", "UniversalStateBroker", "Gizmo", "InputBroker", "CameraCaptureComponent", "RecycleBin", "XRStudioController", "MapEventDispatcher", "StudioCameraCanvas", "SmoothCameraManager" } },
+        { "XRStudioScene", new[] { "?ProjectSceneScope", "XRStudioSceneView", "UniversalStateBroker", "Gizmo+DebugDrawer", "InputBroker", "CameraCaptureComponent", "RecycleBin", "XRStudioController", "MapEventDispatcher", "StudioCameraCanvas", "SmoothCameraManager" } },
         { "PlaceSDKDeinitScene", new[] { "PlaceSDKDeinitScene" } },
         { "StudioSceneView", new[] { "?ProjectSceneScope", "StudioSceneView" } },
         { "SceneControllerBehaviour", new[] { "?ProjectSceneScope", "SceneControllerBehaviour+SelectedObjectDragDropBehaviour", "UIBehaviour", "GridCreatorUI", "ObjectListUIBehaviour", "ScreenInputTrigger", "GizmoBehaviour", "GizmoControl", "HierarchyUIBehaviour" } },
-        { "StudioView", new[] { "?ProjectSceneScope", "StudioView", "Gizmo" } },
+        { "StudioView", new[] { "?ProjectSceneScope", "StudioView", "Gizmo+DebugDrawer" } },
         { "StudioResourceView", new[] { "StudioResourceView" } },
         { "StudioResourceCaptureView", new[] { "StudioResourceCaptureView" } },
     };
@@ -37,7 +37,7 @@ public sealed class Player : IDisposable
     public static readonly HashSet<string> PrefabFields = new HashSet<string> { "SceneControllerBehaviour.plane", "UndoRedoHistory.undoRedoActionItem", "FloorSelectionButton.floorButton" };
 
     // Stand-in classes a scene holds once, so that fields share them (the project's own classes always are).
-    public static readonly HashSet<string> SharedStandIns = new HashSet<string> { "Camera", "XRStudioController", "MapEventDispatcher", "StudioCameraCanvas", "SmoothCameraManager" };
+    public static readonly HashSet<string> SharedStandIns = new HashSet<string> { "Camera", "Canvas", "EventSystem", "XRStudioController", "MapEventDispatcher", "StudioCameraCanvas", "SmoothCameraManager" };
 
     static readonly Dictionary<Type, Type> concrete = new Dictionary<Type, Type>
     {
@@ -139,7 +139,7 @@ public sealed class Player : IDisposable
     }
 
     // Builds the named scene into the active scene: objects made inactive, references filled, then activated so that
-    // Awake sees them. Every scene has a main camera and an event system; each root object is a canvas.
+    // Awake sees them. Every scene has a main camera and an event system; each root object is a UI canvas.
     public bool Build(string sceneName)
     {
         if (!Scenes.TryGetValue(sceneName, out var entries))
@@ -159,11 +159,12 @@ public sealed class Player : IDisposable
         var objects = new List<GameObject> { NewObject("Main Camera", null, false), NewObject("EventSystem", null, false) };
         objects[0].tag = "MainCamera";
         parts.Add(objects[0].AddComponent<Camera>());
-        objects[1].AddComponent<EventSystem>();
+        parts.Add(objects[1].AddComponent<EventSystem>());
         foreach (var types in roots)
         {
             var go = NewObject(types[0].Name, null, true);
-            go.AddComponent<Canvas>();
+            parts.Add(go.AddComponent<Canvas>());
+            go.AddComponent<CanvasScaler>();
             go.AddComponent<GraphicRaycaster>();
             parts.AddRange(types.Select(t => go.AddComponent(t)));
             objects.Add(go);

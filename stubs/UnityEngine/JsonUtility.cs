@@ -13,7 +13,7 @@ namespace UnityEngine
     // reads and writes as a plain JSON object, enum keys by name.
     public static class JsonUtility
     {
-        static readonly JsonSerializer serializer = JsonSerializer.Create(new JsonSerializerSettings { ContractResolver = new UnityFieldResolver() });
+        static readonly JsonSerializer serializer = JsonSerializer.Create(new JsonSerializerSettings { ContractResolver = new UnityFieldResolver(), ObjectCreationHandling = ObjectCreationHandling.Replace });
 
         public static string ToJson(object obj) => ToJson(obj, false);
 

@@ -1,4 +1,4 @@
-// Stand-in for the sign-in service SDK (Passport): the OIDC browser login and the LoginMenu that reports its end.
+// Stand-in for the sign-in service SDK: the OIDC browser login and the LoginMenu that reports its end.
 using System;
 using System.Security.Cryptography;
 using UnityEngine;
@@ -8,7 +8,7 @@ namespace Vallerio.Passport
 {
     public class OpenIDConnectAdapter
     {
-        private const string Authority = "https://passport.example";
+        private const string Authority = "https://signin.example";
         private const string RedirectUri = "http://localhost/login-callback";
         private static OpenIDConnectAdapter instance;
         private string codeVerifier;

@@ -1,4 +1,4 @@
-// Stand-in for the sign-in service SDK (Passport): the client configuration and its types.
+// Stand-in for the sign-in service SDK: the client configuration and its types.
 namespace Vallerio.Passport
 {
     public enum ClientType

@@ -1,4 +1,4 @@
-// Stand-in for the sign-in service SDK (Passport): user and client tokens.
+// Stand-in for the sign-in service SDK: user and client tokens.
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;

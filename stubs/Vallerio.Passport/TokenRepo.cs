@@ -1,4 +1,4 @@
-// Stand-in for the sign-in service SDK (Passport): the token repository (user token saved in PlayerPrefs, client-credentials app token).
+// Stand-in for the sign-in service SDK: the token repository (user token saved in PlayerPrefs, client-credentials app token).
 using System;
 using System.Collections;
 using System.Collections.Generic;

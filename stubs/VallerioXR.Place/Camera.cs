@@ -93,6 +93,7 @@ namespace VallerioXR.Extension
             }
         }
 
+        // Reports the camera's moves from the first frame on.
         private void Start() => _ = CameraManager;
 
         public void WarpToPose(Vector3 position, Quaternion rotation) => CameraManager.WarpToPose(position, rotation);

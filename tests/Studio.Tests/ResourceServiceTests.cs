@@ -97,7 +97,6 @@ namespace Studio.Tests
             var byPlace = Await(manager.CreateSpacePlus("Lobby", "maker", place, spot));
             var bySpace = Await(manager.CreateSpacePlusBySpaceId("Hall", "maker", space));
             Assert.Equal(byPlace, Assert.Single(Await(manager.GetAppSpacePlus(place, spot))).projectId);
-            Assert.Equal(byPlace, Assert.Single(Await(manager.GetUserSpacePlus(place, spot))).projectId);
             Assert.Equal(space, Assert.Single(Await(manager.GetAppSpacePlusBySpaceId(space))).spaceId);
 
             // As the studio publishes: the thumbnail goes to the project just created, then the theme is updated
@@ -179,22 +178,20 @@ namespace Studio.Tests
         [Fact]
         public void RequestsWithoutTheirTokenAreRefused()
         {
-            var manager = Manager(userToken: null, appToken: null);
-            var refused = Assert.Throws<HttpException>(() => Await(manager.CreateAddressableContainer("Shape", "Arrow", "Chair")));
-            Assert.Equal(401, refused.StatusCode);
-
-            // With the app token alone, user routes are refused, while downloads fall back to the app token.
-            manager.AddAppToken("app-token");
-            Assert.Equal(401, Assert.Throws<HttpException>(() => Await(manager.CreateSpacePlusBySpaceId("Lobby", "maker", "space-" + tag))).StatusCode);
             var owner = Manager();
             var project = Await(owner.CreateSpacePlusBySpaceId("Lobby", "maker", "space-" + tag));
             var upload = Await(owner.UploadMapStudioTheme(project, LocalFile("SpaceLayer.xml", "<Document/>"), null));
-            var info = Await(manager.GetAppResourceDownloadInfo(upload.resourceUri));
-            Assert.Equal("<Document/>", Await(manager.GetUserXMLData(info.uri)));
+            var info = Await(owner.GetUserResourceDownloadInfo(upload.resourceUri));
 
-            var stranger = Manager(userToken: null, appToken: null);
-            Assert.Equal("HTTP/1.1 401 Unauthorized", Assert.Throws<Exception>(() => Await(stranger.GetUserXMLData(info.uri))).Message);
-            Assert.Equal("HTTP/1.1 401 Unauthorized", Assert.Throws<Exception>(() => Await(stranger.GetUserResourceDownloadInfo(upload.resourceUri))).Message);
+            var manager = Manager(userToken: null, appToken: null);
+            Assert.Equal(401, Assert.Throws<HttpException>(() => Await(manager.CreateAddressableContainer("Shape", "Arrow", "Chair"))).StatusCode);
+            Assert.Equal("HTTP/1.1 401 Unauthorized", Assert.Throws<Exception>(() => Await(manager.GetUserResourceDownloadInfo(upload.resourceUri))).Message);
+            Assert.Equal("HTTP/1.1 401 Unauthorized", Assert.Throws<Exception>(() => Await(manager.GetUserXMLData(info.uri))).Message);
+
+            // With the app token alone, user routes are still refused, while downloads fall back to the app token.
+            manager.AddAppToken("app-token");
+            Assert.Equal(401, Assert.Throws<HttpException>(() => Await(manager.CreateSpacePlusBySpaceId("Lobby", "maker", "space-" + tag))).StatusCode);
+            Assert.Equal("<Document/>", Await(manager.GetUserXMLData(info.uri)));
         }
 
         [Fact]

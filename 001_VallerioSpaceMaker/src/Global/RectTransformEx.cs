@@ -34,4 +34,31 @@ public static class RectTransformEx
     {
         rectTransform.offsetMax = new Vector2(rectTransform.offsetMax.x, -top);
     }
+
+    /// <summary>
+    /// Resizes the rect, on the axes asked, to the extent of its children's rects (active ones
+    /// only unless includeInactive), keeping its anchors and pivot.
+    /// </summary>
+    public static void FitWithContentSize(this RectTransform rectTransform, bool includeInactive, bool horizontal, bool vertical)
+    {
+        float minX = float.MaxValue, minY = float.MaxValue, maxX = float.MinValue, maxY = float.MinValue;
+        foreach (Transform child in rectTransform)
+        {
+            if (!(child is RectTransform rt) || (!includeInactive && !child.gameObject.activeSelf))
+                continue;
+            var r = rt.rect;
+            var p = rt.localPosition;
+            var s = rt.localScale;
+            minX = Mathf.Min(minX, p.x + r.xMin * s.x);
+            maxX = Mathf.Max(maxX, p.x + r.xMax * s.x);
+            minY = Mathf.Min(minY, p.y + r.yMin * s.y);
+            maxY = Mathf.Max(maxY, p.y + r.yMax * s.y);
+        }
+        if (minX > maxX)
+            return;
+        var size = rectTransform.rect.size;
+        var delta = rectTransform.sizeDelta;
+        rectTransform.sizeDelta = new Vector2(horizontal ? delta.x + (maxX - minX) - size.x : delta.x,
+            vertical ? delta.y + (maxY - minY) - size.y : delta.y);
+    }
 }

@@ -138,4 +138,12 @@ public static class Vector2Ex
     {
         return Mathf.Atan2(to.x - from.x, from.y - to.y) * Mathf.Rad2Deg;
     }
+
+    /// <summary>
+    /// Whether a, b, c turn counter-clockwise (a left turn at b); false for clockwise or collinear.
+    /// </summary>
+    public static bool CCW(this Vector2 a, Vector2 b, Vector2 c)
+    {
+        return (b.x - a.x) * (c.y - a.y) - (b.y - a.y) * (c.x - a.x) > 0f;
+    }
 }

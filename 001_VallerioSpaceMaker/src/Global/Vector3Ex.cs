@@ -20,4 +20,12 @@ public static class Vector3Ex
             direction = direction.normalized;
         return Vector3.Dot(v, direction);
     }
+
+    /// <summary>
+    /// Copy of v with the given components replaced; a component left out (null) is kept.
+    /// </summary>
+    public static Vector3 ToApply(this Vector3 v, float? x = null, float? y = null, float? z = null)
+    {
+        return new Vector3(x ?? v.x, y ?? v.y, z ?? v.z);
+    }
 }

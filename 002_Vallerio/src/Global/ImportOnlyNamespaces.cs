@@ -1,11 +1,6 @@
 // Namespaces of the maker's libraries that files import without calling anything in them; each
 // must exist for the using directive to compile.
 
-// RaycastUtil.
-namespace VallerioUtils.CollectionExtensions
-{
-}
-
 // MakeAutoPlayView.
 namespace UniToolBox.Runtime
 {
@@ -13,11 +8,6 @@ namespace UniToolBox.Runtime
 
 // ProgramBarView.
 namespace DependencyInjector
-{
-}
-
-// UIBehaviour.
-namespace ExtensionUtils
 {
 }
 

@@ -24,4 +24,13 @@ public static class TransformEx
         foreach (Transform child in transform)
             Object.Destroy(child.gameObject);
     }
+
+    /// <summary>
+    /// Shows or hides every direct child.
+    /// </summary>
+    public static void SetActiveAllChildren(this Transform transform, bool active)
+    {
+        foreach (Transform child in transform)
+            child.gameObject.SetActive(active);
+    }
 }
