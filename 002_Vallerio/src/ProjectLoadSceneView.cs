@@ -85,7 +85,7 @@ public class ProjectLoadSceneView : InjectorBehaviour, IQuickGuideTriggerHandler
     [DI(scope: DIScope.Scene, component: DIComponent.ProjectLoadScene)]
     private ProjectLoadSceneViewModel viewModel { get; }
 
-    UnityEvent<int> IQuickGuideTriggerHandler.guideCompleteEvent { get; set; }
+    UnityEvent<int> IQuickGuideTriggerHandler.guideCompleteEvent { get; set; } = new UnityEvent<int>();
     private UnityEvent<int> guideCompleteEvent => ((IQuickGuideTriggerHandler)this).guideCompleteEvent;
 
     private LoadingPopupView loadingPopupView;

@@ -33,11 +33,11 @@ public class UniversalStateBroker : InSceneUniqueBehaviour, IStateBroker
 
     private Gizmo gizmo => Gizmo.Instance(gameObject);
 
-    private KeyControlAdapter KeyAdapter { get; }
+    private KeyControlAdapter KeyAdapter { get; } = new KeyControlAdapter().EmbeddingRedoUndo();
 
-    private BaseState CurrentState { get; }
+    private BaseState CurrentState { get; } = Build();
 
-    private readonly ReactiveDictionary<int, StateMachine> targetMachines;
+    private readonly ReactiveDictionary<int, StateMachine> targetMachines = new();
 
     public ReactiveDictionary<int, StateMachine> TargetMachines => targetMachines;
 
@@ -47,8 +47,8 @@ public class UniversalStateBroker : InSceneUniqueBehaviour, IStateBroker
     /// </summary>
     public StateMachine TargetMachine => targetMachines.Values.ToList()[0];
 
-    public Event<bool> IsPlayAnimation { get; set; }
-    Event<bool> IStateBroker.IsPlayPreview { get; set; }
+    public Event<bool> IsPlayAnimation { get; set; } = new LiveEvent<bool>();
+    Event<bool> IStateBroker.IsPlayPreview { get; set; } = new LiveEvent<bool>();
 
     private static BaseState Build()
     {

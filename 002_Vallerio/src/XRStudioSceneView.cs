@@ -28,7 +28,7 @@ public class XRStudioSceneView : InjectorBehaviour,
 	IEndDragHandler,
 	IPointerClickHandler
 {
-	UnityEvent<int> IQuickGuideTriggerHandler.guideCompleteEvent { get; set; }
+	UnityEvent<int> IQuickGuideTriggerHandler.guideCompleteEvent { get; set; } = new UnityEvent<int>();
 	private UnityEvent<int> guideCompleteEvent => (this as IQuickGuideTriggerHandler).guideCompleteEvent;
 	
 	[SerializeField] 

@@ -16,11 +16,11 @@ using Object = UnityEngine.Object;
 public sealed class Player : IDisposable
 {
     // Scene name → its root classes, each on its own GameObject named after the first class: "A+B" puts B on
-    // A's object too; "?A" is left out when A is not a component in the build.
+    // A's object too ("Camera+B" puts B on the main camera); "?A" is left out when A is not a component in the build.
     public static readonly Dictionary<string, string[]> Scenes = new Dictionary<string, string[]>
     {
         { "ProjectLoadScene", new[] { "?ProjectSceneScope", "ProjectLoadSceneView" } },
-        { "XRStudioScene", new[] { "?ProjectSceneScope", "XRStudioSceneView", "UniversalStateBroker", "Gizmo+DebugDrawer", "InputBroker", "CameraCaptureComponent", "RecycleBin", "XRStudioController", "MapEventDispatcher", "StudioCameraCanvas", "SmoothCameraManager" } },
+        { "XRStudioScene", new[] { "?ProjectSceneScope", "XRStudioSceneView", "UniversalStateBroker", "Gizmo+DebugDrawer", "InputBroker", "CameraCaptureComponent", "RecycleBin", "XRStudioController", "MapEventDispatcher", "StudioCameraCanvas", "Camera+SmoothCameraManager" } },
         { "PlaceSDKDeinitScene", new[] { "PlaceSDKDeinitScene" } },
         { "StudioSceneView", new[] { "?ProjectSceneScope", "StudioSceneView" } },
         { "SceneControllerBehaviour", new[] { "?ProjectSceneScope", "SceneControllerBehaviour+SelectedObjectDragDropBehaviour", "UIBehaviour", "GridCreatorUI", "ObjectListUIBehaviour", "ScreenInputTrigger", "GizmoBehaviour", "GizmoControl", "HierarchyUIBehaviour" } },
@@ -29,12 +29,43 @@ public sealed class Player : IDisposable
         { "StudioResourceCaptureView", new[] { "StudioResourceCaptureView" } },
     };
 
-    // "Class.field" of a GameObject field → the components the code reads from that object; null leaves it empty.
-    public static readonly Dictionary<string, string[]> FieldObjects = new Dictionary<string, string[]>();
+    // "Class.field" of a GameObject or component field → the (other) components the code reads from that object (a
+    // first class derived from a component field's type is the class it holds); null leaves a GameObject field empty.
+    public static readonly Dictionary<string, string[]> FieldObjects = new Dictionary<string, string[]>
+    {
+        { "XRStudioSceneView.loadingPopupViewPrefab", new[] { "LoadingPopupView" } },
+        { "ProgramBarView.menuItemPrefab", new[] { "MenuItemView" } },
+        { "ProgramBarView.menuItemBlocker", new[] { "Button" } },
+        { "PropertyView.addBtnArea", new[] { "AddAnimationButton" } },
+        { "QuickGuideSO.guideViewPrefab", new[] { "QuickGuideView" } },
+        { "ProjectListView.cellViewPrefab", new[] { "ProjectListSectionView", "HorizontalLayoutGroup" } },
+        { "ProjectListSectionView.toProjectButtonPrefab", new[] { "ToProjectButton" } },
+        { "POVListView.assetsInfoCellViewPrefab", new[] { "POVListCellView" } },
+        { "MyProjectListView.cellViewPrefab", new[] { "MyProjectListCell" } },
+        { "ToolBarView.startPointButton", new[] { "ToggleButton" } },
+        { "ToolBarView.showAutoPlayViewButton", new[] { "ToggleButton" } },
+        { "PropertySO.propertyItemBox", new[] { "PropertyItemBox" } },
+        { "PropertySO.positionItem", new[] { "PositionBehaviour" } },
+        { "PropertySO.rotationItem", new[] { "RotationBehaviour" } },
+        { "PropertySO.scaleItem", new[] { "ScaleBehaviour" } },
+        { "ExplorerView.explorerItemPrefab", new[] { "ExplorerItem" } },
+    };
 
     // "Class.field" of prefabs whose names don't say so (fields named *Prefab*, under a "Prefab" header, or of an
     // asset are prefabs too): made outside the scene, never awake, for the code to Instantiate.
     public static readonly HashSet<string> PrefabFields = new HashSet<string> { "SceneControllerBehaviour.plane", "UndoRedoHistory.undoRedoActionItem", "FloorSelectionButton.floorButton" };
+
+    // "Class.field.event" → the method of Class that the scene lists on that event of the object in its field (public
+    // handlers that no code calls).
+    public static readonly Dictionary<string, string> Wires = new Dictionary<string, string>
+    {
+        { "StudioLoginView.loginMenu.onLoginSuccess", "OnLoginSuccess" },
+        { "StudioLoginView.loginMenu.onLoginFail", "OnLoginFail" },
+        { "CreateProjectView.nameInput.onValueChanged", "OnNameInputValueChanged" },
+    };
+
+    // "Class.field" of scene objects the scene holds hidden until the code shows them (dialogs).
+    public static readonly HashSet<string> HiddenFields = new HashSet<string> { "ProjectLoadSceneView.createProjectView", "XRStudioSceneView.createProjectView", "XRStudioSceneView.closePopupView", "XRStudioSceneView.uploadProjectView" };
 
     // Stand-in classes a scene holds once, so that fields share them (the project's own classes always are).
     public static readonly HashSet<string> SharedStandIns = new HashSet<string> { "Camera", "Canvas", "EventSystem", "XRStudioController", "MapEventDispatcher", "StudioCameraCanvas", "SmoothCameraManager" };
@@ -62,6 +93,21 @@ public sealed class Player : IDisposable
         Out = output ?? Console.Out;
         SceneManager.OnBuildScene = name => built = Build(name);
         Application.logMessageReceived += OnLog;
+        Settings(Path.Combine(AppContext.BaseDirectory, "settings.json"));
+    }
+
+    // The build's settings (settings.json beside the Player: PlayerPrefs key → int), stored in PlayerPrefs on the
+    // first run, as the standalone build does; values already there (changed in the app) are kept.
+    public static void Settings(string path)
+    {
+        if (!File.Exists(path))
+            return;
+        foreach (var setting in Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, int>>(File.ReadAllText(path)))
+        {
+            if (!PlayerPrefs.HasKey(setting.Key))
+                PlayerPrefs.SetInt(setting.Key, setting.Value);
+        }
+        PlayerPrefs.Save();
     }
 
     public void Dispose()
@@ -97,15 +143,18 @@ public sealed class Player : IDisposable
     // Runs one typed command; false once the user quits or the app calls Application.Quit.
     public bool Run(string line)
     {
-        var words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+        // The argument is the rest of the line (paths may hold spaces); for "type", the longest part that names an object.
+        var words = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
         var arg = words.Length > 1 ? words[1] : null;
+        var cut = words.Length > 0 && words[0] == "type" && arg != null ? Enumerable.Range(1, arg.Length).Reverse()
+            .FirstOrDefault(i => (i == arg.Length || arg[i] == ' ') && Find(arg.Substring(0, i)) != null) : 0;
         try
         {
             switch (words.Length > 0 ? words[0] : "")
             {
                 case "": break;
                 case "click": Click(arg); break;
-                case "type": TypeInto(arg, words.Length > 2 ? words[2] : ""); break;
+                case "type": TypeInto(cut > 0 ? arg.Substring(0, cut) : arg, cut > 0 && cut < arg.Length ? arg.Substring(cut + 1) : ""); break;
                 case "key": Key(arg); break;
                 case "frames": Frames(int.Parse(arg)); break;
                 case "show": Out.Write(Show(arg)); break;
@@ -162,6 +211,11 @@ public sealed class Player : IDisposable
         parts.Add(objects[1].AddComponent<EventSystem>());
         foreach (var types in roots)
         {
+            if (types[0] == typeof(Camera))
+            {
+                parts.AddRange(types.Skip(1).Select(t => objects[0].AddComponent(t)));
+                continue;
+            }
             var go = NewObject(types[0].Name, null, true);
             parts.Add(go.AddComponent<Canvas>());
             go.AddComponent<CanvasScaler>();
@@ -238,16 +292,38 @@ public sealed class Player : IDisposable
             foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
                 var value = f.GetValue(owner);
+                // An array of references made with its length in code: each empty entry is filled, as the scene's entries.
+                if (value is Object[] array && !f.IsInitOnly && depth < MaxDepth)
+                {
+                    for (int i = 0; i < array.Length; i++)
+                        array[i] = array[i] != null ? array[i] : Make(f, f.FieldType.GetElementType(), " " + i, t, owner, asset, depth, taken);
+                    continue;
+                }
                 if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || (value is Object o ? o != null : value != null))
                     continue;
                 var made = !typeof(Object).IsAssignableFrom(f.FieldType) ? Plain(f.FieldType)
-                    : depth < MaxDepth ? Make(f, t, owner, asset, depth, taken) : null;
+                    : depth < MaxDepth ? Make(f, f.FieldType, "", t, owner, asset, depth, taken) : null;
                 if (made == null)
                     continue;
                 f.SetValue(owner, made);
                 if (made is Object m)
                     taken.Add(m);
             }
+        }
+        Wire(owner);
+    }
+
+    static void Wire(Object owner)
+    {
+        foreach (var wire in Wires)
+        {
+            var names = wire.Key.Split('.');
+            var flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            if (owner.GetType().Name != names[0] || !(owner.GetType().GetField(names[1], flags)?.GetValue(owner) is Object source) || source == null)
+                continue;
+            var member = source.GetType().GetMember(names[2], flags).FirstOrDefault();
+            var e = (member as FieldInfo)?.GetValue(source) ?? (member as PropertyInfo)?.GetValue(source);
+            (e as UnityEngine.Events.UnityEventBase)?.AddPersistentListener(owner, wire.Value);
         }
     }
 
@@ -266,12 +342,25 @@ public sealed class Player : IDisposable
 
     // A scene object (a child named after the field, or the scene's one instance of a shared class), a prefab
     // (made once, outside the scene) or an asset for an empty reference field.
-    Object Make(FieldInfo f, Type declaring, Object owner, bool asset, int depth, List<Object> taken)
+    Object Make(FieldInfo f, Type type, string entry, Type declaring, Object owner, bool asset, int depth, List<Object> taken)
     {
-        var type = f.FieldType;
         if (typeof(ScriptableObject).IsAssignableFrom(type))
             return type.IsAbstract ? null : Asset(type);
+        // An image the scene names (a placeholder, an icon): a blank sprite.
+        if (type == typeof(Sprite))
+            return Sprite.Create(Texture2D.whiteTexture, new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
         var key = declaring.Name + "." + f.Name;
+        var names = FieldObjects.TryGetValue(key, out var listed) ? listed : new string[0];
+        if (names == null && type == typeof(GameObject))
+            return null;
+        // A component field whose listed first class derives from the field's type holds that class.
+        var components = names?.Select(FindType).Where(t => t != null).ToList() ?? new List<Type>();
+        if (components.Count > 0 && components[0] != type && type.IsAssignableFrom(components[0]))
+        {
+            type = components[0];
+            components.RemoveAt(0);
+        }
+        key += entry;
         var header = f.GetCustomAttribute<HeaderAttribute>()?.header ?? "";
         bool prefab = owner is ScriptableObject || PrefabFields.Contains(key) || NamedPrefab(f.Name + " " + header);
         if (prefab && prefabs.TryGetValue(key, out var cached) && cached != null)
@@ -280,37 +369,44 @@ public sealed class Player : IDisposable
         Object made;
         if (type == typeof(GameObject))
         {
-            if (FieldObjects.TryGetValue(key, out var names) && names == null)
-                return null;
-            var go = NewObject(f.Name, parent, true);
-            foreach (var component in (names ?? new string[0]).Select(FindType).Where(t => t != null))
+            var go = NewObject(f.Name + entry, parent, true);
+            foreach (var component in components)
                 Fill(go.AddComponent(component), asset || prefab, depth + 1);
             made = go;
         }
         else if (typeof(Component).IsAssignableFrom(type) && (type = type.IsAbstract ? concrete.GetValueOrDefault(type) : type) != null)
         {
-            if (!asset && !prefab && (type.Assembly != typeof(Host).Assembly || SharedStandIns.Contains(type.Name)))
+            // The project's own classes are shared, but not the scroller stand-in compiled with it (each list has its own).
+            if (!asset && !prefab && (type.Assembly != typeof(Host).Assembly && type.Namespace != "EnhancedUI.EnhancedScroller" || SharedStandIns.Contains(type.Name)))
             {
                 var shared = parts.FirstOrDefault(p => p != null && type.IsInstanceOfType(p) && !taken.Contains(p));
                 if (shared != null)
                     return shared;
             }
-            var c = NewObject(f.Name, parent, type.Namespace != "UnityEngine" || type == typeof(RectTransform)).AddComponent(type);
+            // A Transform field of a UI object holds a UI child (with a RectTransform), as in the scene.
+            var ui = type.Namespace != "UnityEngine" || type == typeof(RectTransform) || type == typeof(Transform) && parent is RectTransform;
+            var c = NewObject(f.Name + entry, parent, ui).AddComponent(type);
             if (!asset && !prefab)
                 parts.Add(c);
             Fill(c, asset || prefab, depth + 1);
+            foreach (var component in components)
+                Fill(c.gameObject.AddComponent(component), asset || prefab, depth + 1);
             made = c;
         }
         else
             return null;
         if (prefab)
             prefabs[key] = made;
+        else if (HiddenFields.Contains(key))
+            (made as GameObject ?? ((Component)made).gameObject).SetActive(false);
         return made;
     }
 
     static bool NamedPrefab(string names) => names.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 || names.IndexOf("perfab", StringComparison.OrdinalIgnoreCase) >= 0;
 
     // The one instance of an asset type: its own static Instance where it has one, else one made in this run.
+    public T Asset<T>() where T : ScriptableObject => (T)Asset(typeof(T));
+
     ScriptableObject Asset(Type type)
     {
         if (assets.TryGetValue(type, out var so) && so != null)
@@ -335,13 +431,20 @@ public sealed class Player : IDisposable
             .Concat(PrefabRoot.gameObject.scene.GetRootGameObjects().Where(g => g != prefabRoot));
     }
 
-    // An object by its path from its scene root, e.g. "ProjectLoadSceneView/loginButton".
+    // An object by its path from its scene root, e.g. "ProjectLoadSceneView/loginButton"; "name#1" is the second of
+    // the objects of that name.
     public GameObject Find(string path)
     {
-        var names = (path ?? "").Trim('/').Split(new[] { '/' }, 2);
-        var root = Roots().FirstOrDefault(g => g.name == names[0]);
-        var t = root == null ? null : names.Length == 1 ? root.transform : root.transform.Find(names[1]);
-        return t == null ? null : t.gameObject;
+        Transform t = null;
+        foreach (var part in (path ?? "").Trim('/').Split('/'))
+        {
+            int n = 0, at = part.LastIndexOf('#');
+            var name = at > 0 && int.TryParse(part.Substring(at + 1), out n) ? part.Substring(0, at) : part;
+            t = (t == null ? Roots().Select(g => g.transform) : t.Cast<Transform>()).Where(c => c.name == name).Skip(n).FirstOrDefault();
+            if (t == null)
+                return null;
+        }
+        return t.gameObject;
     }
 
     // The object at path if the user can see it; otherwise says why not.

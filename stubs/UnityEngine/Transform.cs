@@ -94,10 +94,11 @@ namespace UnityEngine
         {
             if (ReferenceEquals(p, parentRef))
                 return;
+            // As Unity: a new parent that is this transform or one of its children is ignored.
             for (var a = p; a != null; a = a.parentRef)
             {
                 if (ReferenceEquals(a, this))
-                    throw new InvalidOperationException("Cannot set a transform's parent to itself or one of its children.");
+                    return;
             }
             var wp = position;
             var wr = rotation;

@@ -4,10 +4,10 @@ using UnityEngine.EventSystems;
 namespace ContentStudio
 {
 /// <summary>
-/// A plain MonoBehaviour with no-op pointer hooks. It implements none of the EventSystem handler
-/// interfaces, so Unity does not call these by itself; they run only when code calls them.
+/// A MonoBehaviour with no-op pointer hooks that the EventSystem calls for its object (double click
+/// only when code calls it).
 /// </summary>
-public class PointerEventBridgeComponent : MonoBehaviour
+public class PointerEventBridgeComponent : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
 {
     public virtual void OnPointerEnter(PointerEventData eventData)
     {

@@ -44,6 +44,7 @@ namespace Vallerio.SpaceMaker
         /// </summary>
         internal void CommandTranslate(ref Vector3 deltaPos)
         {
+            UniversalStateBroker.Instance(StateMachine.gameObject).UpdatePosition(StateMachine.transform.position + deltaPos);
         }
 
         internal void CommandDelete()

@@ -1,0 +1,204 @@
+using System.Linq;
+using ContentStudio;
+using UnityEngine;
+using Vallerio.SpaceMaker;
+using Vallerio.SpaceMaker.RedoUndo;
+using VallerioXR.Extension;
+using Xunit;
+
+namespace Studio.Tests
+{
+    /// <summary>
+    /// Selecting placed assets and moving, turning, stretching and nudging them in the studio scene, through the
+    /// assets' state machines, the broker and the gizmo as the scene joins them.
+    /// </summary>
+    public class EditingTests : StudioTest, IClassFixture<ContentServer>
+    {
+        readonly StudioScene scene;
+
+        public EditingTests()
+        {
+            scene = StudioScene.Open();
+        }
+
+        public override void Dispose()
+        {
+            scene.Dispose();
+            base.Dispose();
+        }
+
+        static void Near(Vector3 expected, Vector3 actual) => Assert.True(Vector3.Distance(expected, actual) < 1e-4f, $"expected {expected}, was {actual}");
+
+        RedoUndoScope History => scene.Scoped<RedoUndoScope>();
+
+        // The tool as its toolbar button picks it.
+        GameObject Tool(GizmoType type, int axis, AxisPart part)
+        {
+            scene.Gizmo.OnSetGizmoType(type);
+            StudioScene.Frames(1);
+            return scene.Part(type, axis, part);
+        }
+
+        [Fact]
+        public void ClickingAnAssetSelectsItAndDeselectsTheOneSelectedBefore()
+        {
+            var table = scene.Place("Table");
+            var chair = scene.Place("Chair");
+
+            scene.Click(table);
+
+            var machine = table.GetComponent<StateMachine>();
+            Assert.Same(machine, scene.Broker.TargetMachines.Values.Single());
+            Assert.Same(table, scene.Gizmo.TargetObject);
+            Assert.Same(machine, scene.Scoped<PropertyViewModel>().GazeAtStateMachine);
+            var panel = StudioScene.Get<Transform>(scene.Player.Find("XRStudioSceneView/propertyView").GetComponent<PropertyView>(), "contentArea");
+            Assert.Equal("Transform", panel.GetComponentsInChildren<PropertyItemBox>().Single().Title.text);
+            Assert.True(table.GetComponent<ExplorerAsset>().IsSelected.Value);
+            Assert.NotEqual(0, table.GetComponent<BoundingBox>().boxObject.transform.childCount);
+            Assert.False(chair.GetComponent<ExplorerAsset>().IsSelected.Value);
+            Assert.Equal(0, chair.GetComponent<BoundingBox>().boxObject.transform.childCount);
+        }
+
+        [Fact]
+        public void DraggingTheMoveHandleMovesTheAssetAlongItsAxisAndRecordsTheMove()
+        {
+            var chair = scene.Place("Chair");
+            var start = chair.transform.position;
+            var recorded = History.Actions.Count;
+            var handle = Tool(GizmoType.Position, 0, AxisPart.Handle);
+
+            scene.Drag(handle, handle.transform.position + Vector3.right);
+
+            var moved = chair.transform.position - start;
+            // The drag takes hold a few pixels past the press, so the move falls a little short of the pointer's.
+            Assert.InRange(moved.x, 0.8f, 1f);
+            Near(new Vector3(moved.x, 0, 0), moved);
+            Near(chair.transform.position, scene.Gizmo.transform.position);
+            Assert.Equal(recorded + 1, History.Actions.Count);
+            Assert.IsType<TransformAction>(History.Actions.Last());
+            scene.Broker.CommandUndo();
+            Near(start, chair.transform.position);
+        }
+
+        [Fact]
+        public void DraggingARingTurnsTheAssetAboutThatAxisAndRecordsTheTurn()
+        {
+            var chair = scene.Place("Chair");
+            var start = chair.transform.forward;
+            var recorded = History.Actions.Count;
+            var ring = Tool(GizmoType.Rotation, 1, AxisPart.Torus);
+
+            scene.Drag(ring, ring.transform.position + Vector3.right);
+
+            var turned = chair.transform.forward;
+            Near(Vector3.up, chair.transform.up);
+            Assert.True(Vector3.Angle(start, turned) > 10f);
+            Assert.Equal(recorded + 1, History.Actions.Count);
+            scene.Broker.CommandUndo();
+            Assert.True(Vector3.Angle(turned, chair.transform.forward) > 10f);
+            scene.Broker.CommandRedo();
+            Near(turned, chair.transform.forward);
+        }
+
+        [Fact]
+        public void DraggingAScaleHandleStretchesTheAssetAlongThatAxisAndRecordsIt()
+        {
+            var chair = scene.Place("Chair");
+            var recorded = History.Actions.Count;
+            var handle = Tool(GizmoType.Scale, 0, AxisPart.Handle);
+
+            scene.Drag(handle, handle.transform.position + Vector3.right);
+
+            Assert.InRange(chair.transform.localScale.x, 1.5f, 2f);
+            Assert.Equal(1f, chair.transform.localScale.y);
+            Assert.Equal(1f, chair.transform.localScale.z);
+            Assert.Equal(recorded + 1, History.Actions.Count);
+            scene.Broker.CommandUndo();
+            Near(Vector3.one, chair.transform.localScale);
+        }
+
+        [Fact]
+        public void ArrowKeysNudgeTheSelectedAsset()
+        {
+            var chair = scene.Place("Chair");
+            var start = chair.transform.position;
+
+            scene.Key("RightArrow");
+            scene.Key("UpArrow");
+
+            Near(start + new Vector3(0.1f, 0.1f, 0), chair.transform.position);
+            Near(chair.transform.position, scene.Gizmo.transform.position);
+        }
+
+        // Rules the editing jobs rest on.
+
+        [Fact]
+        public void NudgesAreFineWithControlAndNoneWhileAFieldIsBeingTypedIn()
+        {
+            var chair = scene.Place("Chair");
+            var start = chair.transform.position;
+
+            scene.Key("LeftControl+LeftArrow");
+            Near(start + new Vector3(-0.01f, 0, 0), chair.transform.position);
+
+            scene.Click(scene.Player.Find("XRStudioSceneView/toolBoxView/inventoryView/searchBehaviour/inputField"));
+            scene.Key("LeftArrow");
+            Near(start + new Vector3(-0.01f, 0, 0), chair.transform.position);
+        }
+
+        [Fact]
+        public void AnEditThatEndsWhereItBeganIsNotRecorded()
+        {
+            var chair = scene.Place("Chair");
+            var start = chair.transform.position;
+            var recorded = History.Actions.Count;
+            var handle = Tool(GizmoType.Position, 0, AxisPart.Handle);
+            var hold = scene.ScreenOf(handle.transform.position) + Vector2.right * 11f;
+
+            scene.Press(handle);
+            scene.MoveTo(hold);
+            scene.MoveTo(hold + Vector2.right * 80f);
+            Assert.True(chair.transform.position.x > start.x + 0.5f);
+            scene.MoveTo(hold);
+            scene.Release();
+
+            Near(start, chair.transform.position);
+            Assert.Equal(recorded, History.Actions.Count);
+        }
+
+        [Fact]
+        public void AMoveStopsAtThePanoramaSphere()
+        {
+            var chair = scene.Place("Chair");
+            var eye = scene.Camera.transform.position;
+            var radius = Vector3.Distance(eye, chair.transform.position) + 0.5f;
+            Object.FindObjectOfType<SmoothTextureManager>().transform.localScale = Vector3.one * radius * 2f;
+            var handle = Tool(GizmoType.Position, 0, AxisPart.Handle);
+
+            scene.Drag(handle, handle.transform.position + Vector3.right * 5f);
+
+            Assert.Equal(radius, Vector3.Distance(eye, chair.transform.position), 3);
+            Assert.True(chair.transform.position.x > 1f);
+        }
+
+        [Fact]
+        public void WhileTheSimulationPlaysNothingStaysOrBecomesSelected()
+        {
+            var chair = scene.Place("Chair");
+            scene.Gizmo.OnSetGizmoType(GizmoType.Position);
+
+            scene.Player.Click("XRStudioSceneView/toolBarView/playButton/button");
+            Assert.Empty(scene.Broker.TargetMachines);
+            Assert.Null(scene.Gizmo.TargetObject);
+            Assert.Equal(GizmoType.None, scene.Gizmo.CurrentType.Value);
+            scene.Click(chair);
+            Assert.Empty(scene.Broker.TargetMachines);
+
+            scene.Player.Click("XRStudioSceneView/toolBarView/stopButton/button");
+            Assert.Equal(GizmoType.Select, scene.Gizmo.CurrentType.Value);
+            Assert.Empty(scene.Broker.TargetMachines);
+            scene.Click(chair);
+            Assert.Same(chair, scene.Gizmo.TargetObject);
+        }
+    }
+}
