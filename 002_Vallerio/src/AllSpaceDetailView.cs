@@ -54,6 +54,7 @@ public class AllSpaceDetailView : DetailView, IEnhancedScrollerDelegate
         var title = detailViewResource.title;
         var tag = detailViewResource.tag;
 
+        SetViewConfig(0, title);
         // Registers this view as the first breadcrumb entry; ProjectPathView ignores the call if
         // buttons already exist.
         ProjectPathView.Configuraion(new List<DetailView> { this }, tag);

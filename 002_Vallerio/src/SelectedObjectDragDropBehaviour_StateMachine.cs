@@ -50,7 +50,7 @@ public class SelectedState : MPBaseState
             if (Input.GetKey(KeyCode.Backspace))
             {
                 sm.GameObjectDestroy(selectedObject);
-                ResetSelectedObject();
+                sm.ChangeState(sm.unSelectedState);
             }
             else
             {

@@ -50,6 +50,9 @@ public class StudioSceneView : InjectorBehaviour
     // ViewModel Properties
     private SpaceViewModel spaceViewModel { get; }
 
+    [DI(DIScope.Singleton)]
+    private CustomerRepo customerRepo { get; }
+
     private void Awake()
     {
         
@@ -130,6 +133,12 @@ public class StudioSceneView : InjectorBehaviour
             detailViewResourceSO.SelectedSideMenu(oldViewType, newViewType);
         });
 
+        studioScnenViewModel.OnSelectedSideMenu.AddObserver(this, async viewType =>
+        {
+            if (viewType == DetailViewResource.ViewType.AllSpace)
+                detailViewResourceSO.allSpaceDetailView.SetPlaces(await customerRepo.FetchPlaceList());
+        });
+
         studioScnenViewModel.OnSpaceDetailAction.AddObserver(this, action =>
         {
             ResizeRectTf(action);
@@ -156,7 +165,7 @@ public class StudioSceneView : InjectorBehaviour
 
         detailViewResourceSO.allSpaceDetailView.OnSelectedPlace.AddObserver(this, async place =>
         {
-
+            detailViewResourceSO.allSpaceDetailView.SetSpotResource(place, place, await customerRepo.FetchSpotList(place.placeId));
         });
     }
 

@@ -16,21 +16,23 @@ using Object = UnityEngine.Object;
 public sealed class Player : IDisposable
 {
     // Scene name → its root classes, each on its own GameObject named after the first class: "A+B" puts B on
-    // A's object too ("Camera+B" puts B on the main camera); "?A" is left out when A is not a component in the build.
+    // A's object too ("Camera+B" puts B on the main camera); "P/A" puts A on a child of P's object (what P finds with
+    // GetComponentInChildren); "?A" is left out when A is not a component in the build.
     public static readonly Dictionary<string, string[]> Scenes = new Dictionary<string, string[]>
     {
         { "ProjectLoadScene", new[] { "?ProjectSceneScope", "ProjectLoadSceneView" } },
         { "XRStudioScene", new[] { "?ProjectSceneScope", "XRStudioSceneView", "UniversalStateBroker", "Gizmo+DebugDrawer", "InputBroker", "CameraCaptureComponent", "RecycleBin", "XRStudioController", "MapEventDispatcher", "StudioCameraCanvas", "Camera+SmoothCameraManager" } },
         { "PlaceSDKDeinitScene", new[] { "PlaceSDKDeinitScene" } },
         { "StudioSceneView", new[] { "?ProjectSceneScope", "StudioSceneView" } },
-        { "SceneControllerBehaviour", new[] { "?ProjectSceneScope", "SceneControllerBehaviour+SelectedObjectDragDropBehaviour", "UIBehaviour", "GridCreatorUI", "ObjectListUIBehaviour", "ScreenInputTrigger", "GizmoBehaviour", "GizmoControl", "HierarchyUIBehaviour" } },
-        { "StudioView", new[] { "?ProjectSceneScope", "StudioView", "Gizmo+DebugDrawer" } },
+        { "SceneControllerBehaviour", new[] { "?ProjectSceneScope", "SceneControllerBehaviour+SelectedObjectDragDropBehaviour", "UIBehaviour", "UIBehaviour/GridCreatorUI", "UIBehaviour/ObjectListUIBehaviour", "UIBehaviour/GizmoControl", "UIBehaviour/HierarchyUIBehaviour", "ScreenInputTrigger", "GizmoBehaviour+DebugDrawer" } },
+        { "StudioView", new[] { "?ProjectSceneScope", "StudioView", "Gizmo+DebugDrawer", "UniversalStateBroker", "InputBroker" } },
         { "StudioResourceView", new[] { "StudioResourceView" } },
         { "StudioResourceCaptureView", new[] { "StudioResourceCaptureView" } },
     };
 
     // "Class.field" of a GameObject or component field → the (other) components the code reads from that object (a
     // first class derived from a component field's type is the class it holds); null leaves a GameObject field empty.
+    // "Class.field i" is the object of entry i of a list; "child/A+B" is a child object holding A and B.
     public static readonly Dictionary<string, string[]> FieldObjects = new Dictionary<string, string[]>
     {
         { "XRStudioSceneView.loadingPopupViewPrefab", new[] { "LoadingPopupView" } },
@@ -49,6 +51,52 @@ public sealed class Player : IDisposable
         { "PropertySO.rotationItem", new[] { "RotationBehaviour" } },
         { "PropertySO.scaleItem", new[] { "ScaleBehaviour" } },
         { "ExplorerView.explorerItemPrefab", new[] { "ExplorerItem" } },
+        { "StudioResourceView.assetsScrollCellPrefab", new[] { "AssetInfoButton" } },
+        { "DetailViewResoruceSO.sideMenuTitleViewPerfab", new[] { "SideMenuTitleView" } },
+        { "DetailViewResource.detailPrefabs 0", new[] { "DashboardDetailView" } },
+        { "DetailViewResource.detailPrefabs 1", new[] { "AllSpaceDetailView", "spaceDetailView/SpaceDetailView" } },
+        { "DetailViewResource.detailPrefabs 2", new[] { "UserDetailView" } },
+        { "ProjectPathView.projectPathButtonPrefabs", new[] { "ProjectPathButton", "Button" } },
+        { "AllSpaceDetailView.allSpaceScrollCellPrefab", new[] { "AllSpaceScrollCell" } },
+        { "SpaceView.rightSideMenuView", new[] { "RightSideMenuView", "tagButton/SideMenuButton+Button" } },
+        { "BottomMenuView.perspectiveGroup", new[] { "floorSelectionButton/FloorSelectionButton+Button" } },
+        { "TooltipButton.tooltip", new[] { "Image" } },
+        { "EditItemSO.editSlideObj", new[] { "TagEditSlide" } },
+        { "EditItemSO.editOptionsObj", new[] { "EditOptionsView" } },
+        { "SceneControllerBehaviour.plane", new[] { "MeshRenderer", "MeshCollider" } },
+        { "FurnitureSO.furniturePerfabs", new[] { "MeshRenderer", "MeshCollider" } },
+        { "ObjectListUIBehaviour.buttonPrefab", new[] { "GetObjectButton", "Button", "TextMeshProUGUI" } },
+        { "GizmoBehaviour.targetObject", null },
+        { "StudioView.assetButtonGameObject", new[] { "AssetButtonView", "Image" } },
+        { "StudioView.toolBarGameObject", new[] { "ToolBarView" } },
+        { "ToolBarView.toolButtons", new[] { "ToolBarButtonView" } },
+    };
+
+    // "Class.field" of a string field → the text the scene holds in it (a relative path is taken from the working
+    // directory, as the editor takes it from the project folder).
+    public static readonly Dictionary<string, string> Values = new Dictionary<string, string>
+    {
+        { "StudioResourceView.WaitingUploadResourcePath", "WaitingUploadResource" },
+    };
+
+    // "Class.field" of a list of references → the number of entries the scene holds in it, each made as a field's
+    // object ("Class.field i" for entry i).
+    public static readonly Dictionary<string, int> Counts = new Dictionary<string, int>
+    {
+        { "GizmoControl.toggles", 4 }, { "FurnitureSO.furniturePerfabs", 2 }, { "ToolBarView.toolButtons", 4 },
+    };
+
+    // "Class.field" (then "Class.field i" for entry i) → what the scene sets on the object made for that field, or
+    // "Class" → on each component of that class it holds: "member=value", the member a path from the object (a class
+    // name is its component: "MeshRenderer.localBounds"), the value read as Parse says. Boxes stand for missing meshes.
+    public static readonly Dictionary<string, string[]> Members = new Dictionary<string, string[]>
+    {
+        { "ScreenInputTrigger", new[] { "layerMaskForRay=Default" } },
+        { "ScreenInputTrigger.mainCamera", new[] { "transform.position=5 10 -5", "transform.eulerAngles=45 0 0" } },
+        { "GizmoControl.toggles", new[] { "group=@toggleGroup" } },
+        { "GizmoControl.toggles 0", new[] { "isOn=true" } },
+        { "SceneControllerBehaviour.plane", new[] { "tag=DropArea", "layer=DropArea", "MeshRenderer.sharedMaterial=Grid", "MeshRenderer.localBounds=0 0 0 10 0 10", "MeshCollider.sharedMesh=10 0 10" } },
+        { "FurnitureSO.furniturePerfabs", new[] { "MeshRenderer.sharedMaterial=Furniture", "MeshRenderer.localBounds=0 0 0 1 1 1", "MeshCollider.sharedMesh=1 1 1" } },
     };
 
     // "Class.field" of prefabs whose names don't say so (fields named *Prefab*, under a "Prefab" header, or of an
@@ -125,6 +173,8 @@ public sealed class Player : IDisposable
 
     public static int Main(string[] args)
     {
+        // The main thread's context, as Unity's: async work resumes on it and its errors are logged.
+        System.Threading.SynchronizationContext.SetSynchronizationContext(Host.Context);
         using (var player = new Player())
         {
             player.Load(args.Length > 0 ? args[0] : "ProjectLoadScene");
@@ -161,7 +211,7 @@ public sealed class Player : IDisposable
                 case "scene": Load(arg); break;
                 case "login": Login(arg); break;
                 case "quit": return false;
-                default: Out.WriteLine("commands: click <path> | type <path> <text> | key <KeyCode>[+<KeyCode>] | frames <n> | show [path] | scene <name> | login <user> | quit"); break;
+                default: Out.WriteLine("commands: click <path> [@<x>,<y> | @<path>] | type <path> <text> | key <KeyCode>[+<KeyCode>] | frames <n> | show [path] | scene <name> | login <user> | quit"); break;
             }
         }
         catch (Exception e)
@@ -193,14 +243,15 @@ public sealed class Player : IDisposable
     {
         if (!Scenes.TryGetValue(sceneName, out var entries))
             return Fail(sceneName, "it is not in the scene table");
-        var roots = new List<Type[]>();
+        var roots = new List<(string parent, Type[] types)>();
         foreach (var entry in entries)
         {
-            var names = entry.TrimStart('?').Split('+');
+            var path = entry.TrimStart('?').Split('/');
+            var names = path[path.Length - 1].Split('+');
             var types = names.Select(FindType).ToArray();
             var missing = Array.FindIndex(types, t => t == null || t.IsAbstract || !typeof(Component).IsAssignableFrom(t));
             if (missing < 0)
-                roots.Add(types);
+                roots.Add((path.Length > 1 ? path[0] : null, types));
             else if (!entry.StartsWith("?"))
                 return Fail(sceneName, "class " + names[missing] + " is not in the build");
         }
@@ -209,11 +260,17 @@ public sealed class Player : IDisposable
         objects[0].tag = "MainCamera";
         parts.Add(objects[0].AddComponent<Camera>());
         parts.Add(objects[1].AddComponent<EventSystem>());
-        foreach (var types in roots)
+        foreach (var (parent, types) in roots)
         {
             if (types[0] == typeof(Camera))
             {
                 parts.AddRange(types.Skip(1).Select(t => objects[0].AddComponent(t)));
+                continue;
+            }
+            if (parent != null)
+            {
+                var child = NewObject(types[0].Name, objects.First(o => o.name == parent).transform, true);
+                parts.AddRange(types.Select(t => child.AddComponent(t)));
                 continue;
             }
             var go = NewObject(types[0].Name, null, true);
@@ -299,9 +356,26 @@ public sealed class Player : IDisposable
                         array[i] = array[i] != null ? array[i] : Make(f, f.FieldType.GetElementType(), " " + i, t, owner, asset, depth, taken);
                     continue;
                 }
+                // A list of references the scene holds entries in (Counts).
+                if (Counts.TryGetValue(t.Name + "." + f.Name, out var count) && depth < MaxDepth)
+                {
+                    var list = (System.Collections.IList)(value ?? Activator.CreateInstance(f.FieldType));
+                    for (int i = list.Count; i < count; i++)
+                        list.Add(Make(f, f.FieldType.GetGenericArguments()[0], " " + i, t, owner, asset, depth, taken));
+                    f.SetValue(owner, list);
+                    continue;
+                }
+                // A list of serializable records (an asset's table read from its JSON): each record's empty references
+                // are filled as that record's entry ("Record.field i").
+                if (value is System.Collections.IList records && !f.IsInitOnly && depth < MaxDepth)
+                {
+                    for (int i = 0; i < records.Count; i++)
+                        FillRecord(records[i], " " + i, owner, asset, depth, taken);
+                    continue;
+                }
                 if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || (value is Object o ? o != null : value != null))
                     continue;
-                var made = !typeof(Object).IsAssignableFrom(f.FieldType) ? Plain(f.FieldType)
+                var made = !typeof(Object).IsAssignableFrom(f.FieldType) ? Values.GetValueOrDefault(t.Name + "." + f.Name) ?? Plain(f.FieldType)
                     : depth < MaxDepth ? Make(f, f.FieldType, "", t, owner, asset, depth, taken) : null;
                 if (made == null)
                     continue;
@@ -310,7 +384,19 @@ public sealed class Player : IDisposable
                     taken.Add(m);
             }
         }
+        Set(owner.GetType().Name, "", owner, owner);
         Wire(owner);
+    }
+
+    void FillRecord(object record, string entry, Object owner, bool asset, int depth, List<Object> taken)
+    {
+        if (record == null || record is Object || !record.GetType().IsDefined(typeof(SerializableAttribute), false))
+            return;
+        foreach (var f in record.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+        {
+            if (typeof(Object).IsAssignableFrom(f.FieldType) && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && f.GetValue(record) as Object == null)
+                f.SetValue(record, Make(f, f.FieldType, entry, f.DeclaringType, owner, asset, depth, taken));
+        }
     }
 
     static void Wire(Object owner)
@@ -349,12 +435,19 @@ public sealed class Player : IDisposable
         // An image the scene names (a placeholder, an icon): a blank sprite.
         if (type == typeof(Sprite))
             return Sprite.Create(Texture2D.whiteTexture, new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
+        // A render texture asset, of the size Unity gives a new one.
+        if (type == typeof(RenderTexture))
+            return new RenderTexture(256, 256, 24);
+        // A material the scene names: a blank one.
+        if (type == typeof(Material))
+            return new Material(Shader.Find("Standard"));
         var key = declaring.Name + "." + f.Name;
-        var names = FieldObjects.TryGetValue(key, out var listed) ? listed : new string[0];
+        var field = key;
+        var names = FieldObjects.TryGetValue(key + entry, out var listed) || FieldObjects.TryGetValue(key, out listed) ? listed : new string[0];
         if (names == null && type == typeof(GameObject))
             return null;
         // A component field whose listed first class derives from the field's type holds that class.
-        var components = names?.Select(FindType).Where(t => t != null).ToList() ?? new List<Type>();
+        var components = names?.Where(n => !n.Contains('/')).Select(FindType).Where(t => t != null).ToList() ?? new List<Type>();
         if (components.Count > 0 && components[0] != type && type.IsAssignableFrom(components[0]))
         {
             type = components[0];
@@ -381,7 +474,7 @@ public sealed class Player : IDisposable
             {
                 var shared = parts.FirstOrDefault(p => p != null && type.IsInstanceOfType(p) && !taken.Contains(p));
                 if (shared != null)
-                    return shared;
+                    return Set(field, entry, shared, owner);
             }
             // A Transform field of a UI object holds a UI child (with a RectTransform), as in the scene.
             var ui = type.Namespace != "UnityEngine" || type == typeof(RectTransform) || type == typeof(Transform) && parent is RectTransform;
@@ -395,11 +488,75 @@ public sealed class Player : IDisposable
         }
         else
             return null;
+        // "child/A+B": a child of that name holding A and B (what the code finds with GetComponentInChildren).
+        foreach (var child in names?.Where(n => n.Contains('/')) ?? Enumerable.Empty<string>())
+        {
+            var holder = NewObject(child.Split('/')[0], (made as GameObject ?? ((Component)made).gameObject).transform, true);
+            foreach (var component in child.Split('/')[1].Split('+').Select(FindType))
+                Fill(holder.AddComponent(component), asset || prefab, depth + 1);
+        }
         if (prefab)
             prefabs[key] = made;
         else if (HiddenFields.Contains(key))
             (made as GameObject ?? ((Component)made).gameObject).SetActive(false);
+        return Set(field, entry, made, owner);
+    }
+
+    // Sets the Members of key (then of key + entry) on the object made for it.
+    static Object Set(string key, string entry, Object made, Object owner)
+    {
+        foreach (var setting in (Members.GetValueOrDefault(key) ?? new string[0]).Concat(entry.Length > 0 ? Members.GetValueOrDefault(key + entry) ?? new string[0] : new string[0]))
+        {
+            var at = setting.IndexOf('=');
+            var path = setting.Substring(0, at).Split('.');
+            object target = made;
+            for (int i = 0; i < path.Length - 1; i++)
+                target = Member(target, path[i], null, owner);
+            Member(target, path[path.Length - 1], setting.Substring(at + 1), owner);
+        }
         return made;
+    }
+
+    // A field or property of target, else the component of its object of that class; with a value, set to it.
+    static object Member(object target, string name, string value, Object owner)
+    {
+        const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+        var f = target.GetType().GetField(name, flags);
+        var p = f == null ? target.GetType().GetProperty(name, flags) : null;
+        if (f == null && p == null)
+            return (target as GameObject ?? ((Component)target).gameObject).GetComponents<Component>().First(c => c.GetType().Name == name);
+        if (value == null)
+            return f != null ? f.GetValue(target) : p.GetValue(target);
+        var v = Parse(value, f?.FieldType ?? p.PropertyType, owner);
+        if (f != null)
+            f.SetValue(target, v);
+        else
+            p.SetValue(target, v);
+        return v;
+    }
+
+    // Scene text as the member's type: "@field" is the owner's field; a number or a layer name for an int, layer names
+    // for a mask, a name for a blank material, "x y z" for a vector, "centre size" for bounds, a box's size for a mesh.
+    static object Parse(string text, Type type, Object owner)
+    {
+        if (text.StartsWith("@"))
+            return owner.GetType().GetField(text.Substring(1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(owner);
+        if (type == typeof(string))
+            return text;
+        if (type == typeof(int))
+            return int.TryParse(text, out var n) ? n : LayerMask.NameToLayer(text);
+        if (type == typeof(LayerMask))
+            return (LayerMask)LayerMask.GetMask(text.Split(','));
+        if (type == typeof(Material))
+            return new Material(Shader.Find("Standard")) { name = text };
+        if (type == typeof(bool))
+            return bool.Parse(text);
+        var v = text.Split(' ').Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+        if (type == typeof(Bounds))
+            return new Bounds(new Vector3(v[0], v[1], v[2]), new Vector3(v[3], v[4], v[5]));
+        if (type == typeof(Mesh))
+            return new Mesh { vertices = Enumerable.Range(0, 8).Select(i => new Vector3(((i & 1) - 0.5f) * v[0], ((i >> 1 & 1) - 0.5f) * v[1], ((i >> 2 & 1) - 0.5f) * v[2])).ToArray() };
+        return new Vector3(v[0], v[1], v[2]);
     }
 
     static bool NamedPrefab(string names) => names.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 || names.IndexOf("perfab", StringComparison.OrdinalIgnoreCase) >= 0;
@@ -457,15 +614,28 @@ public sealed class Player : IDisposable
         return null;
     }
 
-    // A mouse click: pointer events through the EventSystem, and the button and position as Input reads them.
+    // A mouse click: pointer events through the EventSystem, and the button and position as Input reads them. "path @x,y"
+    // clicks on path at that screen point, "path @other" where the object at other shows; the mouse moves there first.
     public bool Click(string path)
     {
-        var go = Shown(path);
+        var at = path.LastIndexOf(" @", StringComparison.Ordinal);
+        var go = Shown(at < 0 ? path : path.Substring(0, at));
         if (go == null)
             return false;
-        Input.SetMousePosition(go.transform.position);
+        Vector2 point = go.transform.position;
+        if (at >= 0)
+        {
+            var xy = path.Substring(at + 2).Split(',');
+            point = xy.Length == 2 && float.TryParse(xy[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var x)
+                && float.TryParse(xy[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var y) ? new Vector2(x, y)
+                : (Vector2)Camera.main.WorldToScreenPoint((Find(path.Substring(at + 2)) ?? throw new ArgumentException("no object at " + path.Substring(at + 2))).transform.position);
+            EventSystem.PointerMove(point, go);
+            Settle();
+        }
+        Input.SetMousePosition(point);
         Input.SetMouseButton(0, true);
-        EventSystem.Click(go);
+        EventSystem.PointerDown(go, point);
+        EventSystem.PointerUp(go);
         Host.Frame();
         Input.SetMouseButton(0, false);
         Settle();
