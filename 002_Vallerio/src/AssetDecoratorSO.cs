@@ -8,6 +8,8 @@ using SpaceMakerExtensions;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using RectTransform = UnityEngine.RectTransform;
+using Transform = UnityEngine.Transform;
 
 [CreateAssetMenu(fileName = "AssetDecoratorSO", menuName = "ScriptableObjects/AssetDecoratorSO", order = 1)]
 public class AssetDecoratorSO : ScriptableObject
@@ -22,7 +24,7 @@ public class AssetDecoratorSO : ScriptableObject
     private const string LAYER_STRUCTURE = "structure";
     private const string LAYER_GROUND = "ground";
 
-    private UnityEngine.Transform placedAssetLayer;
+    private Transform placedAssetLayer;
 
     public void SetMainCamera(Camera mainCamera)
     {
@@ -146,11 +148,11 @@ public class AssetDecoratorSO : ScriptableObject
         rootAssetGO.GetComponentsInChildren<TMP_InputField>(true).ToList()
             .ForEach((inputField) =>
             {
-                inputField.GetComponentsInChildren<UnityEngine.Transform>().ToList()
+                inputField.GetComponentsInChildren<Transform>().ToList()
                     .ForEach((t) => exportIgnoreExcepts.Add(t.transform.GetInstanceID()));
             });
 
-        rootAssetGO.GetComponentsInChildren<UnityEngine.Transform>().ToList()
+        rootAssetGO.GetComponentsInChildren<Transform>().ToList()
             .ForEach((child) =>
             {
                 if(!exportIgnoreExcepts.Contains(child.GetInstanceID()))
@@ -412,7 +414,7 @@ public class AssetDecoratorSO : ScriptableObject
         if (is2DAsset)
         {
             var boxCollider = go.GetOrAddComponent<BoxCollider>();
-            var rectTransform = go.GetComponent<UnityEngine.RectTransform>();
+            var rectTransform = go.GetComponent<RectTransform>();
             boxCollider.size = new Vector3(rectTransform.rect.width, rectTransform.rect.height, 0);
         }
         else
@@ -429,7 +431,7 @@ public class AssetDecoratorSO : ScriptableObject
     /// </summary>
     private void AddColliderAroundChildren(GameObject assetModel)
     {
-        UnityEngine.Transform parent = assetModel.transform.parent;
+        Transform parent = assetModel.transform.parent;
         int childNumber = assetModel.transform.GetSiblingIndex();
 
         // Calculate the bounds by encapsulating the renderers
@@ -450,7 +452,7 @@ public class AssetDecoratorSO : ScriptableObject
             totalBounds = rootRenderer.bounds;
         }
 
-        var childTransforms = assetModel.GetComponentsInChildren<UnityEngine.Transform>();
+        var childTransforms = assetModel.GetComponentsInChildren<Transform>();
         foreach (var childTransform in childTransforms)
         {
             // Stops at the first nested PlacedAsset, so items placed inside do not enlarge the

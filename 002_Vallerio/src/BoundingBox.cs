@@ -1,5 +1,6 @@
 using UnityEngine;
 using Vallerio.SpaceMaker.Authoring;
+using Transform = UnityEngine.Transform;
 
 public class BoundingBox : MonoBehaviour
 {
@@ -34,7 +35,7 @@ public class BoundingBox : MonoBehaviour
 
     public void DrawBoundingBox()
     {
-        UnityEngine.Transform t = boxCollider.transform;
+        Transform t = boxCollider.transform;
         Vector3 min = boxCollider.center - boxCollider.size * 0.5f;
         Vector3 max = boxCollider.center + boxCollider.size * 0.5f;
 
@@ -63,13 +64,13 @@ public class BoundingBox : MonoBehaviour
         DrawLine(new Vector3[] { e, g }, boxObject.transform);
         DrawLine(new Vector3[] { f, h }, boxObject.transform);
 
-        foreach (UnityEngine.Transform transform in boxObject.transform)
+        foreach (Transform transform in boxObject.transform)
         {
             // Layer 6 is applied to every line object.
             transform.gameObject.layer = 6;
         }
     }
-    private LineRenderer DrawLine(Vector3[] vertices, UnityEngine.Transform parent)
+    private LineRenderer DrawLine(Vector3[] vertices, Transform parent)
     {
         GameObject go = new GameObject("Line");
         go.transform.SetParent(parent);

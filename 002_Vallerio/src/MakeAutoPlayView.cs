@@ -23,6 +23,7 @@ using VContainer;
 using EventSystem = UnityEngine.EventSystems.EventSystem;
 
 using ContentStudio;
+using RectTransform = UnityEngine.RectTransform;
 
 // ReSharper disable PossibleUnintendedReferenceComparison
 
@@ -61,13 +62,13 @@ public class MakeAutoPlayView : InjectorBehaviour, IEnhancedScrollerDelegate
 
     // MetaData Container
 
-    [SerializeField] private UnityEngine.RectTransform scrollBgViewRect;
+    [SerializeField] private RectTransform scrollBgViewRect;
     [SerializeField] private EnhancedScroller scroller;
     [SerializeField] private EnhancedScrollerCellView cellViewPrefab;
     [SerializeField] private DraggableComponent draggableComponent;
     [SerializeField] private Button addFrameButton;
 
-    private UnityEngine.RectTransform scrollContainerRect;
+    private RectTransform scrollContainerRect;
     [SerializeField] private GameObject previewStateView;
     
     [SerializeField] private Button previewAutoPlayButton;
@@ -78,8 +79,8 @@ public class MakeAutoPlayView : InjectorBehaviour, IEnhancedScrollerDelegate
 
     [SerializeField] private Button deleteAllButton;
 
-    [SerializeField] private UnityEngine.RectTransform bottomBgViewRect;
-    [SerializeField] private UnityEngine.RectTransform stateButtomBgViewRect;
+    [SerializeField] private RectTransform bottomBgViewRect;
+    [SerializeField] private RectTransform stateButtomBgViewRect;
 
     [SerializeField] private GameObject blockEventsView;
 
@@ -146,7 +147,7 @@ public class MakeAutoPlayView : InjectorBehaviour, IEnhancedScrollerDelegate
     {
         scroller.Delegate = this;
         Binding();
-        scrollContainerRect = scroller.Container.GetComponent<UnityEngine.RectTransform>();
+        scrollContainerRect = scroller.Container.GetComponent<RectTransform>();
         var layout = scroller.Container.GetComponent<HorizontalLayoutGroup>();
         layout.spacing = leftPadding;
         layout.padding.left = leftPadding;
@@ -229,7 +230,7 @@ public class MakeAutoPlayView : InjectorBehaviour, IEnhancedScrollerDelegate
         viewModel.currentViewMode
                 .Subscribe(viewMode =>
                 {
-                    var previewButtonRect = previewAutoPlayButton.GetComponent<UnityEngine.RectTransform>();
+                    var previewButtonRect = previewAutoPlayButton.GetComponent<RectTransform>();
                     var bottomViewSizeDelta = bottomBgViewRect.sizeDelta;
                     
                     switch (viewMode)
@@ -549,7 +550,7 @@ public class MakeAutoPlayView : InjectorBehaviour, IEnhancedScrollerDelegate
             await UniTask.WaitUntil(() => !isToGoFowardScroll && !isToGoBackSCroll);
 
             EnhancedScrollerCellView targetCell = null;
-            UnityEngine.RectTransform targetCellRectTR = null;
+            RectTransform targetCellRectTR = null;
 
             // The cell at the target index may not exist yet after a reload, so this polls each
             // frame and falls back to the next index. targetCell is dereferenced without a null
@@ -562,7 +563,7 @@ public class MakeAutoPlayView : InjectorBehaviour, IEnhancedScrollerDelegate
                     targetCell = scroller.GetCellViewAtDataIndex(moveingTargetIndex + 1);
                 }
 
-                targetCellRectTR = targetCell.GetComponent<UnityEngine.RectTransform>();
+                targetCellRectTR = targetCell.GetComponent<RectTransform>();
 
                 return targetCellRectTR != null;
             });

@@ -9,6 +9,8 @@ using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UniRx;
 using ContentStudio;
+using RectTransform = UnityEngine.RectTransform;
+using Transform = UnityEngine.Transform;
 
 public class ProjectLoadSceneView : InjectorBehaviour, IQuickGuideTriggerHandler
 {
@@ -451,7 +453,7 @@ public class ProjectLoadSceneView : InjectorBehaviour, IQuickGuideTriggerHandler
             studioTokenManager.UserLoginProperty.Value, loginView.ShowLoginView);
     }
 
-    public void ShowLoadingPopup(UnityEngine.Transform parent)
+    public void ShowLoadingPopup(Transform parent)
     {
         loadingPopupView = Instantiate(loadingPopupViewPrefab, parent);
 
@@ -478,15 +480,15 @@ public class ProjectLoadSceneView : InjectorBehaviour, IQuickGuideTriggerHandler
         guideTargetAreas.Add(new GuideTargetArea(null));
 
         // NOTE : Maarlonnire button
-        var areaA = new List<UnityEngine.RectTransform>();
+        var areaA = new List<RectTransform>();
         // This highlights the first place button in the list.
-        areaA.Add(GetToProjectButton(0).GetComponent<UnityEngine.RectTransform>());
+        areaA.Add(GetToProjectButton(0).GetComponent<RectTransform>());
         guideTargetAreas.Add(new GuideTargetArea(areaA));
 
         // NOTE : InputField, Create button on create new project popup
-        var areaB = new List<UnityEngine.RectTransform>();
-        areaB.Add(createProjectView.NameInput.GetComponent<UnityEngine.RectTransform>());
-        areaB.Add(createProjectView.CreateButton.GetComponent<UnityEngine.RectTransform>());
+        var areaB = new List<RectTransform>();
+        areaB.Add(createProjectView.NameInput.GetComponent<RectTransform>());
+        areaB.Add(createProjectView.CreateButton.GetComponent<RectTransform>());
         guideTargetAreas.Add(new GuideTargetArea(areaB));
     }
 

@@ -8,6 +8,8 @@ using UnityEngine;
 using TMPro;
 using Vallerio;
 using ContentStudio;
+using RectTransform = UnityEngine.RectTransform;
+using Transform = UnityEngine.Transform;
 
 /// <summary>
 /// Panel for entering a project's creator name, name, description and cover image, deciding which
@@ -20,7 +22,7 @@ public class UploadProjectView : InjectorBehaviour
 
     [Header("InfoPanel")]
     [SerializeField] GameObject panel;
-    [SerializeField] UnityEngine.RectTransform panelRT;
+    [SerializeField] RectTransform panelRT;
     [SerializeField] TextMeshProUGUI titleText;
 
     [Header("Buttons")]
@@ -90,7 +92,7 @@ public class UploadProjectView : InjectorBehaviour
 
     private void Awake()
     {
-        panelRT = panel.GetComponent<UnityEngine.RectTransform>();
+        panelRT = panel.GetComponent<RectTransform>();
         selectedImage.preserveAspect = true;
         titleText.text = studioSceneEnvSO.SpaceName;
 
@@ -100,7 +102,7 @@ public class UploadProjectView : InjectorBehaviour
     private void Start()
     {
         titleText.ForceMeshUpdate();
-        var height = titleText.GetComponent<UnityEngine.RectTransform>().rect.height;
+        var height = titleText.GetComponent<RectTransform>().rect.height;
         // A single-line title shifts the panel down by a quarter of the title height, otherwise by
         // half. For a 40-unit title that is 10 or 20 units.
         var distance = (titleText.textInfo.lineCount < 2) ? height / 4f : height / 2f;
@@ -326,7 +328,7 @@ public class UploadProjectView : InjectorBehaviour
         characterCount.text = str.Length.ToString();
     }
 
-    public void ShowLoadingPopup(UnityEngine.Transform parent)
+    public void ShowLoadingPopup(Transform parent)
     {
         uploadingPopupView = Instantiate(uploadingPopupViewPrefab, parent);
         uploadingPopupView.Config("Uploading", null, false);

@@ -21,6 +21,8 @@ using Vallerio.SpaceMaker.Authoring;
 using Vallerio.SpaceMaker;
 using UnityEngine.Serialization;
 using ContentStudio;
+using RectTransform = UnityEngine.RectTransform;
+using Transform = UnityEngine.Transform;
 
 public class XRStudioSceneView : InjectorBehaviour,
 	IQuickGuideTriggerHandler,
@@ -82,7 +84,7 @@ public class XRStudioSceneView : InjectorBehaviour,
 	
 	[Header("Guick Guide")] 
 	[SerializeField] QuickGuideSO quickGuideSO;
-	[SerializeField] UnityEngine.RectTransform worldAreaRT;
+	[SerializeField] RectTransform worldAreaRT;
 	
 	[DI(DIScope.Inject, DIComponent.XRStudioScene, null)]
 	private XRStudioSceneViewModel viewModel { get; }
@@ -201,7 +203,7 @@ public class XRStudioSceneView : InjectorBehaviour,
 		ub.IsPlayAnimation.RemoveAllObserver(this);
 	}
 	
-	public void ShowLoadingPopup(UnityEngine.Transform parent)
+	public void ShowLoadingPopup(Transform parent)
 	{
 		var loadingPopupViewObject = Instantiate(loadingPopupViewPrefab, parent);
 		loadingPopupView = loadingPopupViewObject.GetComponent<LoadingPopupView>();
@@ -982,9 +984,9 @@ public class XRStudioSceneView : InjectorBehaviour,
 	{
 		worldAreaRT.gameObject.SetActive(true);
 		
-		var worldAreaTargetUIs = new List<UnityEngine.RectTransform>();
+		var worldAreaTargetUIs = new List<RectTransform>();
 		
-		foreach (UnityEngine.RectTransform target in worldAreaRT.transform)
+		foreach (RectTransform target in worldAreaRT.transform)
 		{
 			worldAreaTargetUIs.Add(target);
 		}
@@ -994,11 +996,11 @@ public class XRStudioSceneView : InjectorBehaviour,
 		// not list positions.
 		guideTargetAreas.Add(new GuideTargetArea(worldAreaTargetUIs)); 		// Index : 0 RotateScreen
 		guideTargetAreas.Add(new GuideTargetArea(worldAreaTargetUIs)); 		// Index : 3 DragScreen
-		guideTargetAreas.Add(new GuideTargetArea(new List<UnityEngine.RectTransform>()
+		guideTargetAreas.Add(new GuideTargetArea(new List<RectTransform>()
 		{ 
-			GetAssetInfoCellView(7).GetComponent<UnityEngine.RectTransform>() 
+			GetAssetInfoCellView(7).GetComponent<RectTransform>() 
 		})); 	// Index : 5 SelectToolBar
-		guideTargetAreas.Add(new GuideTargetArea(new List<UnityEngine.RectTransform> { propertyView.AddPropertiesBtn.GetComponent<UnityEngine.RectTransform>() })); 																	// Index : 6 AddProperties
+		guideTargetAreas.Add(new GuideTargetArea(new List<RectTransform> { propertyView.AddPropertiesBtn.GetComponent<RectTransform>() })); 																	// Index : 6 AddProperties
 		// This step has no highlighted UI area, so null is passed.
 		guideTargetAreas.Add(new GuideTargetArea(null)); 																					// Index : 4 , TouchWorldScreen
 	}

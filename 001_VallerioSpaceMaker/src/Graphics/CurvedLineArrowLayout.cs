@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using Vallerio.SpaceMaker.Authoring;
 using System.Collections.Generic;
 using UniRx;
+using RectTransform = UnityEngine.RectTransform;
 
 namespace Vallerio.SpaceMaker.Graphics
 {
@@ -396,13 +397,13 @@ namespace Vallerio.SpaceMaker.Graphics
 
         private void AdjustSize()
         {
-            handleUIMeshObject.GetComponent<UnityEngine.RectTransform>().sizeDelta = handleLineSize;
-            endUIMeshObject.GetComponent<UnityEngine.RectTransform>().sizeDelta = endLineSize;
-            startUIMeshObject.GetComponent<UnityEngine.RectTransform>().sizeDelta = startLineSize;
-            headUIMeshObject.GetComponent<UnityEngine.RectTransform>().sizeDelta = headSize;
+            handleUIMeshObject.GetComponent<RectTransform>().sizeDelta = handleLineSize;
+            endUIMeshObject.GetComponent<RectTransform>().sizeDelta = endLineSize;
+            startUIMeshObject.GetComponent<RectTransform>().sizeDelta = startLineSize;
+            headUIMeshObject.GetComponent<RectTransform>().sizeDelta = headSize;
             // Head mesh is pulled down half its width so its base, not its middle, sits at the
             // rotation pivot.
-            headUIMeshObject.GetComponent<UnityEngine.RectTransform>().anchoredPosition = new Vector2(0f, headWidth * -0.5f);
+            headUIMeshObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, headWidth * -0.5f);
             headUIPositionObject.transform.rotation = headRotate;
         }
 
@@ -424,7 +425,7 @@ namespace Vallerio.SpaceMaker.Graphics
             lineThickness = thickness * sclar;
             headWidth = Mathf.Max(lineThickness * sclar, minArrowWidth);
 
-            UnityEngine.RectTransform selfRectTransform = GetComponent<UnityEngine.RectTransform>();
+            RectTransform selfRectTransform = GetComponent<RectTransform>();
             Vector2 absoluteSize = tailorInfo.absoluteSize * InverseScale;
             // Height is kept at least one line thick so a flat span still has room for the line.
             absoluteSize.y = Mathf.Max(absoluteSize.y, lineThickness);

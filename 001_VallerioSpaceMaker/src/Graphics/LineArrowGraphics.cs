@@ -4,6 +4,7 @@ using Vallerio.SpaceMaker.Authoring;
 using UnityEngine.UI;
 using UnityEngine.Rendering;
 using UniRx;
+using RectTransform = UnityEngine.RectTransform;
 
 namespace Vallerio.SpaceMaker.Graphics
 {
@@ -126,7 +127,7 @@ namespace Vallerio.SpaceMaker.Graphics
 
             // Width is kept equal to the shaft thickness, applied later because a RectTransform
             // change inside mesh population would rebuild again.
-            if(GetComponent<UnityEngine.RectTransform>().sizeDelta.x != height)
+            if(GetComponent<RectTransform>().sizeDelta.x != height)
             StartUpdateRectTransform(height);
 
             Changed.Value = !Changed.Value;
@@ -177,7 +178,7 @@ namespace Vallerio.SpaceMaker.Graphics
             float angle = t.end.AngleTo(t.start);
             // Local rect is shaft-wide and as long as the anchor distance; the root is then
             // centred between anchors and turned to their angle.
-            GetComponent<UnityEngine.RectTransform>().SetSizeDelta(thickness * sclar, t.distance);
+            GetComponent<RectTransform>().SetSizeDelta(thickness * sclar, t.distance);
             t.rootRectTransform.position = ((t.end + t.start) * 0.5f);
             t.rootRectTransform.rotation = Quaternion.Euler(0, 0, angle);
             t.bottomRectTransform.position = t.start;
@@ -205,7 +206,7 @@ namespace Vallerio.SpaceMaker.Graphics
         private IEnumerator UpdateRectTransform(float height)
         {
             yield return new WaitForEndOfFrame();
-            GetComponent<UnityEngine.RectTransform>().SetSizeDelta(height);
+            GetComponent<RectTransform>().SetSizeDelta(height);
         }
     }
 }

@@ -12,7 +12,7 @@ namespace SpaceMakerExtensions
         /// </summary>
         public static T GetOrAddComponent<T>(this GameObject gameObject) where T : Component
         {
-            return gameObject.TryGetComponent<T>(out var component) ? component : gameObject.AddComponent<T>();
+            return gameObject.TryGetOrAddComponent<T>();
         }
 
         /// <summary>

@@ -7,15 +7,11 @@ namespace Vallerio.Settings
     /// Keeps the service environment, domain and language as the int PlayerPrefs that
     /// NetworkProviderSO reads ("EnvType", "EnvUrlType", "EnvLngType"; 0 when never set).
     /// </summary>
-    public class EnvAdmin
+    public class EnvAdmin : VallerioUtils.Singleton<EnvAdmin>
     {
         private const string EnvTypeKey = "EnvType";
         private const string EnvUrlTypeKey = "EnvUrlType";
         private const string EnvLngTypeKey = "EnvLngType";
-
-        private static EnvAdmin instance;
-
-        public static EnvAdmin Instance => instance ?? (instance = new EnvAdmin());
 
         /// <summary>
         /// Stores the three values; onChanged runs when any of them differs from the one stored before.

@@ -6,6 +6,7 @@ using VallerioUtils;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using RectTransform = UnityEngine.RectTransform;
 
 
 namespace Vallerio.SpaceMaker
@@ -23,7 +24,7 @@ namespace Vallerio.SpaceMaker
 
         private MediaStateView mediaStateView;
 
-        private UnityEngine.RectTransform rectTransform;
+        private RectTransform rectTransform;
 
         public string rscURL;
 
@@ -61,7 +62,7 @@ namespace Vallerio.SpaceMaker
         protected override void Start()
         {
             base.Start();
-            rectTransform = GetComponent<UnityEngine.RectTransform>();
+            rectTransform = GetComponent<RectTransform>();
             // The mediaType may have been set earlier through ConfigMediaType, so Start must run
             // after that call to pick the right branch.
             switch (mediaType)
@@ -182,7 +183,7 @@ namespace Vallerio.SpaceMaker
                 BoxCollider boxCollider = GetComponent<BoxCollider>();
                 // Converts the collider size to canvas units at 100 per unit, less a 5-unit
                 // margin. For example, a 2 x 1 collider gives 195 x 95.
-                imageExporter.GetComponent<UnityEngine.RectTransform>().sizeDelta = new Vector2(boxCollider.size.x * 100 - 5, boxCollider.size.y * 100 - 5);
+                imageExporter.GetComponent<RectTransform>().sizeDelta = new Vector2(boxCollider.size.x * 100 - 5, boxCollider.size.y * 100 - 5);
 
                 imageExporter.gameObject.SetActive(true);
                 imageExporter.LoadLocalImage(path);
