@@ -17,15 +17,15 @@ public sealed class Player : IDisposable
 {
     // Scene name → its root classes, each on its own GameObject named after the first class: "A+B" puts B on
     // A's object too ("Camera+B" puts B on the main camera); "P/A" puts A on a child of P's object (what P finds with
-    // GetComponentInChildren); "?A" is left out when A is not a component in the build.
+    // GetComponentInChildren).
     public static readonly Dictionary<string, string[]> Scenes = new Dictionary<string, string[]>
     {
-        { "ProjectLoadScene", new[] { "?ProjectSceneScope", "ProjectLoadSceneView" } },
-        { "XRStudioScene", new[] { "?ProjectSceneScope", "XRStudioSceneView", "UniversalStateBroker", "Gizmo+DebugDrawer", "InputBroker", "CameraCaptureComponent", "RecycleBin", "XRStudioController", "MapEventDispatcher", "StudioCameraCanvas", "Camera+SmoothCameraManager" } },
+        { "ProjectLoadScene", new[] { "ProjectSceneScope", "ProjectLoadSceneView" } },
+        { "XRStudioScene", new[] { "ProjectSceneScope", "XRStudioSceneView", "UniversalStateBroker", "Gizmo+DebugDrawer", "InputBroker", "CameraCaptureComponent", "RecycleBin", "XRStudioController", "MapEventDispatcher", "StudioCameraCanvas", "Camera+SmoothCameraManager" } },
         { "PlaceSDKDeinitScene", new[] { "PlaceSDKDeinitScene" } },
-        { "StudioSceneView", new[] { "?ProjectSceneScope", "StudioSceneView" } },
-        { "SceneControllerBehaviour", new[] { "?ProjectSceneScope", "SceneControllerBehaviour+SelectedObjectDragDropBehaviour", "UIBehaviour", "UIBehaviour/GridCreatorUI", "UIBehaviour/ObjectListUIBehaviour", "UIBehaviour/GizmoControl", "UIBehaviour/HierarchyUIBehaviour", "ScreenInputTrigger", "GizmoBehaviour+DebugDrawer" } },
-        { "StudioView", new[] { "?ProjectSceneScope", "StudioView", "Gizmo+DebugDrawer", "UniversalStateBroker", "InputBroker" } },
+        { "StudioSceneView", new[] { "ProjectSceneScope", "StudioSceneView" } },
+        { "SceneControllerBehaviour", new[] { "ProjectSceneScope", "SceneControllerBehaviour+SelectedObjectDragDropBehaviour", "UIBehaviour", "UIBehaviour/GridCreatorUI", "UIBehaviour/ObjectListUIBehaviour", "UIBehaviour/GizmoControl", "UIBehaviour/HierarchyUIBehaviour", "ScreenInputTrigger", "GizmoBehaviour+DebugDrawer" } },
+        { "StudioView", new[] { "ProjectSceneScope", "StudioView", "Gizmo+DebugDrawer", "UniversalStateBroker", "InputBroker" } },
         { "StudioResourceView", new[] { "StudioResourceView" } },
         { "StudioResourceCaptureView", new[] { "StudioResourceCaptureView" } },
     };
@@ -58,7 +58,7 @@ public sealed class Player : IDisposable
         { "DetailViewResource.detailPrefabs 2", new[] { "UserDetailView" } },
         { "ProjectPathView.projectPathButtonPrefabs", new[] { "ProjectPathButton", "Button" } },
         { "AllSpaceDetailView.allSpaceScrollCellPrefab", new[] { "AllSpaceScrollCell" } },
-        { "SpaceView.rightSideMenuView", new[] { "RightSideMenuView", "tagButton/SideMenuButton+Button" } },
+        { "SpaceView.rightSideMenuView", new[] { "tagButton/SideMenuButton+Button" } },
         { "BottomMenuView.perspectiveGroup", new[] { "floorSelectionButton/FloorSelectionButton+Button" } },
         { "TooltipButton.tooltip", new[] { "Image" } },
         { "EditItemSO.editSlideObj", new[] { "TagEditSlide" } },
@@ -246,14 +246,13 @@ public sealed class Player : IDisposable
         var roots = new List<(string parent, Type[] types)>();
         foreach (var entry in entries)
         {
-            var path = entry.TrimStart('?').Split('/');
+            var path = entry.Split('/');
             var names = path[path.Length - 1].Split('+');
             var types = names.Select(FindType).ToArray();
             var missing = Array.FindIndex(types, t => t == null || t.IsAbstract || !typeof(Component).IsAssignableFrom(t));
-            if (missing < 0)
-                roots.Add((path.Length > 1 ? path[0] : null, types));
-            else if (!entry.StartsWith("?"))
+            if (missing >= 0)
                 return Fail(sceneName, "class " + names[missing] + " is not in the build");
+            roots.Add((path.Length > 1 ? path[0] : null, types));
         }
         parts.Clear();
         var objects = new List<GameObject> { NewObject("Main Camera", null, false), NewObject("EventSystem", null, false) };
@@ -679,13 +678,7 @@ public sealed class Player : IDisposable
     // Completes the sign-in stand-in's browser login as the user.
     public void Login(string user)
     {
-        var complete = FindType("OpenIDConnectAdapter")?.GetMethod("CompleteLogin", new[] { typeof(string) });
-        if (complete == null)
-        {
-            Out.WriteLine("no sign-in yet");
-            return;
-        }
-        complete.Invoke(null, new object[] { user });
+        Vallerio.Passport.OpenIDConnectAdapter.CompleteLogin(user);
         Settle();
     }
 

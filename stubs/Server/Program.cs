@@ -257,6 +257,7 @@ app.MapPost("/files", async ctx =>
     {
         string name;
         u = store.NewUpload("file", meta.TryGetValue("filename", out name) ? name : "file", length);
+        store.Save(u);
     }
     ctx.Response.Headers["Location"] = Base(ctx) + "/files/" + u.Uuid;
     ctx.Response.StatusCode = 201;

@@ -85,13 +85,13 @@ class Store
     public void Save(Theme t) => Save("themes", t.ProjectId, t);
     public void Save(Upload u) => Save("uploads", u.Uuid, u);
 
+    // The caller fills in the rest and saves it.
     public Upload NewUpload(string kind, string fileName, long length)
     {
         var u = new Upload { Uuid = Guid.NewGuid().ToString("N"), Kind = kind, FileName = fileName, Length = length, CreatedAt = Now };
         u.UpdatedAt = u.CreatedAt;
         File.WriteAllBytes(BytesPath(u.Uuid), new byte[0]);
         Uploads[u.Uuid] = u;
-        Save(u);
         return u;
     }
 

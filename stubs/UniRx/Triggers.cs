@@ -79,12 +79,7 @@ namespace UniRx.Triggers
             {
                 return Rx.Return(Unit.Default);
             }
-            var trigger = component.GetComponent<ObservableDestroyTrigger>();
-            if (trigger == null)
-            {
-                trigger = component.gameObject.AddComponent<ObservableDestroyTrigger>();
-            }
-            return trigger.OnDestroyAsObservable();
+            return GetOrAdd<ObservableDestroyTrigger>(component).OnDestroyAsObservable();
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Networking (Unity web requests): texture and asset-bundle downloads; a texture is read from the image bytes (its size), a bundle keeps its bytes.
+// Stand-in for UnityEngine.Networking (Unity web requests): texture and asset-bundle downloads; a texture is read from the image bytes (its size), a bundle is not decoded.
 namespace UnityEngine.Networking
 {
     public static class UnityWebRequestTexture
@@ -33,7 +33,7 @@ namespace UnityEngine.Networking
 
     public sealed class DownloadHandlerAssetBundle : DownloadHandler
     {
-        public AssetBundle assetBundle => data != null ? new AssetBundle(data) : null;
+        public AssetBundle assetBundle => data != null ? new AssetBundle() : null;
         public static AssetBundle GetContent(UnityWebRequest www) => ((DownloadHandlerAssetBundle)www.downloadHandler).assetBundle;
     }
 }
@@ -43,9 +43,9 @@ namespace UnityEngine
     // Bundle data is not decoded: no asset can be loaded from it.
     public sealed class AssetBundle : Object
     {
-        internal AssetBundle(byte[] data) => bytes = data;
-
-        internal byte[] bytes { get; }
+        internal AssetBundle()
+        {
+        }
 
         public T LoadAsset<T>(string name) where T : Object => null;
     }

@@ -28,7 +28,6 @@ namespace UnityEngine.UI
     public class CanvasUpdateRegistry
     {
         private static readonly List<ICanvasElement> s_GraphicRebuildQueue = new List<ICanvasElement>();
-        private static bool s_PerformingGraphicUpdate;
 
         static CanvasUpdateRegistry()
         {
@@ -46,35 +45,22 @@ namespace UnityEngine.UI
             s_GraphicRebuildQueue.Remove(element);
         }
 
-        public static bool IsRebuildingGraphics()
-        {
-            return s_PerformingGraphicUpdate;
-        }
-
         internal static void PerformUpdate()
         {
             var queue = s_GraphicRebuildQueue.ToArray();
             s_GraphicRebuildQueue.Clear();
-            s_PerformingGraphicUpdate = true;
-            try
+            for (var update = CanvasUpdate.PreRender; update < CanvasUpdate.MaxUpdateValue; update++)
             {
-                for (var update = CanvasUpdate.PreRender; update < CanvasUpdate.MaxUpdateValue; update++)
-                {
-                    foreach (var element in queue)
-                    {
-                        if (!element.IsDestroyed())
-                            element.Rebuild(update);
-                    }
-                }
                 foreach (var element in queue)
                 {
                     if (!element.IsDestroyed())
-                        element.GraphicUpdateComplete();
+                        element.Rebuild(update);
                 }
             }
-            finally
+            foreach (var element in queue)
             {
-                s_PerformingGraphicUpdate = false;
+                if (!element.IsDestroyed())
+                    element.GraphicUpdateComplete();
             }
         }
     }

@@ -47,7 +47,6 @@ namespace UnityEngine.UI
         private readonly List<int> m_Indices = new List<int>();
 
         public int currentVertCount => m_Vertices.Count;
-        public int currentIndexCount => m_Indices.Count;
 
         public void Clear()
         {
@@ -131,43 +130,6 @@ namespace UnityEngine.UI
             m_Indices.Add(idx0);
             m_Indices.Add(idx1);
             m_Indices.Add(idx2);
-        }
-
-        public void AddUIVertexQuad(UIVertex[] verts)
-        {
-            int startIndex = currentVertCount;
-            for (int i = 0; i < 4; i++)
-                AddVert(verts[i]);
-            AddTriangle(startIndex, startIndex + 1, startIndex + 2);
-            AddTriangle(startIndex + 2, startIndex + 3, startIndex);
-        }
-
-        public void AddUIVertexStream(List<UIVertex> verts, List<int> indices)
-        {
-            if (verts != null)
-                m_Vertices.AddRange(verts);
-            if (indices != null)
-                m_Indices.AddRange(indices);
-        }
-
-        public void AddUIVertexTriangleStream(List<UIVertex> verts)
-        {
-            if (verts == null)
-                return;
-            int start = currentVertCount;
-            m_Vertices.AddRange(verts);
-            for (int i = 0; i < verts.Count; i++)
-                m_Indices.Add(start + i);
-        }
-
-        // One vertex per index: three per triangle, in triangle order.
-        public void GetUIVertexStream(List<UIVertex> stream)
-        {
-            if (stream == null)
-                return;
-            stream.Clear();
-            foreach (var index in m_Indices)
-                stream.Add(m_Vertices[index]);
         }
     }
 }

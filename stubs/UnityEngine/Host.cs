@@ -283,9 +283,7 @@ namespace UnityEngine
                 Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead.");
                 return;
             }
-            var objects = new List<GameObject>();
-            if (obj is GameObject go)
-                Collect(go, objects);
+            var objects = obj is GameObject go ? go.GetComponentsInChildren<Transform>(true).Select(t => t.gameObjectRef).ToList() : new List<GameObject>();
             var parts = obj is Component c ? new List<Component> { c } : objects.SelectMany(g => g.components).ToList();
             foreach (var mb in parts.OfType<MonoBehaviour>())
                 Disable(mb);
@@ -310,13 +308,6 @@ namespace UnityEngine
                 p.isDestroyed = true;
             foreach (var g in objects)
                 g.isDestroyed = true;
-        }
-
-        static void Collect(GameObject go, List<GameObject> into)
-        {
-            into.Add(go);
-            foreach (var child in go.transform.children)
-                Collect(child.gameObjectRef, into);
         }
 
         // ---- coroutines ----

@@ -80,17 +80,13 @@ namespace UnityEngine
             var result = new List<T>();
             foreach (var root in SceneManager.AllRoots())
             {
-                if (root.gameObjectRef is T go && root.gameObjectRef.activeInHierarchy)
-                    result.Add(go);
-                result.AddRange(root.GetComponentsInChildren<T>());
                 if (typeof(T) == typeof(GameObject))
                 {
                     foreach (var t in root.GetComponentsInChildren<Transform>())
-                    {
-                        if (t != root)
-                            result.Add(t.gameObjectRef as T);
-                    }
+                        result.Add(t.gameObjectRef as T);
                 }
+                else
+                    result.AddRange(root.GetComponentsInChildren<T>());
             }
             return result;
         }

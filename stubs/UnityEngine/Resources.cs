@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (Unity engine core): Resources, assets by path; the host may register them, and missing art loads as a blank placeholder.
+// Stand-in for UnityEngine (Unity engine core): Resources, assets by path; missing art loads as a blank placeholder.
 using System;
 using System.Collections.Generic;
 
@@ -35,9 +35,5 @@ namespace UnityEngine
                 return new Material(Shader.Find("Standard"));
             return null;
         }
-
-        // ---- host side (not Unity API) ----
-
-        public static void Register(string path, Object asset) => assets[path] = asset;
     }
 }

@@ -211,7 +211,7 @@ namespace UnityEngine
 
         internal virtual void CopyLocalTo(Transform other)
         {
-            other.localPosition = localPosition;
+            other.localPos = localPos;
             other.localRot = localRot;
             other.localScl = localScl;
         }
@@ -355,7 +355,6 @@ namespace UnityEngine
             rt.m_AnchoredPosition = m_AnchoredPosition;
             rt.m_SizeDelta = m_SizeDelta;
             rt.m_Pivot = m_Pivot;
-            rt.localPos = localPos;
         }
 
         // Sends OnRectTransformDimensionsChange here and to stretched children, whose size follows this rect.
