@@ -35,6 +35,7 @@ public class AssetButtonView : MonoBehaviour, IPointerExitHandler, IPointerEnter
         assetButton.onClick.AddListener(() =>
         {
             Selected();
+            OnClickItem?.Invoke(lastSelectedModel);
         });
     }
 

@@ -70,6 +70,8 @@ public sealed class Player : IDisposable
         { "StudioView.assetButtonGameObject", new[] { "AssetButtonView", "Image" } },
         { "StudioView.toolBarGameObject", new[] { "ToolBarView" } },
         { "ToolBarView.toolButtons", new[] { "ToolBarButtonView" } },
+        { "TwoDimensionalAssetsSO.figureContentPrefabs 0", new[] { "SquareGraphics" } },
+        { "TwoDimensionalAssetsSO.figureContentPrefabs 1", new[] { "TriangleGraphics" } },
     };
 
     // "Class.field" of a string field → the text the scene holds in it (a relative path is taken from the working
@@ -84,6 +86,7 @@ public sealed class Player : IDisposable
     public static readonly Dictionary<string, int> Counts = new Dictionary<string, int>
     {
         { "GizmoControl.toggles", 4 }, { "FurnitureSO.furniturePerfabs", 2 }, { "ToolBarView.toolButtons", 4 },
+        { "TwoDimensionalAssetsSO.figureContentPrefabs", 2 },
     };
 
     // "Class.field" (then "Class.field i" for entry i) → what the scene sets on the object made for that field, or

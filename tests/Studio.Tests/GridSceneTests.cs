@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Vallerio.SpaceMaker;
+using Vallerio.SpaceMaker.Graphics;
 using Xunit;
 
 namespace Studio.Tests
@@ -196,6 +197,19 @@ namespace Studio.Tests
             Assert.True(background.enabled);
             Assert.Equal((Color)ColorsSO.Object.CS_Black, background.color);
             Assert.True(StudioScene.Get<GameObject>(button, "outline").activeSelf);
+        }
+
+        [Fact]
+        public void StudioViewsAssetButtonAddsABoxWithItsFigureDrawn()
+        {
+            player.Load("StudioView");
+            player.Click("StudioView/assetButtonGameObject/assetButton");
+            player.Click("StudioView/assetButtonGameObject/assetButton");
+
+            var boxes = player.Find("StudioView/assetRoot").transform;
+            Assert.Equal(2, boxes.childCount);
+            var figure = boxes.GetChild(1).GetComponentInChildren<SquareGraphics>();
+            Assert.Equal(4, figure.canvasRenderer.GetMesh().vertexCount);
         }
 
         [Fact]
