@@ -157,6 +157,32 @@ namespace Studio.Tests
         }
 
         [Fact]
+        public void TheGizmoSitsOnTheSelectedPieceAndFollowsItWhenMoved()
+        {
+            Grid();
+            var piece = Pick(0);
+            ClickAt(new Vector3(2f, Lifted, 2f));
+            var gizmo = player.Find("GizmoBehaviour");
+
+            player.Click(UI + "GizmoControl/toggles 1");
+            player.Click("ScreenInputTrigger @" + Dropped + piece.name);
+            Near(piece.position, gizmo.transform.position);
+            Assert.True(gizmo.transform.Find("anchorObject").gameObject.activeSelf);
+            Assert.True(gizmo.transform.Find("positionGizmo").gameObject.activeSelf);
+
+            // Moved in Select mode, then selected again: the gizmo is on it there; a click on nothing hides it.
+            player.Click(UI + "GizmoControl/toggles 0");
+            player.Click("ScreenInputTrigger @" + Dropped + piece.name);
+            ClickAt(new Vector3(6f, Lifted, 7f));
+            player.Click(UI + "GizmoControl/toggles 2");
+            player.Click("ScreenInputTrigger @" + Dropped + piece.name);
+            Near(new Vector3(6f, 0f, 7f), gizmo.transform.position);
+            Assert.True(gizmo.transform.Find("scaleGizmo").gameObject.activeSelf);
+            player.Click("ScreenInputTrigger @0,0");
+            Assert.False(gizmo.transform.Find("anchorObject").gameObject.activeSelf);
+        }
+
+        [Fact]
         public void PickingAPieceInTheHierarchyPicksItUp()
         {
             Grid();

@@ -44,6 +44,7 @@ namespace Vallerio.SpaceMaker
             // Both handlers observe the same value. OnChangeGizmoType is added first.
             InteractionEnv.CurrentGizmoType.AddObserver(this, OnChangeGizmoType);
             InteractionEnv.CurrentGizmoType.AddObserver(this,UpdateGizmoTransform);
+            InteractionEnv.SelectedComponent.AddObserver(this, OnSelectedComponent);
         }
 
         private void OnDisable()
@@ -281,6 +282,23 @@ namespace Vallerio.SpaceMaker
                     HideGizmo();
                     break;
             }
+        }
+
+        /// <summary>
+        /// The gizmo moves onto the selected object and shows the current type's handles; with
+        /// nothing selected it hides.
+        /// </summary>
+        private void OnSelectedComponent(BaseComponent component)
+        {
+            targetObject = component?.TargetObject;
+            if (targetObject == null)
+            {
+                HideGizmo();
+                return;
+            }
+
+            UpdateGizmoTransform(InteractionEnv.CurrentGizmoType.Value);
+            ShowGizmo();
         }
 
         private void ShowGizmo()
