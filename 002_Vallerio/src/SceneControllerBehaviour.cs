@@ -122,9 +122,8 @@ public class SceneControllerBehaviour : InjectorBehaviour
         float height = gridInfo.height * gridInfo.cellSize * sizeOffset;
         plane.transform.localScale = new Vector3(width, 0.01f, height);
 
-        // Placed at half of worldMaxPosition, which centres it between the origin and the far
-        // corner.
-        gridPlane = Instantiate(plane, worldMaxPosition * 0.5f, Quaternion.identity);
+        // Placed halfway between the grid's origin (offSet) and its far corner.
+        gridPlane = Instantiate(plane, (gridInfo.offSet + worldMaxPosition) * 0.5f, Quaternion.identity);
         // sharedMaterial changes the material for every renderer that uses it.
         gridPlane.GetComponent<Renderer>().sharedMaterial.color = Color.gray;
     }

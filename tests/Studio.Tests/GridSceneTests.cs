@@ -81,6 +81,24 @@ namespace Studio.Tests
             Assert.Single(SceneManagerRoots(), g => g.name == "plane(Clone)");
         }
 
+        [Fact]
+        public void AGridFromAnOriginTakesDropsFromThatOrigin()
+        {
+            player.Load("SceneControllerBehaviour");
+            player.Click(UI + "tempCreateGridUIButton");
+            player.TypeInto(UI + "GridCreatorUI/originPositionXInputField", "4");
+            player.Click(UI + "GridCreatorUI/createBtn");
+            player.Click(UI + "tempLoadButton");
+
+            // 10 x 10 cells from (4, 0, 0): the plane spans x 4 to 14.
+            Near(new Vector3(9f, 0.005f, 5f), player.Find("plane(Clone)").transform.position);
+            var piece = Pick(0);
+            ClickAt(new Vector3(3f, Lifted, 5f));
+            Near(new Vector3(3f, Lifted, 5f), piece.position);
+            ClickAt(new Vector3(13f, Lifted, 5f));
+            Near(new Vector3(13f, 0f, 5f), piece.position);
+        }
+
         static GameObject[] SceneManagerRoots() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects();
 
         [Fact]
