@@ -207,6 +207,7 @@ public sealed class Player : IDisposable
             {
                 case "": break;
                 case "click": Click(arg); break;
+                case "rclick": Click(arg, PointerEventData.InputButton.Right); break;
                 case "type": TypeInto(cut > 0 ? arg.Substring(0, cut) : arg, cut > 0 && cut < arg.Length ? arg.Substring(cut + 1) : ""); break;
                 case "key": Key(arg); break;
                 case "frames": Frames(int.Parse(arg)); break;
@@ -214,7 +215,7 @@ public sealed class Player : IDisposable
                 case "scene": Load(arg); break;
                 case "login": Login(arg); break;
                 case "quit": return false;
-                default: Out.WriteLine("commands: click <path> [@<x>,<y> | @<path>] | type <path> <text> | key <KeyCode>[+<KeyCode>] | frames <n> | show [path] | scene <name> | login <user> | quit"); break;
+                default: Out.WriteLine("commands: click <path> [@<x>,<y> | @<path>] | rclick <path> [@...] | type <path> <text> | key <KeyCode>[+<KeyCode>] | frames <n> | show [path] | scene <name> | login <user> | quit"); break;
             }
         }
         catch (Exception e)
@@ -616,9 +617,10 @@ public sealed class Player : IDisposable
         return null;
     }
 
-    // A mouse click: pointer events through the EventSystem, and the button and position as Input reads them. "path @x,y"
-    // clicks on path at that screen point, "path @other" where the object at other shows; the mouse moves there first.
-    public bool Click(string path)
+    // A mouse click (left, or the given button): pointer events through the EventSystem, and the button and position as
+    // Input reads them. "path @x,y" clicks on path at that screen point, "path @other" where the object at other shows;
+    // the mouse moves there first.
+    public bool Click(string path, PointerEventData.InputButton button = PointerEventData.InputButton.Left)
     {
         var at = path.LastIndexOf(" @", StringComparison.Ordinal);
         var go = Shown(at < 0 ? path : path.Substring(0, at));
@@ -635,11 +637,11 @@ public sealed class Player : IDisposable
             Settle();
         }
         Input.SetMousePosition(point);
-        Input.SetMouseButton(0, true);
-        EventSystem.PointerDown(go, point);
+        Input.SetMouseButton((int)button, true);
+        EventSystem.PointerDown(go, point, button);
         EventSystem.PointerUp(go);
         Host.Frame();
-        Input.SetMouseButton(0, false);
+        Input.SetMouseButton((int)button, false);
         Settle();
         return true;
     }

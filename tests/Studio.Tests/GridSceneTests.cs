@@ -1,7 +1,6 @@
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using RuntimeInspectorNamespace;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -207,9 +206,8 @@ namespace Studio.Tests
             var piece = Pick(0);
             ClickAt(new Vector3(2f, Lifted, 2f));
 
-            // The user picks the piece's mesh in the hierarchy panel; its holder is what moves.
-            player.Find(UI + "HierarchyUIBehaviour/runtimeHierarchy").GetComponent<RuntimeHierarchy>().Select(piece.GetChild(0));
-            player.Frames(2);
+            // The user clicks the piece's mesh in the hierarchy panel; its holder is what moves.
+            player.Click(UI + "HierarchyUIBehaviour/runtimeHierarchy/" + Dropped + piece.name + "/" + piece.GetChild(0).name);
             Assert.Equal(Lifted, piece.position.y, 3);
         }
 
@@ -219,9 +217,7 @@ namespace Studio.Tests
             Grid();
             var piece = Pick(0);
 
-            var screen = player.Find("ScreenInputTrigger");
-            EventSystem.PointerDown(screen, Camera.main.WorldToScreenPoint(piece.position), PointerEventData.InputButton.Right);
-            EventSystem.PointerUp(screen);
+            player.Run("rclick ScreenInputTrigger " + Screen(piece.position));
             Assert.Equal(90f, piece.eulerAngles.y, 3);
 
             player.Key("Backspace");
