@@ -103,6 +103,7 @@ public class AllSpaceDetailView : DetailView, IEnhancedScrollerDelegate
         // detail panel at index 1.
         spaceDetailView.Configuration(placeTag, title, new() { this });
         spaceDetailView.gameObject.SetActive(true);
+        spaceDetailView.GetComponentInChildren<FloorSelectionButton>(true).ConfigureList(spots);
     }
 
     private void EventBinding()

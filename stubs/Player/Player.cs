@@ -72,6 +72,7 @@ public sealed class Player : IDisposable
         { "ToolBarView.toolButtons", new[] { "ToolBarButtonView" } },
         { "TwoDimensionalAssetsSO.figureContentPrefabs 0", new[] { "SquareGraphics" } },
         { "TwoDimensionalAssetsSO.figureContentPrefabs 1", new[] { "TriangleGraphics" } },
+        { "FloorSelectionButton.floorButton", new[] { "Button", "TextMeshProUGUI" } },
     };
 
     // "Class.field" of a string field → the text the scene holds in it (a relative path is taken from the working

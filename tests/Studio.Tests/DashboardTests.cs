@@ -98,6 +98,21 @@ namespace Studio.Tests
         }
 
         [Fact]
+        public void TheFloorListShowsThePlacesSpots()
+        {
+            var repo = new CustomerRepo();
+            var place = Host.Await(repo.FetchPlaceList().AsTask())[0];
+            var spots = Host.Await(repo.FetchSpotList(place.placeId).AsTask()).Select(s => s.spotName.ko);
+            OpenPlace(0);
+            player.Click(Detail + "exploreButton");
+            player.Click(Space + "bottomMenuView/perspectiveGroup/floorSelectionButton");
+
+            var list = player.Find(Space + "bottomMenuView/perspectiveGroup/floorSelectionButton/floorListGO");
+            Assert.True(list.activeInHierarchy);
+            Assert.Equal(spots, list.transform.Cast<Transform>().Select(t => t.GetComponent<TMP_Text>().text));
+        }
+
+        [Fact]
         public void EditOpensTheSpaceViewForEditingAndExitReturnsToExplore()
         {
             var details = (RectTransform)player.Find(Details).transform;
