@@ -51,7 +51,7 @@ public sealed class Player : IDisposable
         { "PropertySO.rotationItem", new[] { "RotationBehaviour" } },
         { "PropertySO.scaleItem", new[] { "ScaleBehaviour" } },
         { "ExplorerView.explorerItemPrefab", new[] { "ExplorerItem" } },
-        { "StudioResourceView.assetsScrollCellPrefab", new[] { "AssetInfoButton" } },
+        { "StudioResourceView.assetsScrollCellPrefab", new[] { "Button", "AssetInfoButton" } },
         { "DetailViewResoruceSO.sideMenuTitleViewPerfab", new[] { "SideMenuTitleView" } },
         { "DetailViewResource.detailPrefabs 0", new[] { "DashboardDetailView" } },
         { "DetailViewResource.detailPrefabs 1", new[] { "AllSpaceDetailView", "spaceDetailView/SpaceDetailView" } },
@@ -107,13 +107,14 @@ public sealed class Player : IDisposable
     // asset are prefabs too): made outside the scene, never awake, for the code to Instantiate.
     public static readonly HashSet<string> PrefabFields = new HashSet<string> { "SceneControllerBehaviour.plane", "UndoRedoHistory.undoRedoActionItem", "FloorSelectionButton.floorButton" };
 
-    // "Class.field.event" → the method of Class that the scene lists on that event of the object in its field (public
-    // handlers that no code calls).
+    // "Class.field.event" → the method of Class that the scene lists on that event of the object in its field, or of its
+    // component of that class (public handlers that no code calls).
     public static readonly Dictionary<string, string> Wires = new Dictionary<string, string>
     {
         { "StudioLoginView.loginMenu.onLoginSuccess", "OnLoginSuccess" },
         { "StudioLoginView.loginMenu.onLoginFail", "OnLoginFail" },
         { "CreateProjectView.nameInput.onValueChanged", "OnNameInputValueChanged" },
+        { "AssetInfoButton.Button.onClick", "OnClickButton" },
     };
 
     // "Class.field" of scene objects the scene holds hidden until the code shows them (dialogs).
@@ -409,7 +410,7 @@ public sealed class Player : IDisposable
         {
             var names = wire.Key.Split('.');
             var flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-            if (owner.GetType().Name != names[0] || !(owner.GetType().GetField(names[1], flags)?.GetValue(owner) is Object source) || source == null)
+            if (owner.GetType().Name != names[0] || !(Member(owner, names[1], null, owner) is Object source) || source == null)
                 continue;
             var member = source.GetType().GetMember(names[2], flags).FirstOrDefault();
             var e = (member as FieldInfo)?.GetValue(source) ?? (member as PropertyInfo)?.GetValue(source);

@@ -43,7 +43,7 @@ namespace Studio.Tests
             // The waiting folder the scene names, laid out as <main>/<sub>/<name>/<os>/ with an Addressables build.
             var builds = Path.Combine(Dir, "WaitingUploadResource");
             var build = Directory.CreateDirectory(Path.Combine(builds, "3Dasset", "furniture", item, Os)).FullName;
-            File.WriteAllText(Path.Combine(build, "catalog_1.json"), "{\"m_InternalIds\":[\"chair.bundle\"]}");
+            File.WriteAllText(Path.Combine(build, "catalog_1.json"), "{\"locations\":[{\"primaryKey\":\"" + item + "\",\"resourceType\":\"UnityEngine.GameObject\"}]}");
             File.WriteAllText(Path.Combine(build, "catalog_1.hash"), "abc");
             File.WriteAllBytes(Path.Combine(build, "chair.bundle"), new byte[3000]);
             File.WriteAllText(Path.Combine(build, "chair.bundle.meta"), "guid: 1");
@@ -69,6 +69,9 @@ namespace Studio.Tests
             player.Click(View + "downloadResourceButton");
             var titles = player.Find(View + "assetsScrollViewContent").GetComponentsInChildren<TMP_Text>().Select(t => t.text);
             Assert.Contains(item, titles);
+            // A row's click loads its catalog and places the asset's prefab.
+            player.Click(View + "assetsScrollViewContent/assetsScrollCellPrefab(Clone)");
+            Assert.NotNull(GameObject.Find(item + "(Clone)"));
             Assert.Empty(player.Errors);
         }
 
