@@ -51,7 +51,7 @@ public sealed class Player : IDisposable
         { "PropertySO.rotationItem", new[] { "RotationBehaviour" } },
         { "PropertySO.scaleItem", new[] { "ScaleBehaviour" } },
         { "ExplorerView.explorerItemPrefab", new[] { "ExplorerItem" } },
-        { "StudioResourceView.assetsScrollCellPrefab", new[] { "AssetInfoButton" } },
+        { "StudioResourceView.assetsScrollCellPrefab", new[] { "Button", "AssetInfoButton" } },
         { "DetailViewResoruceSO.sideMenuTitleViewPerfab", new[] { "SideMenuTitleView" } },
         { "DetailViewResource.detailPrefabs 0", new[] { "DashboardDetailView" } },
         { "DetailViewResource.detailPrefabs 1", new[] { "AllSpaceDetailView", "spaceDetailView/SpaceDetailView" } },
@@ -70,6 +70,9 @@ public sealed class Player : IDisposable
         { "StudioView.assetButtonGameObject", new[] { "AssetButtonView", "Image" } },
         { "StudioView.toolBarGameObject", new[] { "ToolBarView" } },
         { "ToolBarView.toolButtons", new[] { "ToolBarButtonView" } },
+        { "TwoDimensionalAssetsSO.figureContentPrefabs 0", new[] { "SquareGraphics" } },
+        { "TwoDimensionalAssetsSO.figureContentPrefabs 1", new[] { "TriangleGraphics" } },
+        { "FloorSelectionButton.floorButton", new[] { "Button", "TextMeshProUGUI" } },
     };
 
     // "Class.field" of a string field → the text the scene holds in it (a relative path is taken from the working
@@ -84,6 +87,7 @@ public sealed class Player : IDisposable
     public static readonly Dictionary<string, int> Counts = new Dictionary<string, int>
     {
         { "GizmoControl.toggles", 4 }, { "FurnitureSO.furniturePerfabs", 2 }, { "ToolBarView.toolButtons", 4 },
+        { "TwoDimensionalAssetsSO.figureContentPrefabs", 2 },
     };
 
     // "Class.field" (then "Class.field i" for entry i) → what the scene sets on the object made for that field, or
@@ -103,13 +107,14 @@ public sealed class Player : IDisposable
     // asset are prefabs too): made outside the scene, never awake, for the code to Instantiate.
     public static readonly HashSet<string> PrefabFields = new HashSet<string> { "SceneControllerBehaviour.plane", "UndoRedoHistory.undoRedoActionItem", "FloorSelectionButton.floorButton" };
 
-    // "Class.field.event" → the method of Class that the scene lists on that event of the object in its field (public
-    // handlers that no code calls).
+    // "Class.field.event" → the method of Class that the scene lists on that event of the object in its field, or of its
+    // component of that class (public handlers that no code calls).
     public static readonly Dictionary<string, string> Wires = new Dictionary<string, string>
     {
         { "StudioLoginView.loginMenu.onLoginSuccess", "OnLoginSuccess" },
         { "StudioLoginView.loginMenu.onLoginFail", "OnLoginFail" },
         { "CreateProjectView.nameInput.onValueChanged", "OnNameInputValueChanged" },
+        { "AssetInfoButton.Button.onClick", "OnClickButton" },
     };
 
     // "Class.field" of scene objects the scene holds hidden until the code shows them (dialogs).
@@ -204,6 +209,7 @@ public sealed class Player : IDisposable
             {
                 case "": break;
                 case "click": Click(arg); break;
+                case "rclick": Click(arg, PointerEventData.InputButton.Right); break;
                 case "type": TypeInto(cut > 0 ? arg.Substring(0, cut) : arg, cut > 0 && cut < arg.Length ? arg.Substring(cut + 1) : ""); break;
                 case "key": Key(arg); break;
                 case "frames": Frames(int.Parse(arg)); break;
@@ -211,7 +217,7 @@ public sealed class Player : IDisposable
                 case "scene": Load(arg); break;
                 case "login": Login(arg); break;
                 case "quit": return false;
-                default: Out.WriteLine("commands: click <path> [@<x>,<y> | @<path>] | type <path> <text> | key <KeyCode>[+<KeyCode>] | frames <n> | show [path] | scene <name> | login <user> | quit"); break;
+                default: Out.WriteLine("commands: click <path> [@<x>,<y> | @<path>] | rclick <path> [@...] | type <path> <text> | key <KeyCode>[+<KeyCode>] | frames <n> | show [path] | scene <name> | login <user> | quit"); break;
             }
         }
         catch (Exception e)
@@ -404,7 +410,7 @@ public sealed class Player : IDisposable
         {
             var names = wire.Key.Split('.');
             var flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-            if (owner.GetType().Name != names[0] || !(owner.GetType().GetField(names[1], flags)?.GetValue(owner) is Object source) || source == null)
+            if (owner.GetType().Name != names[0] || !(Member(owner, names[1], null, owner) is Object source) || source == null)
                 continue;
             var member = source.GetType().GetMember(names[2], flags).FirstOrDefault();
             var e = (member as FieldInfo)?.GetValue(source) ?? (member as PropertyInfo)?.GetValue(source);
@@ -613,9 +619,10 @@ public sealed class Player : IDisposable
         return null;
     }
 
-    // A mouse click: pointer events through the EventSystem, and the button and position as Input reads them. "path @x,y"
-    // clicks on path at that screen point, "path @other" where the object at other shows; the mouse moves there first.
-    public bool Click(string path)
+    // A mouse click (left, or the given button): pointer events through the EventSystem, and the button and position as
+    // Input reads them. "path @x,y" clicks on path at that screen point, "path @other" where the object at other shows;
+    // the mouse moves there first.
+    public bool Click(string path, PointerEventData.InputButton button = PointerEventData.InputButton.Left)
     {
         var at = path.LastIndexOf(" @", StringComparison.Ordinal);
         var go = Shown(at < 0 ? path : path.Substring(0, at));
@@ -632,11 +639,11 @@ public sealed class Player : IDisposable
             Settle();
         }
         Input.SetMousePosition(point);
-        Input.SetMouseButton(0, true);
-        EventSystem.PointerDown(go, point);
+        Input.SetMouseButton((int)button, true);
+        EventSystem.PointerDown(go, point, button);
         EventSystem.PointerUp(go);
         Host.Frame();
-        Input.SetMouseButton(0, false);
+        Input.SetMouseButton((int)button, false);
         Settle();
         return true;
     }

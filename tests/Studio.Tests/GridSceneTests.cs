@@ -1,12 +1,12 @@
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using RuntimeInspectorNamespace;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Vallerio.SpaceMaker;
+using Vallerio.SpaceMaker.Graphics;
 using Xunit;
 
 namespace Studio.Tests
@@ -78,6 +78,24 @@ namespace Studio.Tests
             player.Click(UI + "tempCreateGridUIButton");
             player.Click(UI + "GridCreatorUI/createBtn");
             Assert.Single(SceneManagerRoots(), g => g.name == "plane(Clone)");
+        }
+
+        [Fact]
+        public void AGridFromAnOriginTakesDropsFromThatOrigin()
+        {
+            player.Load("SceneControllerBehaviour");
+            player.Click(UI + "tempCreateGridUIButton");
+            player.TypeInto(UI + "GridCreatorUI/originPositionXInputField", "4");
+            player.Click(UI + "GridCreatorUI/createBtn");
+            player.Click(UI + "tempLoadButton");
+
+            // 10 x 10 cells from (4, 0, 0): the plane spans x 4 to 14.
+            Near(new Vector3(9f, 0.005f, 5f), player.Find("plane(Clone)").transform.position);
+            var piece = Pick(0);
+            ClickAt(new Vector3(3f, Lifted, 5f));
+            Near(new Vector3(3f, Lifted, 5f), piece.position);
+            ClickAt(new Vector3(13f, Lifted, 5f));
+            Near(new Vector3(13f, 0f, 5f), piece.position);
         }
 
         static GameObject[] SceneManagerRoots() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects();
@@ -156,15 +174,40 @@ namespace Studio.Tests
         }
 
         [Fact]
+        public void TheGizmoSitsOnTheSelectedPieceAndFollowsItWhenMoved()
+        {
+            Grid();
+            var piece = Pick(0);
+            ClickAt(new Vector3(2f, Lifted, 2f));
+            var gizmo = player.Find("GizmoBehaviour");
+
+            player.Click(UI + "GizmoControl/toggles 1");
+            player.Click("ScreenInputTrigger @" + Dropped + piece.name);
+            Near(piece.position, gizmo.transform.position);
+            Assert.True(gizmo.transform.Find("anchorObject").gameObject.activeSelf);
+            Assert.True(gizmo.transform.Find("positionGizmo").gameObject.activeSelf);
+
+            // Moved in Select mode, then selected again: the gizmo is on it there; a click on nothing hides it.
+            player.Click(UI + "GizmoControl/toggles 0");
+            player.Click("ScreenInputTrigger @" + Dropped + piece.name);
+            ClickAt(new Vector3(6f, Lifted, 7f));
+            player.Click(UI + "GizmoControl/toggles 2");
+            player.Click("ScreenInputTrigger @" + Dropped + piece.name);
+            Near(new Vector3(6f, 0f, 7f), gizmo.transform.position);
+            Assert.True(gizmo.transform.Find("scaleGizmo").gameObject.activeSelf);
+            player.Click("ScreenInputTrigger @0,0");
+            Assert.False(gizmo.transform.Find("anchorObject").gameObject.activeSelf);
+        }
+
+        [Fact]
         public void PickingAPieceInTheHierarchyPicksItUp()
         {
             Grid();
             var piece = Pick(0);
             ClickAt(new Vector3(2f, Lifted, 2f));
 
-            // The user picks the piece's mesh in the hierarchy panel; its holder is what moves.
-            player.Find(UI + "HierarchyUIBehaviour/runtimeHierarchy").GetComponent<RuntimeHierarchy>().Select(piece.GetChild(0));
-            player.Frames(2);
+            // The user clicks the piece's mesh in the hierarchy panel; its holder is what moves.
+            player.Click(UI + "HierarchyUIBehaviour/runtimeHierarchy/" + Dropped + piece.name + "/" + piece.GetChild(0).name);
             Assert.Equal(Lifted, piece.position.y, 3);
         }
 
@@ -174,9 +217,7 @@ namespace Studio.Tests
             Grid();
             var piece = Pick(0);
 
-            var screen = player.Find("ScreenInputTrigger");
-            EventSystem.PointerDown(screen, Camera.main.WorldToScreenPoint(piece.position), PointerEventData.InputButton.Right);
-            EventSystem.PointerUp(screen);
+            player.Run("rclick ScreenInputTrigger " + Screen(piece.position));
             Assert.Equal(90f, piece.eulerAngles.y, 3);
 
             player.Key("Backspace");
@@ -196,6 +237,19 @@ namespace Studio.Tests
             Assert.True(background.enabled);
             Assert.Equal((Color)ColorsSO.Object.CS_Black, background.color);
             Assert.True(StudioScene.Get<GameObject>(button, "outline").activeSelf);
+        }
+
+        [Fact]
+        public void StudioViewsAssetButtonAddsABoxWithItsFigureDrawn()
+        {
+            player.Load("StudioView");
+            player.Click("StudioView/assetButtonGameObject/assetButton");
+            player.Click("StudioView/assetButtonGameObject/assetButton");
+
+            var boxes = player.Find("StudioView/assetRoot").transform;
+            Assert.Equal(2, boxes.childCount);
+            var figure = boxes.GetChild(1).GetComponentInChildren<SquareGraphics>();
+            Assert.Equal(4, figure.canvasRenderer.GetMesh().vertexCount);
         }
 
         [Fact]
