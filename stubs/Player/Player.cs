@@ -210,8 +210,9 @@ public sealed class Player : IDisposable
                 case "show": Out.Write(Show(arg)); break;
                 case "scene": Load(arg); break;
                 case "login": Login(arg); break;
+                case "pick": Crosstales.FB.FileBrowser.NextSelection.Enqueue((arg ?? "").Split('|', StringSplitOptions.RemoveEmptyEntries)); break;
                 case "quit": return false;
-                default: Out.WriteLine("commands: click <path> [@<x>,<y> | @<path>] | type <path> <text> | key <KeyCode>[+<KeyCode>] | frames <n> | show [path] | scene <name> | login <user> | quit"); break;
+                default: Out.WriteLine("commands: click <path> [@<x>,<y> | @<path>] [x<n>] | pick [<file>[|<file>...]] | type <path> <text> | key <KeyCode>[+<KeyCode>] | frames <n> | show [path] | scene <name> | login <user> | quit"); break;
             }
         }
         catch (Exception e)
@@ -700,6 +701,9 @@ public sealed class Player : IDisposable
         {
             if (TextOf(c.GetType())?.GetValue(c) is string s && s.Length > 0)
                 text.Append(" \"").Append(s.Replace("\n", "\\n")).Append('"');
+            // An image shown other than a blank placeholder: its size.
+            if (c is Graphic g && g.mainTexture != null && g.mainTexture != Texture2D.whiteTexture)
+                text.Append(" [image ").Append(g.mainTexture.width).Append('x').Append(g.mainTexture.height).Append(']');
         }
         text.AppendLine();
         foreach (Transform child in go.transform)

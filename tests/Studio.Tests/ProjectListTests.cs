@@ -12,7 +12,7 @@ namespace Studio.Tests
     /// Saved and published projects as the start runs them (stubs/Player): made by the studio's own File > Save and
     /// publish, listed on the project-load scene and opened from there; the content service runs in this process.
     /// </summary>
-    public class ProjectListTests : StudioTest, IClassFixture<ContentServer>
+    public partial class ProjectListTests : StudioTest, IClassFixture<ContentServer>
     {
         const string View = "ProjectLoadSceneView/";
         const string Saved = View + "myProjectListView/scroller/Container/";
