@@ -403,6 +403,7 @@ public class ProjectLoadSceneView : InjectorBehaviour, IQuickGuideTriggerHandler
                 popup.ConfigButtonText(stringBufferSO.GetBuffer(StringBufferType.Cancel),
                     stringBufferSO.GetBuffer(StringBufferType.Login));
                 popup.OnClickProceedBtn = () => { loginView.ShowLoginView(); };
+                popup.OnClickCancelBtn = () => { viewModel.SetWaitingToLoadSpaceLayerPreference(null); };
             }
             else
             {

@@ -5,7 +5,8 @@ using Xunit;
 namespace Studio.Tests
 {
     /// <summary>
-    /// Publishing with a cover image picked through the file dialog, as the start runs it.
+    /// Publishing with a cover image picked through the file dialog, and a published project's saved row whose login
+    /// was cancelled, as the start runs them.
     /// </summary>
     public partial class ProjectListTests
     {
@@ -38,6 +39,17 @@ namespace Studio.Tests
 
             player.Click(View + "showPublishedListButton/button");
             Assert.Equal("thumbnailImage [image 3x3]", player.Show(Published + "Cell 0/thumbnailImage").Trim());
+        }
+
+        [Fact]
+        public void ACancelledLoginForASavedProjectDoesNotOpenItAtALaterLogin()
+        {
+            ClickPublishedSavedRowLoggedOut();
+            player.Click(View + "loginPopupViewPrefab(Clone)/cancelBtn");
+            player.Click(View + "loginButton/button");
+            player.Login("alice");
+            Assert.Equal("Logout", Text(View + "loginButton/buttonText"));
+            Assert.Equal("ProjectLoadScene", Scene);
         }
     }
 }

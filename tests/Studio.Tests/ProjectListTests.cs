@@ -132,8 +132,8 @@ namespace Studio.Tests
             Assert.Null(player.Find(Studio + "loadingPopupViewPrefab(Clone)"));
         }
 
-        [Fact]
-        public void ASavedProjectThatWasPublishedOpensOnlyOnceLoggedIn()
+        // A project published, then its saved row clicked once logged out.
+        void ClickPublishedSavedRowLoggedOut()
         {
             NewProject(login: true);
             player.Click(Studio + "toolBarView/publishButton");
@@ -143,6 +143,12 @@ namespace Studio.Tests
 
             player.Click(View + "showSavedListButton/button");
             player.Click(Saved + "Cell 0/cellButton");
+        }
+
+        [Fact]
+        public void ASavedProjectThatWasPublishedOpensOnlyOnceLoggedIn()
+        {
+            ClickPublishedSavedRowLoggedOut();
             Assert.Equal("ProjectLoadScene", Scene);
             Assert.Equal("로그인이 필요합니다.", Text(View + "loginPopupViewPrefab(Clone)/loginText"));
 
