@@ -186,6 +186,8 @@ public sealed class Player : IDisposable
                 if (!player.Run(line))
                     break;
             }
+            // Unity saves the PlayerPrefs when the app quits.
+            PlayerPrefs.Save();
         }
         return 0;
     }
