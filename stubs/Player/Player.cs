@@ -140,6 +140,7 @@ public sealed class Player : IDisposable
     {
         Out = output ?? Console.Out;
         SceneManager.OnBuildScene = name => built = Build(name);
+        SceneManager.InBuild = Scenes.ContainsKey;
         Application.logMessageReceived += OnLog;
         Settings(Path.Combine(AppContext.BaseDirectory, "settings.json"));
     }
@@ -161,6 +162,7 @@ public sealed class Player : IDisposable
     public void Dispose()
     {
         SceneManager.OnBuildScene = null;
+        SceneManager.InBuild = null;
         Application.logMessageReceived -= OnLog;
     }
 

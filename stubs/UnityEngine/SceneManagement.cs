@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.SceneManagement (Unity engine core): scenes holding root objects; LoadScene hands the new scene to a builder the Player sets.
+// Stand-in for UnityEngine.SceneManagement (Unity engine core): scenes holding root objects; LoadScene hands the new scene to a builder the Player sets (a scene not in the build logs an error and is not loaded).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -38,11 +38,21 @@ namespace UnityEngine.SceneManagement
         // Set by the Player: fills the newly active scene named by its argument.
         public static Action<string> OnBuildScene;
 
+        // Set by the Player: whether a scene is in the build settings.
+        public static Func<string, bool> InBuild;
+
         public static Scene GetActiveScene() => new Scene(active);
 
         // As in Unity the load completes on the next frame: the current scene's objects (not
         // DontDestroyOnLoad ones) are destroyed, then a new active scene is built by OnBuildScene.
-        public static void LoadScene(string sceneName) => pendingLoad = sceneName;
+        // A scene not in the build is not loaded: an error is logged and the current scene stays.
+        public static void LoadScene(string sceneName)
+        {
+            if (InBuild != null && !InBuild(sceneName))
+                Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings.");
+            else
+                pendingLoad = sceneName;
+        }
 
         internal static void ApplyPendingLoad()
         {
