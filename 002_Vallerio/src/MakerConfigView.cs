@@ -154,9 +154,7 @@ public class MakerConfigView : MonoBehaviour
     // index는 ENUM 순서
     void OnVersionControllerModeDropdownValueChanged(int index)
     {
-        // Casting the index to the enum is correct only while the members are 0, 1, 2 and so on
-        // with no gaps, e.g. index 2 maps to the third name.
-        selectedModeValue = (VersionController.Mode)index;
+        selectedModeValue = (VersionController.Mode)Enum.Parse(typeof(VersionController.Mode), modeDropDown.options[index].text);
         Debug.Log("Selected Enum Value: " + selectedModeValue.ToString());
     }
     

@@ -20,7 +20,7 @@ public sealed class Player : IDisposable
     // GetComponentInChildren).
     public static readonly Dictionary<string, string[]> Scenes = new Dictionary<string, string[]>
     {
-        { "ProjectLoadScene", new[] { "ProjectSceneScope", "ProjectLoadSceneView" } },
+        { "ProjectLoadScene", new[] { "ProjectSceneScope", "ProjectLoadSceneView", "BetaMark" } },
         { "XRStudioScene", new[] { "ProjectSceneScope", "XRStudioSceneView", "UniversalStateBroker", "Gizmo+DebugDrawer", "InputBroker", "CameraCaptureComponent", "RecycleBin", "XRStudioController", "MapEventDispatcher", "StudioCameraCanvas", "Camera+SmoothCameraManager" } },
         { "PlaceSDKDeinitScene", new[] { "PlaceSDKDeinitScene" } },
         { "StudioSceneView", new[] { "ProjectSceneScope", "StudioSceneView" } },
@@ -620,8 +620,12 @@ public sealed class Player : IDisposable
 
     // A mouse click: pointer events through the EventSystem, and the button and position as Input reads them. "path @x,y"
     // clicks on path at that screen point, "path @other" where the object at other shows; the mouse moves there first.
+    // "path xN" taps N times quickly, a frame apart.
     public bool Click(string path)
     {
+        int times = 1, repeat = path.LastIndexOf(" x", StringComparison.Ordinal);
+        if (repeat > 0 && int.TryParse(path.Substring(repeat + 2), out times))
+            path = path.Substring(0, repeat);
         var at = path.LastIndexOf(" @", StringComparison.Ordinal);
         var go = Shown(at < 0 ? path : path.Substring(0, at));
         if (go == null)
@@ -636,12 +640,15 @@ public sealed class Player : IDisposable
             EventSystem.PointerMove(point, go);
             Settle();
         }
-        Input.SetMousePosition(point);
-        Input.SetMouseButton(0, true);
-        EventSystem.PointerDown(go, point);
-        EventSystem.PointerUp(go);
-        Host.Frame();
-        Input.SetMouseButton(0, false);
+        for (int i = 0; i < Math.Max(times, 1); i++)
+        {
+            Input.SetMousePosition(point);
+            Input.SetMouseButton(0, true);
+            EventSystem.PointerDown(go, point);
+            EventSystem.PointerUp(go);
+            Host.Frame();
+            Input.SetMouseButton(0, false);
+        }
         Settle();
         return true;
     }

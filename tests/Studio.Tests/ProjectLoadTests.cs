@@ -14,7 +14,7 @@ namespace Studio.Tests
     /// The project-load scene as the start builds and runs it (stubs/Player, with its settings.json), driven by the
     /// user's clicks and typing; the content service runs in this process.
     /// </summary>
-    public class ProjectLoadTests : StudioTest, IClassFixture<ContentServer>
+    public partial class ProjectLoadTests : StudioTest, IClassFixture<ContentServer>
     {
         const string View = "ProjectLoadSceneView/";
         const string Guide = View + "guideViewPrefab(Clone)/";
