@@ -20,7 +20,7 @@ public sealed class Player : IDisposable
     // GetComponentInChildren).
     public static readonly Dictionary<string, string[]> Scenes = new Dictionary<string, string[]>
     {
-        { "ProjectLoadScene", new[] { "ProjectSceneScope", "ProjectLoadSceneView" } },
+        { "ProjectLoadScene", new[] { "ProjectSceneScope", "ProjectLoadSceneView", "BetaMark" } },
         { "XRStudioScene", new[] { "ProjectSceneScope", "XRStudioSceneView", "UniversalStateBroker", "Gizmo+DebugDrawer", "InputBroker", "CameraCaptureComponent", "RecycleBin", "XRStudioController", "MapEventDispatcher", "StudioCameraCanvas", "Camera+SmoothCameraManager" } },
         { "PlaceSDKDeinitScene", new[] { "PlaceSDKDeinitScene" } },
         { "StudioSceneView", new[] { "ProjectSceneScope", "StudioSceneView" } },
@@ -145,6 +145,7 @@ public sealed class Player : IDisposable
     {
         Out = output ?? Console.Out;
         SceneManager.OnBuildScene = name => built = Build(name);
+        SceneManager.InBuild = Scenes.ContainsKey;
         Application.logMessageReceived += OnLog;
         Settings(Path.Combine(AppContext.BaseDirectory, "settings.json"));
     }
@@ -166,6 +167,7 @@ public sealed class Player : IDisposable
     public void Dispose()
     {
         SceneManager.OnBuildScene = null;
+        SceneManager.InBuild = null;
         Application.logMessageReceived -= OnLog;
     }
 
@@ -191,6 +193,8 @@ public sealed class Player : IDisposable
                 if (!player.Run(line))
                     break;
             }
+            // Unity saves the PlayerPrefs when the app quits.
+            PlayerPrefs.Save();
         }
         return 0;
     }
@@ -216,8 +220,9 @@ public sealed class Player : IDisposable
                 case "show": Out.Write(Show(arg)); break;
                 case "scene": Load(arg); break;
                 case "login": Login(arg); break;
+                case "pick": Crosstales.FB.FileBrowser.NextSelection.Enqueue((arg ?? "").Split('|', StringSplitOptions.RemoveEmptyEntries)); break;
                 case "quit": return false;
-                default: Out.WriteLine("commands: click <path> [@<x>,<y> | @<path>] | rclick <path> [@...] | type <path> <text> | key <KeyCode>[+<KeyCode>] | frames <n> | show [path] | scene <name> | login <user> | quit"); break;
+                default: Out.WriteLine("commands: click <path> [@<x>,<y> | @<path>] [x<n>] | rclick <path> [@...] | pick [<file>[|<file>...]] | type <path> <text> | key <KeyCode>[+<KeyCode>] | frames <n> | show [path] | scene <name> | login <user> | quit"); break;
             }
         }
         catch (Exception e)
@@ -621,9 +626,12 @@ public sealed class Player : IDisposable
 
     // A mouse click (left, or the given button): pointer events through the EventSystem, and the button and position as
     // Input reads them. "path @x,y" clicks on path at that screen point, "path @other" where the object at other shows;
-    // the mouse moves there first.
+    // the mouse moves there first. "path xN" taps N times quickly, a frame apart.
     public bool Click(string path, PointerEventData.InputButton button = PointerEventData.InputButton.Left)
     {
+        int times = 1, repeat = path.LastIndexOf(" x", StringComparison.Ordinal);
+        if (repeat > 0 && int.TryParse(path.Substring(repeat + 2), out times))
+            path = path.Substring(0, repeat);
         var at = path.LastIndexOf(" @", StringComparison.Ordinal);
         var go = Shown(at < 0 ? path : path.Substring(0, at));
         if (go == null)
@@ -638,12 +646,15 @@ public sealed class Player : IDisposable
             EventSystem.PointerMove(point, go);
             Settle();
         }
-        Input.SetMousePosition(point);
-        Input.SetMouseButton((int)button, true);
-        EventSystem.PointerDown(go, point, button);
-        EventSystem.PointerUp(go);
-        Host.Frame();
-        Input.SetMouseButton((int)button, false);
+        for (int i = 0; i < Math.Max(times, 1); i++)
+        {
+            Input.SetMousePosition(point);
+            Input.SetMouseButton((int)button, true);
+            EventSystem.PointerDown(go, point, button);
+            EventSystem.PointerUp(go);
+            Host.Frame();
+            Input.SetMouseButton((int)button, false);
+        }
         Settle();
         return true;
     }
@@ -707,6 +718,9 @@ public sealed class Player : IDisposable
         {
             if (TextOf(c.GetType())?.GetValue(c) is string s && s.Length > 0)
                 text.Append(" \"").Append(s.Replace("\n", "\\n")).Append('"');
+            // An image shown other than a blank placeholder: its size.
+            if (c is Graphic g && g.mainTexture != null && g.mainTexture != Texture2D.whiteTexture)
+                text.Append(" [image ").Append(g.mainTexture.width).Append('x').Append(g.mainTexture.height).Append(']');
         }
         text.AppendLine();
         foreach (Transform child in go.transform)

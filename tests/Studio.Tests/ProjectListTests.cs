@@ -12,7 +12,7 @@ namespace Studio.Tests
     /// Saved and published projects as the start runs them (stubs/Player): made by the studio's own File > Save and
     /// publish, listed on the project-load scene and opened from there; the content service runs in this process.
     /// </summary>
-    public class ProjectListTests : StudioTest, IClassFixture<ContentServer>
+    public partial class ProjectListTests : StudioTest, IClassFixture<ContentServer>
     {
         const string View = "ProjectLoadSceneView/";
         const string Saved = View + "myProjectListView/scroller/Container/";
@@ -132,8 +132,8 @@ namespace Studio.Tests
             Assert.Null(player.Find(Studio + "loadingPopupViewPrefab(Clone)"));
         }
 
-        [Fact]
-        public void ASavedProjectThatWasPublishedOpensOnlyOnceLoggedIn()
+        // A project published, then its saved row clicked once logged out.
+        void ClickPublishedSavedRowLoggedOut()
         {
             NewProject(login: true);
             player.Click(Studio + "toolBarView/publishButton");
@@ -143,6 +143,12 @@ namespace Studio.Tests
 
             player.Click(View + "showSavedListButton/button");
             player.Click(Saved + "Cell 0/cellButton");
+        }
+
+        [Fact]
+        public void ASavedProjectThatWasPublishedOpensOnlyOnceLoggedIn()
+        {
+            ClickPublishedSavedRowLoggedOut();
             Assert.Equal("ProjectLoadScene", Scene);
             Assert.Equal("로그인이 필요합니다.", Text(View + "loginPopupViewPrefab(Clone)/loginText"));
 
