@@ -79,13 +79,15 @@ app.MapGet("/assets/{id:long}", async ctx =>
 app.MapGet("/assets", async ctx =>
 {
     var q = ctx.Request.Query;
-    string main = q["mainCategory"], sub = q["subCategory"];
+    string main = q["mainCategory"], sub = q["subCategory"], os = q["os"];
     List<object> list;
     lock (store.Gate)
     {
         list = store.Assets.Values.OrderBy(a => a.Id)
             .Where(a => (string.IsNullOrEmpty(main) || a.MainCategory == main) && (string.IsNullOrEmpty(sub) || a.SubCategory == sub))
-            .Select(a => AssetMeta(a, q["os"], Base(ctx))).ToList();
+            // Asked for an os, only the assets with a build for it.
+            .Where(a => string.IsNullOrEmpty(os) || store.Uploads.Values.Any(u => u.Complete && u.AssetId == a.Id && u.Kind == "catalog" && u.Os == os))
+            .Select(a => AssetMeta(a, os, Base(ctx))).ToList();
     }
     await ctx.Response.WriteAsJsonAsync(list);
 });
