@@ -44,35 +44,40 @@ namespace UnityEngine.AddressableAssets
         public static AsyncOperationHandle<IResourceLocator> LoadContentCatalogAsync(string catalogPath, string providerSuffix = null)
         {
             var op = new AsyncOp<IResourceLocator>();
-            if (catalogPath.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || catalogPath.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
+            Fetch(catalogPath, data => AddCatalog(op, System.Text.Encoding.UTF8.GetString(data).TrimStart('\uFEFF'), catalogPath),
+                e => op.Fail(new Exception("Unable to load content catalog " + catalogPath + ": " + e.Message)));
+            return new AsyncOperationHandle<IResourceLocator>(op);
+        }
+
+        // The bytes at a local path, a file:// URL or an http(s) URL (requested as Addressables requests, through
+        // WebRequestOverride).
+        static void Fetch(string path, Action<byte[]> done, Action<Exception> fail)
+        {
+            if (path.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || path.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
             {
-                var request = UnityWebRequest.Get(catalogPath);
+                var request = UnityWebRequest.Get(path);
                 WebRequestOverride?.Invoke(request);
                 request.SendWebRequest().completed += _ =>
                 {
                     if (request.result != UnityWebRequest.Result.Success)
-                        op.Fail(new Exception("Unable to load content catalog " + catalogPath + ": " + request.error));
+                        fail(new Exception(request.error));
                     else
-                        AddCatalog(op, request.downloadHandler.text, catalogPath);
+                        done(request.downloadHandler.data);
                     request.Dispose();
                 };
+                return;
             }
-            else
+            byte[] data;
+            try
             {
-                string text = null;
-                try
-                {
-                    var path = catalogPath.StartsWith("file:", StringComparison.OrdinalIgnoreCase) ? new Uri(catalogPath).LocalPath : catalogPath;
-                    text = File.ReadAllText(path);
-                }
-                catch (Exception e)
-                {
-                    op.Fail(e);
-                }
-                if (text != null)
-                    AddCatalog(op, text, catalogPath);
+                data = File.ReadAllBytes(path.StartsWith("file:", StringComparison.OrdinalIgnoreCase) ? new Uri(path).LocalPath : path);
             }
-            return new AsyncOperationHandle<IResourceLocator>(op);
+            catch (Exception e)
+            {
+                fail(e);
+                return;
+            }
+            done(data);
         }
 
         static void AddCatalog(AsyncOp<IResourceLocator> op, string json, string catalogPath)
@@ -84,7 +89,7 @@ namespace UnityEngine.AddressableAssets
                 foreach (var entry in catalog.locations)
                 {
                     var type = FindType(entry.resourceType);
-                    var location = new ResourceLocationBase(entry.primaryKey, entry.internalId,
+                    var location = new ResourceLocationBase(entry.primaryKey, Beside(catalogPath, entry.internalId),
                         entry.providerId ?? "UnityEngine.ResourceManagement.ResourceProviders.BundledAssetProvider", type);
                     locator.Add(entry.primaryKey, location);
                     foreach (var key in entry.keys ?? new List<string>())
@@ -98,6 +103,15 @@ namespace UnityEngine.AddressableAssets
             {
                 op.Fail(e);
             }
+        }
+
+        // A relative internalId names a file of the build, beside the catalog (a build's files are served with it).
+        static string Beside(string catalogPath, string id)
+        {
+            if (string.IsNullOrEmpty(id) || Uri.TryCreate(id, UriKind.Absolute, out _))
+                return id;
+            return Uri.TryCreate(catalogPath, UriKind.Absolute, out var catalog) ? new Uri(catalog, id).AbsoluteUri
+                : Path.Combine(Path.GetDirectoryName(Path.GetFullPath(catalogPath)), id);
         }
 
         static Type FindType(string name)
@@ -137,39 +151,59 @@ namespace UnityEngine.AddressableAssets
             return new AsyncOperationHandle<IList<IResourceLocation>>(op);
         }
 
-        // Plain load, one asset per location: a GameObject is an empty object named after the primary key, kept out of
-        // scene unloads; a ScriptableObject is a fresh instance of the location's type. Other types fail.
+        // Host-side (not Addressables API): builds a prefab from the text of its bundle (name, text), kept out of the
+        // scenes; the start sets it. Without it a prefab loads as an empty object.
+        public static Func<string, string, GameObject> PrefabBuilder { get; set; }
+
+        // One asset per location, loaded once: a GameObject is the prefab its bundle (the file internalId names) describes
+        // (see PrefabBuilder), named after the primary key; a Texture2D is the image in that file; a ScriptableObject is a
+        // fresh instance of the location's type. Other types fail.
         public static AsyncOperationHandle<TObject> LoadAssetAsync<TObject>(IResourceLocation location)
         {
             var op = new AsyncOp<TObject>();
-            try
-            {
-                if (!loaded.TryGetValue(location, out var asset) || asset == null)
-                {
-                    var type = typeof(TObject).IsAssignableFrom(location.ResourceType) ? location.ResourceType : typeof(TObject);
-                    if (type == typeof(GameObject))
-                    {
-                        asset = new GameObject(location.PrimaryKey);
-                        Object.DontDestroyOnLoad(asset);
-                    }
-                    else if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
-                    {
-                        asset = ScriptableObject.CreateInstance(type);
-                        asset.name = location.PrimaryKey;
-                    }
-                    else
-                    {
-                        throw new Exception("Unable to load asset of type " + typeof(TObject) + " from location " + location.InternalId);
-                    }
-                    loaded[location] = asset;
-                }
+            var type = typeof(TObject).IsAssignableFrom(location.ResourceType) ? location.ResourceType : typeof(TObject);
+            if (loaded.TryGetValue(location, out var asset) && asset != null)
                 op.Complete((TObject)(object)asset);
-            }
-            catch (Exception e)
-            {
-                op.Fail(e);
-            }
+            else if (type == typeof(GameObject) || type == typeof(Texture2D))
+                Fetch(location.InternalId, data =>
+                {
+                    try
+                    {
+                        Loaded(op, location, type == typeof(Texture2D) ? Texture(data) : Prefab(location.PrimaryKey, data));
+                    }
+                    catch (Exception e)
+                    {
+                        op.Fail(e);
+                    }
+                }, op.Fail);
+            else if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
+                Loaded(op, location, ScriptableObject.CreateInstance(type));
+            else
+                op.Fail(new Exception("Unable to load asset of type " + typeof(TObject) + " from location " + location.InternalId));
             return new AsyncOperationHandle<TObject>(op);
+        }
+
+        static void Loaded<TObject>(AsyncOp<TObject> op, IResourceLocation location, Object asset)
+        {
+            asset.name = location.PrimaryKey;
+            loaded[location] = asset;
+            op.Complete((TObject)(object)asset);
+        }
+
+        static Texture2D Texture(byte[] data)
+        {
+            var texture = new Texture2D(2, 2);
+            texture.LoadImage(data);
+            return texture;
+        }
+
+        static GameObject Prefab(string name, byte[] data)
+        {
+            if (PrefabBuilder != null)
+                return PrefabBuilder(name, System.Text.Encoding.UTF8.GetString(data));
+            var prefab = new GameObject(name);
+            Object.DontDestroyOnLoad(prefab);
+            return prefab;
         }
 
         class CatalogData

@@ -2,12 +2,13 @@
 // Compiled with the project, not in Stubs.csproj: it uses IEnhancedScrollerDelegate and the delegates that live in the project's EnhancedUI folder.
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace EnhancedUI.EnhancedScroller
 {
     [RequireComponent(typeof(RectTransform))]
-    public class EnhancedScroller : MonoBehaviour
+    public class EnhancedScroller : MonoBehaviour, IScrollHandler
     {
         public enum ScrollDirectionEnum
         {
@@ -93,6 +94,14 @@ namespace EnhancedUI.EnhancedScroller
             this.scrollPosition = Mathf.Clamp(scrollPosition, 0f, ScrollSize);
             Container.anchoredPosition = Vertical ? new Vector2(0f, this.scrollPosition) : new Vector2(-this.scrollPosition, 0f);
             RefreshActive();
+        }
+
+        // The mouse wheel, as its ScrollRect takes it: the content moves back by the larger part of the delta (a unit
+        // a unit; y > 0 towards the start).
+        public void OnScroll(PointerEventData eventData)
+        {
+            var delta = eventData.scrollDelta;
+            SetScrollPositionImmediately(scrollPosition - (Mathf.Abs(delta.x) > Mathf.Abs(delta.y) ? delta.x : delta.y));
         }
 
         // Immediate jump: the cell's start goes to the top (left) of the view, as far as the content allows.

@@ -43,6 +43,7 @@ public sealed class Player : IDisposable
         { "ProjectListView.cellViewPrefab", new[] { "ProjectListSectionView", "HorizontalLayoutGroup" } },
         { "ProjectListSectionView.toProjectButtonPrefab", new[] { "ToProjectButton" } },
         { "POVListView.assetsInfoCellViewPrefab", new[] { "POVListCellView" } },
+        { "InventoryView.assetsInfoCellViewPrefab", new[] { "AssetInfoCellView" } },
         { "MyProjectListView.cellViewPrefab", new[] { "MyProjectListCell" } },
         { "ToolBarView.startPointButton", new[] { "ToggleButton" } },
         { "ToolBarView.showAutoPlayViewButton", new[] { "ToggleButton" } },
@@ -140,6 +141,7 @@ public sealed class Player : IDisposable
     {
         Out = output ?? Console.Out;
         SceneManager.OnBuildScene = name => built = Build(name);
+        UnityEngine.AddressableAssets.Addressables.PrefabBuilder = Bundle;
         Application.logMessageReceived += OnLog;
         Settings(Path.Combine(AppContext.BaseDirectory, "settings.json"));
     }
@@ -161,6 +163,7 @@ public sealed class Player : IDisposable
     public void Dispose()
     {
         SceneManager.OnBuildScene = null;
+        UnityEngine.AddressableAssets.Addressables.PrefabBuilder = null;
         Application.logMessageReceived -= OnLog;
     }
 
@@ -210,8 +213,9 @@ public sealed class Player : IDisposable
                 case "show": Out.Write(Show(arg)); break;
                 case "scene": Load(arg); break;
                 case "login": Login(arg); break;
+                case "scroll": Scroll(arg); break;
                 case "quit": return false;
-                default: Out.WriteLine("commands: click <path> [@<x>,<y> | @<path>] | type <path> <text> | key <KeyCode>[+<KeyCode>] | frames <n> | show [path] | scene <name> | login <user> | quit"); break;
+                default: Out.WriteLine("commands: click <path> [@<x>,<y> | @<path>] | type <path> <text> | key <KeyCode>[+<KeyCode>] | frames <n> | show [path] | scene <name> | login <user> | scroll <path> <amount> | quit"); break;
             }
         }
         catch (Exception e)
@@ -505,15 +509,54 @@ public sealed class Player : IDisposable
     static Object Set(string key, string entry, Object made, Object owner)
     {
         foreach (var setting in (Members.GetValueOrDefault(key) ?? new string[0]).Concat(entry.Length > 0 ? Members.GetValueOrDefault(key + entry) ?? new string[0] : new string[0]))
-        {
-            var at = setting.IndexOf('=');
-            var path = setting.Substring(0, at).Split('.');
-            object target = made;
-            for (int i = 0; i < path.Length - 1; i++)
-                target = Member(target, path[i], null, owner);
-            Member(target, path[path.Length - 1], setting.Substring(at + 1), owner);
-        }
+            Apply(setting, made, owner);
         return made;
+    }
+
+    // "member=value" set on the object, the member a path from it.
+    static void Apply(string setting, Object made, Object owner)
+    {
+        var at = setting.IndexOf('=');
+        var path = setting.Substring(0, at).Split('.');
+        object target = made;
+        for (int i = 0; i < path.Length - 1; i++)
+            target = Member(target, path[i], null, owner);
+        Member(target, path[path.Length - 1], setting.Substring(at + 1), owner);
+    }
+
+    // A prefab from the text of its bundle (the Addressables stand-in's PrefabBuilder), kept with the scene's prefabs.
+    // A line an object or a setting: "path: A+B" an object at that path from the root (the first line's object) holding
+    // A and B, "path: member=value" a member set on it as in Members; '#' starts a comment. Then each component's empty
+    // references are filled as its prefab would hold them.
+    GameObject Bundle(string name, string text)
+    {
+        var objects = new Dictionary<string, GameObject>();
+        foreach (var line in text.Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#")))
+        {
+            var at = line.IndexOf(": ", StringComparison.Ordinal);
+            if (at < 0)
+                throw new FormatException("a bundle line is \"<path>: <classes or member=value>\": " + line);
+            var path = line.Substring(0, at);
+            var parent = path.LastIndexOf('/');
+            if (!objects.TryGetValue(path, out var go))
+            {
+                if (parent < 0 && objects.Count > 0)
+                    throw new FormatException("a bundle holds one root: " + line);
+                objects[path] = go = NewObject(path.Substring(parent + 1), parent < 0 ? PrefabRoot : objects[path.Substring(0, parent)].transform, false);
+            }
+            var item = line.Substring(at + 2).Trim();
+            if (item.Contains('='))
+                Apply(item, go, go);
+            else
+            {
+                foreach (var type in item.Split('+').Select(n => FindType(n) ?? throw new FormatException("class " + n + " is not in the build")))
+                    go.AddComponent(type);
+            }
+        }
+        var root = objects.Values.First();
+        foreach (var c in root.GetComponentsInChildren<Component>(true))
+            Fill(c, true, 1);
+        return root;
     }
 
     // A field or property of target, else the component of its object of that class; with a value, set to it.
@@ -551,6 +594,8 @@ public sealed class Player : IDisposable
         if (type == typeof(bool))
             return bool.Parse(text);
         var v = text.Split(' ').Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+        if (type == typeof(Vector2))
+            return new Vector2(v[0], v[1]);
         if (type == typeof(Bounds))
             return new Bounds(new Vector3(v[0], v[1], v[2]), new Vector3(v[3], v[4], v[5]));
         if (type == typeof(Mesh))
@@ -675,6 +720,18 @@ public sealed class Player : IDisposable
         Settle();
     }
 
+    // The mouse wheel turned over the object: "path amount", the scroll delta (negative moves a list down, a unit a unit).
+    public bool Scroll(string arg)
+    {
+        var at = arg.LastIndexOf(' ');
+        var go = Shown(arg.Substring(0, at));
+        if (go == null)
+            return false;
+        EventSystem.Scroll(go, new Vector2(0, float.Parse(arg.Substring(at + 1), System.Globalization.CultureInfo.InvariantCulture)));
+        Settle();
+        return true;
+    }
+
     // Completes the sign-in stand-in's browser login as the user.
     public void Login(string user)
     {
@@ -700,6 +757,9 @@ public sealed class Player : IDisposable
         {
             if (TextOf(c.GetType())?.GetValue(c) is string s && s.Length > 0)
                 text.Append(" \"").Append(s.Replace("\n", "\\n")).Append('"');
+            // An image that isn't a blank placeholder: its size.
+            if (c is Image image && image.sprite != null && image.sprite.texture != Texture2D.whiteTexture)
+                text.Append(" [image ").Append(image.sprite.texture.width).Append('x').Append(image.sprite.texture.height).Append(']');
         }
         text.AppendLine();
         foreach (Transform child in go.transform)

@@ -243,6 +243,20 @@ namespace UnityEngine.EventSystems
             data.pointerDrag = null;
         }
 
+        // The mouse wheel turned by delta over the object (y > 0 away from the user): a scroll event to the first
+        // handler up its hierarchy.
+        public static void Scroll(GameObject over, Vector2 delta)
+        {
+            var data = pointer;
+            data.position = over.transform.position;
+            Input.SetMousePosition(data.position);
+            Input.SetMouseScroll(delta.y);
+            SetPointerOver(data, over);
+            data.scrollDelta = delta;
+            ExecuteEvents.ExecuteHierarchy(over, data, ExecuteEvents.scrollHandler);
+            data.scrollDelta = Vector2.zero;
+        }
+
         // Moves the pointer off every object (exit events), as when the mouse leaves the UI.
         public static void PointerExit()
         {

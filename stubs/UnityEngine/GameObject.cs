@@ -266,6 +266,16 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            // Unity's serializer gives an empty list or array to a serialized field that holds none.
+            for (var t = type; t != typeof(ScriptableObject); t = t.BaseType)
+            {
+                foreach (var f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                {
+                    bool list = f.FieldType.IsArray || f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>);
+                    if (list && f.GetValue(so) == null && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
+                        f.SetValue(so, f.FieldType.IsArray ? Array.CreateInstance(f.FieldType.GetElementType(), 0) : Activator.CreateInstance(f.FieldType));
+                }
+            }
             var data = System.IO.Path.Combine(AppContext.BaseDirectory, "Assets", type.Name + ".json");
             if (System.IO.File.Exists(data))
                 JsonUtility.FromJsonOverwrite(System.IO.File.ReadAllText(data), so);
