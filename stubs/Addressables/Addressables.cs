@@ -40,6 +40,13 @@ namespace UnityEngine.AddressableAssets
             set => resourceManager.WebRequestOverride = value;
         }
 
+        // A new run: no catalog loaded, no asset kept.
+        internal static void Reset()
+        {
+            locators.Clear();
+            loaded.Clear();
+        }
+
         // Reads a catalog from a local path, a file:// URL or an http(s) URL, and adds its locator to those searched.
         public static AsyncOperationHandle<IResourceLocator> LoadContentCatalogAsync(string catalogPath, string providerSuffix = null)
         {

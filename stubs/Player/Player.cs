@@ -44,6 +44,7 @@ public sealed class Player : IDisposable
         { "ProjectListSectionView.toProjectButtonPrefab", new[] { "ToProjectButton" } },
         { "POVListView.assetsInfoCellViewPrefab", new[] { "POVListCellView" } },
         { "InventoryView.assetsInfoCellViewPrefab", new[] { "AssetInfoCellView" } },
+        { "AssetDecoratorSO.imageExporter", new[] { "ImageExporter" } },
         { "MyProjectListView.cellViewPrefab", new[] { "MyProjectListCell" } },
         { "ToolBarView.startPointButton", new[] { "ToggleButton" } },
         { "ToolBarView.showAutoPlayViewButton", new[] { "ToggleButton" } },
@@ -526,8 +527,9 @@ public sealed class Player : IDisposable
 
     // A prefab from the text of its bundle (the Addressables stand-in's PrefabBuilder), kept with the scene's prefabs.
     // A line an object or a setting: "path: A+B" an object at that path from the root (the first line's object) holding
-    // A and B, "path: member=value" a member set on it as in Members; '#' starts a comment. Then each component's empty
-    // references are filled as its prefab would hold them.
+    // A and B, "path: member=value" a member set on it as in Members ("@path" there is another object of the prefab, or
+    // its component of the member's type); '#' starts a comment. Then each component's empty references are filled as
+    // its prefab would hold them.
     GameObject Bundle(string name, string text)
     {
         var objects = new Dictionary<string, GameObject>();
@@ -546,7 +548,7 @@ public sealed class Player : IDisposable
             }
             var item = line.Substring(at + 2).Trim();
             if (item.Contains('='))
-                Apply(item, go, go);
+                Apply(item, go, objects.Values.First());
             else
             {
                 foreach (var type in item.Split('+').Select(n => FindType(n) ?? throw new FormatException("class " + n + " is not in the build")))
@@ -577,10 +579,16 @@ public sealed class Player : IDisposable
         return v;
     }
 
-    // Scene text as the member's type: "@field" is the owner's field; a number or a layer name for an int, layer names
+    // Scene text as the member's type: "@field" is the owner's field (in a bundle, "@path" the object at that path); a number or a layer name for an int, layer names
     // for a mask, a name for a blank material, "x y z" for a vector, "centre size" for bounds, a box's size for a mesh.
     static object Parse(string text, Type type, Object owner)
     {
+        if (text.StartsWith("@") && owner is GameObject root)
+        {
+            var at = text.IndexOf('/');
+            var part = at < 0 ? root.transform : root.transform.Find(text.Substring(at + 1));
+            return type == typeof(GameObject) ? part.gameObject : (object)part.GetComponent(type);
+        }
         if (text.StartsWith("@"))
             return owner.GetType().GetField(text.Substring(1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(owner);
         if (type == typeof(string))

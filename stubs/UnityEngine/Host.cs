@@ -131,6 +131,7 @@ namespace UnityEngine
             Input.Reset();
             Screen.Reset();
             SceneManager.Reset();
+            AddressableAssets.Addressables.Reset();
         }
 
         static void Raise(Action hooks)
