@@ -158,9 +158,9 @@ namespace UnityEngine.AddressableAssets
             return new AsyncOperationHandle<IList<IResourceLocation>>(op);
         }
 
-        // Host-side (not Addressables API): builds a prefab from the text of its bundle (name, text), kept out of the
-        // scenes; the start sets it. Without it a prefab loads as an empty object.
-        public static Func<string, string, GameObject> PrefabBuilder { get; set; }
+        // Host-side (not Addressables API): builds a prefab from the text of its bundle, kept out of the scenes; the start
+        // sets it. Without it a prefab loads as an empty object.
+        public static Func<string, GameObject> PrefabBuilder { get; set; }
 
         // One asset per location, loaded once: a GameObject is the prefab its bundle (the file internalId names) describes
         // (see PrefabBuilder), named after the primary key; a Texture2D is the image in that file; a ScriptableObject is a
@@ -176,7 +176,7 @@ namespace UnityEngine.AddressableAssets
                 {
                     try
                     {
-                        Loaded(op, location, type == typeof(Texture2D) ? Texture(data) : Prefab(location.PrimaryKey, data));
+                        Loaded(op, location, type == typeof(Texture2D) ? Texture(data) : Prefab(data));
                     }
                     catch (Exception e)
                     {
@@ -204,11 +204,11 @@ namespace UnityEngine.AddressableAssets
             return texture;
         }
 
-        static GameObject Prefab(string name, byte[] data)
+        static GameObject Prefab(byte[] data)
         {
             if (PrefabBuilder != null)
-                return PrefabBuilder(name, System.Text.Encoding.UTF8.GetString(data));
-            var prefab = new GameObject(name);
+                return PrefabBuilder(System.Text.Encoding.UTF8.GetString(data));
+            var prefab = new GameObject();
             Object.DontDestroyOnLoad(prefab);
             return prefab;
         }

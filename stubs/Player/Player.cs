@@ -528,11 +528,12 @@ public sealed class Player : IDisposable
     // A prefab from the text of its bundle (the Addressables stand-in's PrefabBuilder), kept with the scene's prefabs.
     // A line an object or a setting: "path: A+B" an object at that path from the root (the first line's object) holding
     // A and B, "path: member=value" a member set on it as in Members ("@path" there is another object of the prefab, or
-    // its component of the member's type); '#' starts a comment. Then each component's empty references are filled as
-    // its prefab would hold them.
-    GameObject Bundle(string name, string text)
+    // its component of the member's type); a line starting with '#' is a comment. Then each component's empty references
+    // are filled as its prefab would hold them.
+    GameObject Bundle(string text)
     {
         var objects = new Dictionary<string, GameObject>();
+        GameObject root = null;
         foreach (var line in text.Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#")))
         {
             var at = line.IndexOf(": ", StringComparison.Ordinal);
@@ -542,20 +543,20 @@ public sealed class Player : IDisposable
             var parent = path.LastIndexOf('/');
             if (!objects.TryGetValue(path, out var go))
             {
-                if (parent < 0 && objects.Count > 0)
+                if (parent < 0 && root != null)
                     throw new FormatException("a bundle holds one root: " + line);
                 objects[path] = go = NewObject(path.Substring(parent + 1), parent < 0 ? PrefabRoot : objects[path.Substring(0, parent)].transform, false);
+                root = root ?? go;
             }
             var item = line.Substring(at + 2).Trim();
             if (item.Contains('='))
-                Apply(item, go, objects.Values.First());
+                Apply(item, go, root);
             else
             {
                 foreach (var type in item.Split('+').Select(n => FindType(n) ?? throw new FormatException("class " + n + " is not in the build")))
                     go.AddComponent(type);
             }
         }
-        var root = objects.Values.First();
         foreach (var c in root.GetComponentsInChildren<Component>(true))
             Fill(c, true, 1);
         return root;
@@ -579,8 +580,9 @@ public sealed class Player : IDisposable
         return v;
     }
 
-    // Scene text as the member's type: "@field" is the owner's field (in a bundle, "@path" the object at that path); a number or a layer name for an int, layer names
-    // for a mask, a name for a blank material, "x y z" for a vector, "centre size" for bounds, a box's size for a mesh.
+    // Scene text as the member's type: "@field" is the owner's field (in a bundle, "@path" the object at that path); a
+    // number or a layer name for an int, layer names for a mask, a name for a blank material, "x y z" for a vector ("x y"
+    // for a Vector2), "centre size" for bounds, a box's size for a mesh.
     static object Parse(string text, Type type, Object owner)
     {
         if (text.StartsWith("@") && owner is GameObject root)
