@@ -6,7 +6,7 @@
 //   tool scene that the Player builds (its showUploadReadyResourceButton, then uploadAllResourceButton).
 // - OpenStudio(player): ProjectLoadScene as a first run shows it (quick guide closed), a new project on the first
 //   place, until XRStudioScene has loaded (toolbox rows and their thumbnails included).
-// StudioScene.Open(builds) does both, and its Place(name) clicks the toolbox row of that name.
+// StudioScene.Open(builds) does both; its Row(name) turns the list with the wheel to that row, Place(name) clicks it.
 using System;
 using System.IO;
 using System.Linq;
