@@ -43,6 +43,8 @@ public sealed class Player : IDisposable
         { "ProjectListView.cellViewPrefab", new[] { "ProjectListSectionView", "HorizontalLayoutGroup" } },
         { "ProjectListSectionView.toProjectButtonPrefab", new[] { "ToProjectButton" } },
         { "POVListView.assetsInfoCellViewPrefab", new[] { "POVListCellView" } },
+        { "InventoryView.assetsInfoCellViewPrefab", new[] { "AssetInfoCellView" } },
+        { "AssetDecoratorSO.imageExporter", new[] { "ImageExporter" } },
         { "MyProjectListView.cellViewPrefab", new[] { "MyProjectListCell" } },
         { "ToolBarView.startPointButton", new[] { "ToggleButton" } },
         { "ToolBarView.showAutoPlayViewButton", new[] { "ToggleButton" } },
@@ -146,6 +148,7 @@ public sealed class Player : IDisposable
         Out = output ?? Console.Out;
         SceneManager.OnBuildScene = name => built = Build(name);
         SceneManager.InBuild = Scenes.ContainsKey;
+        UnityEngine.AddressableAssets.Addressables.PrefabBuilder = Bundle;
         Application.logMessageReceived += OnLog;
         Settings(Path.Combine(AppContext.BaseDirectory, "settings.json"));
     }
@@ -168,6 +171,7 @@ public sealed class Player : IDisposable
     {
         SceneManager.OnBuildScene = null;
         SceneManager.InBuild = null;
+        UnityEngine.AddressableAssets.Addressables.PrefabBuilder = null;
         Application.logMessageReceived -= OnLog;
     }
 
@@ -221,8 +225,9 @@ public sealed class Player : IDisposable
                 case "scene": Load(arg); break;
                 case "login": Login(arg); break;
                 case "pick": Crosstales.FB.FileBrowser.NextSelection.Enqueue((arg ?? "").Split('|', StringSplitOptions.RemoveEmptyEntries)); break;
+                case "scroll": Scroll(arg); break;
                 case "quit": return false;
-                default: Out.WriteLine("commands: click <path> [@<x>,<y> | @<path>] [x<n>] | rclick <path> [@...] | pick [<file>[|<file>...]] | type <path> <text> | key <KeyCode>[+<KeyCode>] | frames <n> | show [path] | scene <name> | login <user> | quit"); break;
+                default: Out.WriteLine("commands: click <path> [@<x>,<y> | @<path>] [x<n>] | rclick <path> [@...] | pick [<file>[|<file>...]] | scroll <path> <amount> | type <path> <text> | key <KeyCode>[+<KeyCode>] | frames <n> | show [path] | scene <name> | login <user> | quit"); break;
             }
         }
         catch (Exception e)
@@ -516,15 +521,56 @@ public sealed class Player : IDisposable
     static Object Set(string key, string entry, Object made, Object owner)
     {
         foreach (var setting in (Members.GetValueOrDefault(key) ?? new string[0]).Concat(entry.Length > 0 ? Members.GetValueOrDefault(key + entry) ?? new string[0] : new string[0]))
-        {
-            var at = setting.IndexOf('=');
-            var path = setting.Substring(0, at).Split('.');
-            object target = made;
-            for (int i = 0; i < path.Length - 1; i++)
-                target = Member(target, path[i], null, owner);
-            Member(target, path[path.Length - 1], setting.Substring(at + 1), owner);
-        }
+            Apply(setting, made, owner);
         return made;
+    }
+
+    // "member=value" set on the object, the member a path from it.
+    static void Apply(string setting, Object made, Object owner)
+    {
+        var at = setting.IndexOf('=');
+        var path = setting.Substring(0, at).Split('.');
+        object target = made;
+        for (int i = 0; i < path.Length - 1; i++)
+            target = Member(target, path[i], null, owner);
+        Member(target, path[path.Length - 1], setting.Substring(at + 1), owner);
+    }
+
+    // A prefab from the text of its bundle (the Addressables stand-in's PrefabBuilder), kept with the scene's prefabs.
+    // A line an object or a setting: "path: A+B" an object at that path from the root (the first line's object) holding
+    // A and B, "path: member=value" a member set on it as in Members ("@path" there is another object of the prefab, or
+    // its component of the member's type); a line starting with '#' is a comment. Then each component's empty references
+    // are filled as its prefab would hold them.
+    GameObject Bundle(string text)
+    {
+        var objects = new Dictionary<string, GameObject>();
+        GameObject root = null;
+        foreach (var line in text.Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#")))
+        {
+            var at = line.IndexOf(": ", StringComparison.Ordinal);
+            if (at < 0)
+                throw new FormatException("a bundle line is \"<path>: <classes or member=value>\": " + line);
+            var path = line.Substring(0, at);
+            var parent = path.LastIndexOf('/');
+            if (!objects.TryGetValue(path, out var go))
+            {
+                if (parent < 0 && root != null)
+                    throw new FormatException("a bundle holds one root: " + line);
+                objects[path] = go = NewObject(path.Substring(parent + 1), parent < 0 ? PrefabRoot : objects[path.Substring(0, parent)].transform, false);
+                root = root ?? go;
+            }
+            var item = line.Substring(at + 2).Trim();
+            if (item.Contains('='))
+                Apply(item, go, root);
+            else
+            {
+                foreach (var type in item.Split('+').Select(n => FindType(n) ?? throw new FormatException("class " + n + " is not in the build")))
+                    go.AddComponent(type);
+            }
+        }
+        foreach (var c in root.GetComponentsInChildren<Component>(true))
+            Fill(c, true, 1);
+        return root;
     }
 
     // A field or property of target, else the component of its object of that class; with a value, set to it.
@@ -545,10 +591,17 @@ public sealed class Player : IDisposable
         return v;
     }
 
-    // Scene text as the member's type: "@field" is the owner's field; a number or a layer name for an int, layer names
-    // for a mask, a name for a blank material, "x y z" for a vector, "centre size" for bounds, a box's size for a mesh.
+    // Scene text as the member's type: "@field" is the owner's field (in a bundle, "@path" the object at that path); a
+    // number or a layer name for an int, layer names for a mask, a name for a blank material, "x y z" for a vector ("x y"
+    // for a Vector2), "centre size" for bounds, a box's size for a mesh.
     static object Parse(string text, Type type, Object owner)
     {
+        if (text.StartsWith("@") && owner is GameObject root)
+        {
+            var at = text.IndexOf('/');
+            var part = at < 0 ? root.transform : root.transform.Find(text.Substring(at + 1));
+            return type == typeof(GameObject) ? part.gameObject : (object)part.GetComponent(type);
+        }
         if (text.StartsWith("@"))
             return owner.GetType().GetField(text.Substring(1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(owner);
         if (type == typeof(string))
@@ -562,6 +615,8 @@ public sealed class Player : IDisposable
         if (type == typeof(bool))
             return bool.Parse(text);
         var v = text.Split(' ').Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+        if (type == typeof(Vector2))
+            return new Vector2(v[0], v[1]);
         if (type == typeof(Bounds))
             return new Bounds(new Vector3(v[0], v[1], v[2]), new Vector3(v[3], v[4], v[5]));
         if (type == typeof(Mesh))
@@ -691,6 +746,18 @@ public sealed class Player : IDisposable
         foreach (var k in codes.Reverse())
             Input.SetKey(k, false);
         Settle();
+    }
+
+    // The mouse wheel turned over the object: "path amount", the scroll delta (negative moves a list down, a unit a unit).
+    public bool Scroll(string arg)
+    {
+        var at = arg.LastIndexOf(' ');
+        var go = Shown(arg.Substring(0, at));
+        if (go == null)
+            return false;
+        EventSystem.Scroll(go, new Vector2(0, float.Parse(arg.Substring(at + 1), System.Globalization.CultureInfo.InvariantCulture)));
+        Settle();
+        return true;
     }
 
     // Completes the sign-in stand-in's browser login as the user.

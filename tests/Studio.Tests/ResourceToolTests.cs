@@ -43,9 +43,9 @@ namespace Studio.Tests
             // The waiting folder the scene names, laid out as <main>/<sub>/<name>/<os>/ with an Addressables build.
             var builds = Path.Combine(Dir, "WaitingUploadResource");
             var build = Directory.CreateDirectory(Path.Combine(builds, "3Dasset", "furniture", item, Os)).FullName;
-            File.WriteAllText(Path.Combine(build, "catalog_1.json"), "{\"locations\":[{\"primaryKey\":\"" + item + "\",\"resourceType\":\"UnityEngine.GameObject\"}]}");
+            File.WriteAllText(Path.Combine(build, "catalog_1.json"), "{\"locations\":[{\"primaryKey\":\"" + item + "\",\"internalId\":\"chair.bundle\",\"resourceType\":\"UnityEngine.GameObject\"}]}");
             File.WriteAllText(Path.Combine(build, "catalog_1.hash"), "abc");
-            File.WriteAllBytes(Path.Combine(build, "chair.bundle"), new byte[3000]);
+            File.WriteAllText(Path.Combine(build, "chair.bundle"), item + ": MeshRenderer");
             File.WriteAllText(Path.Combine(build, "chair.bundle.meta"), "guid: 1");
             Player.Values[BuildsField] = builds;
 
