@@ -928,9 +928,8 @@ public class MakeAutoPlayView : InjectorBehaviour, IEnhancedScrollerDelegate
             Directory.CreateDirectory(tempFolderPath);
         }
 
-        // The file name uses frameCount after AddFrame, so the first frame gets suffix 1. After a
-        // deletion, a new frame can overwrite an existing file name.
-        var tempFileName = $"autoPlayFrame_thumbnial_{viewModel.frameCount}";
+        // The file name takes a new GUID, so a frame added after a deletion keeps its own file.
+        var tempFileName = $"autoPlayFrame_thumbnial_{Guid.NewGuid()}";
         tempFolderPath = Path.Combine(tempFolderPath, tempFileName + ".png");
         await File.WriteAllBytesAsync(tempFolderPath, bytes);
         playFrame.SetThumbnailLocalPath(tempFolderPath);

@@ -122,7 +122,7 @@ public class MakeAutoPlayViewModel : Injector
 
     /// <summary>
     /// A stop inserted at position 0 becomes the jump-in start; any other position animates.
-    /// Indexes of stops after the insertion point are not renumbered here.
+    /// The stops after the insertion point move up one index.
     /// </summary>
     public void InsertFrame(int index, AutoPlayFrame autoPlayFrame)
     {
@@ -132,6 +132,10 @@ public class MakeAutoPlayViewModel : Injector
         autoPlayFrame.ChangeIndex(index);
 
         OnChangePlayFrames.Value.Insert(index, autoPlayFrame);
+        for (int i = index + 1; i < frameCount; i++)
+        {
+            OnChangePlayFrames.Value[i].ChangeIndex(i);
+        }
         OnChangePlayFrames.SetValueAndForceNotify(OnChangePlayFrames.Value);
     }
 
@@ -260,6 +264,14 @@ public class MakeAutoPlayViewModel : Injector
                 OnChangePlayFrames.Value[i - 1] = temp;
                 OnChangePlayFrames.Value[i].ChangeIndex(i);
             }
+        }
+
+        // A swap that changes the first stop makes the new one the jump-in start, and the one it
+        // displaced animates, as InsertFrame gives them.
+        if (index == 0 || targetIndex == 0)
+        {
+            OnChangePlayFrames.Value[0].ChangeAutoPlayFrameTransitionMode(AutoPlayFrameTransitionMode.MoveInstant);
+            OnChangePlayFrames.Value[index == 0 ? targetIndex : 1].ChangeAutoPlayFrameTransitionMode(AutoPlayFrameTransitionMode.MoveAnimation);
         }
 
         OnChangePlayFrames.SetValueAndForceNotify(OnChangePlayFrames.Value);

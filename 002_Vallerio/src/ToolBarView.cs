@@ -185,6 +185,7 @@ public class ToolBarView : InjectorBehaviour
     public void ResetStartPointButton()
     {
         startPointToggleButton.IsOn.OnNext(false);
+        OnClickSetStartPointButton?.Invoke(startPointToggleButton.IsOn.Value);
     }
 
     /// <summary>

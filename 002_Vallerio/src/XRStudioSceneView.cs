@@ -891,6 +891,12 @@ public class XRStudioSceneView : InjectorBehaviour,
 			);
 		}
 		
+		spaceLayerPreference.SetStartPosition(
+			currentSpaceLayerPreferencePreference.startPOVName, 
+			currentSpaceLayerPreferencePreference.startPosition, 
+			currentSpaceLayerPreferencePreference.startRotation
+		);
+
 		// A "save as" copy gets a new GUID and has its published info cleared, so it does not
 		// point at the source project's published space.
 		spaceLayerPreference.ClearPublishedInfo();

@@ -21,7 +21,7 @@ public class XRStudioSceneViewModel : Injector
     public bool isSetFirstStartPovIndex { get; private set; }
     public bool hasPOVControllers => this.povControllers.Count != 0;
 
-    private const string historyDateFormat = "yyyyMMddHHmmss";
+    private const string historyDateFormat = "yyyyMMddHHmmssfffffff";
     private const string historyDirectoryName = "history";
     public const int FirstStartPOVIndex = 0;
 
@@ -477,8 +477,8 @@ public class XRStudioSceneViewModel : Injector
     {
         string ext = Path.GetExtension(filePath);
         string wName = Path.GetFileNameWithoutExtension(filePath);
-        // The timestamp is local time in yyyyMMddHHmmss, e.g. 20240102030405_name.xml, so names
-        // sort by time as strings.
+        // The timestamp is local time in yyyyMMddHHmmssfffffff, e.g. 202401020304050000000_name.xml,
+        // so names sort by time as strings.
         string dateTimeNow = utcNow.ToLocalTime().ToString(historyDateFormat);
 
         string fileName = dateTimeNow + "_" + wName + ext;

@@ -21,7 +21,7 @@ public sealed class Player : IDisposable
     public static readonly Dictionary<string, string[]> Scenes = new Dictionary<string, string[]>
     {
         { "ProjectLoadScene", new[] { "ProjectSceneScope", "ProjectLoadSceneView" } },
-        { "XRStudioScene", new[] { "ProjectSceneScope", "XRStudioSceneView", "UniversalStateBroker", "Gizmo+DebugDrawer", "InputBroker", "CameraCaptureComponent", "RecycleBin", "XRStudioController", "MapEventDispatcher", "StudioCameraCanvas", "Camera+SmoothCameraManager" } },
+        { "XRStudioScene", new[] { "ProjectSceneScope", "XRStudioSceneView", "UniversalStateBroker", "Gizmo+DebugDrawer", "InputBroker", "CameraCaptureComponent", "RecycleBin", "XRStudioController", "MapEventDispatcher", "StudioCameraCanvas", "Camera+SmoothCameraManager+SequenceAnimation" } },
         { "PlaceSDKDeinitScene", new[] { "PlaceSDKDeinitScene" } },
         { "StudioSceneView", new[] { "ProjectSceneScope", "StudioSceneView" } },
         { "SceneControllerBehaviour", new[] { "ProjectSceneScope", "SceneControllerBehaviour+SelectedObjectDragDropBehaviour", "UIBehaviour", "UIBehaviour/GridCreatorUI", "UIBehaviour/ObjectListUIBehaviour", "UIBehaviour/GizmoControl", "UIBehaviour/HierarchyUIBehaviour", "ScreenInputTrigger", "GizmoBehaviour+DebugDrawer" } },
@@ -70,6 +70,8 @@ public sealed class Player : IDisposable
         { "StudioView.assetButtonGameObject", new[] { "AssetButtonView", "Image" } },
         { "StudioView.toolBarGameObject", new[] { "ToolBarView" } },
         { "ToolBarView.toolButtons", new[] { "ToolBarButtonView" } },
+        { "MakeAutoPlayView.cellViewPrefab", new[] { "AutoPlayFrameCell", "Image" } },
+        { "AutoPlayFrameCell.eidtorFrameButton", new[] { "Image" } },
     };
 
     // "Class.field" of a string field → the text the scene holds in it (a relative path is taken from the working
@@ -92,11 +94,18 @@ public sealed class Player : IDisposable
     public static readonly Dictionary<string, string[]> Members = new Dictionary<string, string[]>
     {
         { "ScreenInputTrigger", new[] { "layerMaskForRay=Default" } },
+        // The grid scene's controller, where new furniture is made, stands at the world's origin, not at its canvas's centre.
+        { "SceneControllerBehaviour", new[] { "transform.position=0 0 0" } },
         { "ScreenInputTrigger.mainCamera", new[] { "transform.position=5 10 -5", "transform.eulerAngles=45 0 0" } },
         { "GizmoControl.toggles", new[] { "group=@toggleGroup" } },
         { "GizmoControl.toggles 0", new[] { "isOn=true" } },
         { "SceneControllerBehaviour.plane", new[] { "tag=DropArea", "layer=DropArea", "MeshRenderer.sharedMaterial=Grid", "MeshRenderer.localBounds=0 0 0 10 0 10", "MeshCollider.sharedMesh=10 0 10" } },
         { "FurnitureSO.furniturePerfabs", new[] { "MeshRenderer.sharedMaterial=Furniture", "MeshRenderer.localBounds=0 0 0 1 1 1", "MeshCollider.sharedMesh=1 1 1" } },
+        // The frame strip along the screen's bottom edge, the frames' drag surface over its list; a frame's edit button in its corner.
+        { "XRStudioSceneView.makeAutoPlayView", new[] { "transform.anchorMin=0 0", "transform.anchorMax=1 0", "transform.pivot=0.5 0", "transform.sizeDelta=0 213" } },
+        { "MakeAutoPlayView.scroller", new[] { "scrollDirection=Horizontal", "transform.anchorMin=0 0", "transform.anchorMax=1 1", "transform.offsetMin=0 34", "transform.offsetMax=0 -48" } },
+        { "MakeAutoPlayView.draggableComponent", new[] { "transform.anchorMin=0 0", "transform.anchorMax=1 1", "transform.offsetMin=0 34", "transform.offsetMax=0 -48" } },
+        { "AutoPlayFrameCell.eidtorFrameButton", new[] { "transform.anchorMin=1 1", "transform.anchorMax=1 1", "transform.sizeDelta=24 24", "transform.anchoredPosition=-16 -16" } },
     };
 
     // "Class.field" of prefabs whose names don't say so (fields named *Prefab*, under a "Prefab" header, or of an
@@ -113,10 +122,13 @@ public sealed class Player : IDisposable
     };
 
     // "Class.field" of scene objects the scene holds hidden until the code shows them (dialogs).
-    public static readonly HashSet<string> HiddenFields = new HashSet<string> { "ProjectLoadSceneView.createProjectView", "XRStudioSceneView.createProjectView", "XRStudioSceneView.closePopupView", "XRStudioSceneView.uploadProjectView" };
+    public static readonly HashSet<string> HiddenFields = new HashSet<string> { "ProjectLoadSceneView.createProjectView", "XRStudioSceneView.createProjectView", "XRStudioSceneView.closePopupView", "XRStudioSceneView.uploadProjectView", "MakeAutoPlayView.deleteAllPopupView" };
 
     // Stand-in classes a scene holds once, so that fields share them (the project's own classes always are).
-    public static readonly HashSet<string> SharedStandIns = new HashSet<string> { "Camera", "Canvas", "EventSystem", "XRStudioController", "MapEventDispatcher", "StudioCameraCanvas", "SmoothCameraManager" };
+    public static readonly HashSet<string> SharedStandIns = new HashSet<string> { "Camera", "Canvas", "EventSystem", "XRStudioController", "MapEventDispatcher", "StudioCameraCanvas", "SmoothCameraManager", "SequenceAnimation" };
+
+    // "Class.field" of a component field the scene points at the component of that type on the owner's own object.
+    public static readonly HashSet<string> OwnObjectFields = new HashSet<string> { "ToggleButton.button" };
 
     static readonly Dictionary<Type, Type> concrete = new Dictionary<Type, Type>
     {
@@ -204,6 +216,10 @@ public sealed class Player : IDisposable
             {
                 case "": break;
                 case "click": Click(arg); break;
+                case "doubleclick": Click(arg, 2); break;
+                case "press": Press(arg); break;
+                case "move": Move(arg); break;
+                case "release": Release(); break;
                 case "type": TypeInto(cut > 0 ? arg.Substring(0, cut) : arg, cut > 0 && cut < arg.Length ? arg.Substring(cut + 1) : ""); break;
                 case "key": Key(arg); break;
                 case "frames": Frames(int.Parse(arg)); break;
@@ -211,7 +227,7 @@ public sealed class Player : IDisposable
                 case "scene": Load(arg); break;
                 case "login": Login(arg); break;
                 case "quit": return false;
-                default: Out.WriteLine("commands: click <path> [@<x>,<y> | @<path>] | type <path> <text> | key <KeyCode>[+<KeyCode>] | frames <n> | show [path] | scene <name> | login <user> | quit"); break;
+                default: Out.WriteLine("commands: click <path> [@<x>,<y> | @<path>] | doubleclick <path> [@...] | press <path> [@...] | move <path> [@...] | release | type <path> <text> | key <KeyCode>[+<KeyCode>] | frames <n> | show [path] | scene <name> | login <user> | quit"); break;
             }
         }
         catch (Exception e)
@@ -274,7 +290,11 @@ public sealed class Player : IDisposable
             }
             var go = NewObject(types[0].Name, null, true);
             parts.Add(go.AddComponent<Canvas>());
-            go.AddComponent<CanvasScaler>();
+            // An overlay canvas covers the screen at a scale of 1: its rect is the screen's, its centre at the screen's.
+            var screen = (RectTransform)go.transform;
+            screen.sizeDelta = new Vector2(Screen.width, Screen.height);
+            screen.position = screen.sizeDelta / 2f;
+            go.AddComponent<CanvasScaler>().referenceResolution = screen.sizeDelta;
             go.AddComponent<GraphicRaycaster>();
             parts.AddRange(types.Select(t => go.AddComponent(t)));
             objects.Add(go);
@@ -442,6 +462,8 @@ public sealed class Player : IDisposable
             return new Material(Shader.Find("Standard"));
         var key = declaring.Name + "." + f.Name;
         var field = key;
+        if (OwnObjectFields.Contains(key) && owner is Component own)
+            return own.GetComponent(type);
         var names = FieldObjects.TryGetValue(key + entry, out var listed) || FieldObjects.TryGetValue(key, out listed) ? listed : new string[0];
         if (names == null && type == typeof(GameObject))
             return null;
@@ -535,7 +557,8 @@ public sealed class Player : IDisposable
     }
 
     // Scene text as the member's type: "@field" is the owner's field; a number or a layer name for an int, layer names
-    // for a mask, a name for a blank material, "x y z" for a vector, "centre size" for bounds, a box's size for a mesh.
+    // for a mask, a name for a blank material, a name for an enum, "x y" or "x y z" for a vector, "centre size" for bounds,
+    // a box's size for a mesh.
     static object Parse(string text, Type type, Object owner)
     {
         if (text.StartsWith("@"))
@@ -550,11 +573,15 @@ public sealed class Player : IDisposable
             return new Material(Shader.Find("Standard")) { name = text };
         if (type == typeof(bool))
             return bool.Parse(text);
+        if (type.IsEnum)
+            return Enum.Parse(type, text);
         var v = text.Split(' ').Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
         if (type == typeof(Bounds))
             return new Bounds(new Vector3(v[0], v[1], v[2]), new Vector3(v[3], v[4], v[5]));
         if (type == typeof(Mesh))
             return new Mesh { vertices = Enumerable.Range(0, 8).Select(i => new Vector3(((i & 1) - 0.5f) * v[0], ((i >> 1 & 1) - 0.5f) * v[1], ((i >> 2 & 1) - 0.5f) * v[2])).ToArray() };
+        if (type == typeof(Vector2))
+            return new Vector2(v[0], v[1]);
         return new Vector3(v[0], v[1], v[2]);
     }
 
@@ -615,30 +642,90 @@ public sealed class Player : IDisposable
 
     // A mouse click: pointer events through the EventSystem, and the button and position as Input reads them. "path @x,y"
     // clicks on path at that screen point, "path @other" where the object at other shows; the mouse moves there first.
-    public bool Click(string path)
+    // Clicks in successive frames make a double click.
+    public bool Click(string path, int clicks = 1)
     {
-        var at = path.LastIndexOf(" @", StringComparison.Ordinal);
-        var go = Shown(at < 0 ? path : path.Substring(0, at));
+        var go = Target(path, out var point, out var moved);
         if (go == null)
             return false;
-        Vector2 point = go.transform.position;
-        if (at >= 0)
+        if (moved)
         {
-            var xy = path.Substring(at + 2).Split(',');
-            point = xy.Length == 2 && float.TryParse(xy[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var x)
-                && float.TryParse(xy[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var y) ? new Vector2(x, y)
-                : (Vector2)Camera.main.WorldToScreenPoint((Find(path.Substring(at + 2)) ?? throw new ArgumentException("no object at " + path.Substring(at + 2))).transform.position);
             EventSystem.PointerMove(point, go);
             Settle();
         }
-        Input.SetMousePosition(point);
-        Input.SetMouseButton(0, true);
-        EventSystem.PointerDown(go, point);
-        EventSystem.PointerUp(go);
-        Host.Frame();
-        Input.SetMouseButton(0, false);
+        for (int i = 0; i < clicks; i++)
+        {
+            Input.SetMousePosition(point);
+            Input.SetMouseButton(0, true);
+            EventSystem.PointerDown(go, point);
+            EventSystem.PointerUp(go);
+            Host.Frame();
+            Input.SetMouseButton(0, false);
+        }
         Settle();
         return true;
+    }
+
+    // The object at "path [@x,y | @other]" and the screen point it is given (where the object shows, or the point after
+    // @: a UI object shows at its position, another where the main camera sees it); null if it isn't shown.
+    GameObject Target(string path, out Vector2 point, out bool at)
+    {
+        var cut = path.LastIndexOf(" @", StringComparison.Ordinal);
+        var go = Shown(cut < 0 ? path : path.Substring(0, cut));
+        point = go == null ? Vector2.zero : (Vector2)go.transform.position;
+        at = cut >= 0;
+        if (go == null || !at)
+            return go;
+        var xy = path.Substring(cut + 2).Split(',');
+        if (xy.Length == 2 && float.TryParse(xy[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var x)
+            && float.TryParse(xy[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var y))
+        {
+            point = new Vector2(x, y);
+            return go;
+        }
+        var other = Find(path.Substring(cut + 2)) ?? throw new ArgumentException("no object at " + path.Substring(cut + 2));
+        point = other.transform is RectTransform ? (Vector2)other.transform.position : (Vector2)Camera.main.WorldToScreenPoint(other.transform.position);
+        return go;
+    }
+
+    // The user's drag: the button pressed on an object, the pointer moved over objects 10 pixels a frame (a drag takes
+    // hold at the first step, just past the threshold, as a hand's does), then released over the last one.
+    GameObject over;
+
+    public bool Press(string path)
+    {
+        var go = Target(path, out var point, out _);
+        if (go == null)
+            return false;
+        EventSystem.PointerMove(point, go);
+        Host.Frame();
+        EventSystem.PointerDown(go, point);
+        over = go;
+        Settle();
+        return true;
+    }
+
+    public bool Move(string path)
+    {
+        var go = Target(path, out var point, out _);
+        if (go == null)
+            return false;
+        var from = EventSystem.pointer.position;
+        var steps = Math.Max(1, (int)Math.Ceiling((point - from).magnitude / 10f));
+        for (int i = 1; i <= steps; i++)
+        {
+            EventSystem.PointerMove(from + (point - from) * ((float)i / steps), go);
+            Host.Frame();
+        }
+        over = go;
+        Settle();
+        return true;
+    }
+
+    public void Release()
+    {
+        EventSystem.PointerUp(over);
+        Settle();
     }
 
     static PropertyInfo TextOf(Type type) => type.GetProperties(BindingFlags.Public | BindingFlags.Instance).FirstOrDefault(p => p.Name == "text" && p.PropertyType == typeof(string));

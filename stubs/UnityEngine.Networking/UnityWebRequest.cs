@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Networking (Unity web requests): UnityWebRequest sent with HttpClient; it finishes on the main thread, in a frame.
+// Stand-in for UnityEngine.Networking (Unity web requests): UnityWebRequest sent with HttpClient (a file path read from disk); it finishes on the main thread, in a frame.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -83,6 +83,9 @@ namespace UnityEngine.Networking
         {
             try
             {
+                // A path that Uri takes as a file (a local path, as on the Windows player) is read from disk.
+                if (Uri.TryCreate(url, UriKind.Absolute, out var file) && file.IsFile)
+                    return (200, await System.IO.File.ReadAllBytesAsync(file.LocalPath).ConfigureAwait(false), null);
                 using (var request = new HttpRequestMessage(new HttpMethod(method), url))
                 {
                     foreach (var header in requestHeaders)
