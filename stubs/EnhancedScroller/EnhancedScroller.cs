@@ -53,10 +53,12 @@ namespace EnhancedUI.EnhancedScroller
             Container.anchorMax = Vertical ? Vector2.one : new Vector2(0f, 1f);
             Container.pivot = Vertical ? new Vector2(0.5f, 1f) : new Vector2(0f, 0.5f);
             Container.sizeDelta = Vector2.zero;
+            // The scroller places the cells itself, where its group would past the cells scrolled out of view: the group
+            // holds the settings and lays out nothing.
             if (Vertical)
-                container.AddComponent<VerticalLayoutGroup>();
+                container.AddComponent<VerticalLayoutGroup>().enabled = false;
             else
-                container.AddComponent<HorizontalLayoutGroup>();
+                container.AddComponent<HorizontalLayoutGroup>().enabled = false;
             var recycled = new GameObject("Recycled Cells", typeof(RectTransform));
             recycled.transform.SetParent(transform, false);
             recycled.SetActive(false);

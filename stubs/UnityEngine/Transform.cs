@@ -105,6 +105,7 @@ namespace UnityEngine
             var ws = lossyScale;
             bool wasActive = gameObjectRef.activeInHierarchy;
             var oldScene = root.gameObjectRef.sceneData;
+            var oldParent = parentRef;
             SiblingList.Remove(this);
             gameObjectRef.sceneData = null;
             parentRef = p;
@@ -127,6 +128,11 @@ namespace UnityEngine
                 Host.RefreshTree(gameObjectRef);
             if (this is RectTransform rt)
                 rt.NotifyDimensions();
+            // As Unity: the old and the new parent hear that their children changed.
+            if (oldParent != null)
+                Host.SendToBehaviours(oldParent.gameObjectRef, "OnTransformChildrenChanged");
+            if (p != null)
+                Host.SendToBehaviours(p.gameObjectRef, "OnTransformChildrenChanged");
         }
 
         internal List<Transform> SiblingList => parentRef != null ? parentRef.children : gameObjectRef.sceneData.roots;
