@@ -140,8 +140,9 @@ public class ExplorerAsset : MonoBehaviour, ISearchable
             return;
         }
 
-        // The name is made unique against the new parent's children before the move.
-        var name = target.GetComponent<StateMachine>().GetUniqueObjectNameFromParent(Parent.transform);
+        // The name is made unique against the new parent's children before the move; an item moved
+        // within its own parent keeps its name, already unique there.
+        var name = target.transform.parent == Parent.transform ? target.name : target.GetComponent<StateMachine>().GetUniqueObjectNameFromParent(Parent.transform);
         target.GetComponent<PlacedAsset>().ChangeName(name);
 
         // Detaching to outside the root and waiting a frame lets the hierarchy change
@@ -166,7 +167,7 @@ public class ExplorerAsset : MonoBehaviour, ISearchable
             return;
         }
 
-        var name = target.GetComponent<StateMachine>().GetUniqueObjectNameFromParent(Parent.transform);
+        var name = target.transform.parent == Parent.transform ? target.name : target.GetComponent<StateMachine>().GetUniqueObjectNameFromParent(Parent.transform);
         target.GetComponent<PlacedAsset>().ChangeName(name);
 
         if (HasChild && !IsChildClosed.Value)

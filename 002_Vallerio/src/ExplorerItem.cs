@@ -11,7 +11,7 @@ using UnityEngine.UI;
 /// One row of the hierarchy list. It mirrors an ExplorerAsset's selection, visibility and search
 /// state, and turns pointer drags into reorder or reparent calls.
 /// </summary>
-public class ExplorerItem : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerMoveHandler, IDropHandler, IPointerUpHandler, IPointerDownHandler
+public class ExplorerItem : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerMoveHandler, IDropHandler, IPointerUpHandler, IPointerDownHandler, IPointerClickHandler
 {
     [SerializeField] private Image background;
     [SerializeField] private TMP_Text itemName;
@@ -113,6 +113,15 @@ public class ExplorerItem : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
     public void OnDoubleClick()
     {
         linkedExplorerAsset?.FocusAssetOnDoubleClick();
+    }
+
+    // The second click of a double click (within the EventSystem's click time) is the double click.
+    public void OnPointerClick(PointerEventData eventData)
+    {
+        if (eventData.clickCount == 2)
+        {
+            OnDoubleClick();
+        }
     }
 
     public void OnClickFoldingToggle(bool showChild)

@@ -50,7 +50,7 @@ public sealed class Player : IDisposable
         { "PropertySO.positionItem", new[] { "PositionBehaviour" } },
         { "PropertySO.rotationItem", new[] { "RotationBehaviour" } },
         { "PropertySO.scaleItem", new[] { "ScaleBehaviour" } },
-        { "ExplorerView.explorerItemPrefab", new[] { "ExplorerItem" } },
+        { "ExplorerView.explorerItemPrefab", new[] { "ExplorerItem", "Selectable" } },
         { "StudioResourceView.assetsScrollCellPrefab", new[] { "AssetInfoButton" } },
         { "DetailViewResoruceSO.sideMenuTitleViewPerfab", new[] { "SideMenuTitleView" } },
         { "DetailViewResource.detailPrefabs 0", new[] { "DashboardDetailView" } },
@@ -72,6 +72,7 @@ public sealed class Player : IDisposable
         { "ToolBarView.toolButtons", new[] { "ToolBarButtonView" } },
         { "MakeAutoPlayView.cellViewPrefab", new[] { "AutoPlayFrameCell", "Image" } },
         { "AutoPlayFrameCell.eidtorFrameButton", new[] { "Image" } },
+        { "ExplorerView.content", new[] { "VerticalLayoutGroup" } },
     };
 
     // "Class.field" of a string field → the text the scene holds in it (a relative path is taken from the working
@@ -105,6 +106,10 @@ public sealed class Player : IDisposable
         { "XRStudioSceneView.makeAutoPlayView", new[] { "transform.anchorMin=0 0", "transform.anchorMax=1 0", "transform.pivot=0.5 0", "transform.sizeDelta=0 213" } },
         { "MakeAutoPlayView.scroller", new[] { "scrollDirection=Horizontal", "transform.anchorMin=0 0", "transform.anchorMax=1 1", "transform.offsetMin=0 34", "transform.offsetMax=0 -48" } },
         { "MakeAutoPlayView.draggableComponent", new[] { "transform.anchorMin=0 0", "transform.anchorMax=1 1", "transform.offsetMin=0 34", "transform.offsetMax=0 -48" } },
+        // An explorer row: open; a drop above its top area goes above it, below its bottom area below it, between them into it.
+        { "ExplorerItem.foldingToggle", new[] { "isOn=true" } },
+        { "ExplorerItem.topArea", new[] { "transform.anchorMin=0.5 0.75", "transform.anchorMax=0.5 0.75" } },
+        { "ExplorerItem.bottomArea", new[] { "transform.anchorMin=0.5 0.25", "transform.anchorMax=0.5 0.25" } },
         { "AutoPlayFrameCell.eidtorFrameButton", new[] { "transform.anchorMin=1 1", "transform.anchorMax=1 1", "transform.sizeDelta=24 24", "transform.anchoredPosition=-16 -16" } },
     };
 
@@ -119,6 +124,7 @@ public sealed class Player : IDisposable
         { "StudioLoginView.loginMenu.onLoginSuccess", "OnLoginSuccess" },
         { "StudioLoginView.loginMenu.onLoginFail", "OnLoginFail" },
         { "CreateProjectView.nameInput.onValueChanged", "OnNameInputValueChanged" },
+        { "ExplorerItem.foldingToggle.onValueChanged", "OnClickFoldingToggle" },
     };
 
     // "Class.field" of scene objects the scene holds hidden until the code shows them (dialogs).
