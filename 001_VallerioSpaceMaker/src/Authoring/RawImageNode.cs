@@ -6,5 +6,6 @@ namespace Vallerio.SpaceMaker.Authoring
     public class RawImageNode : RectAssetNode
     {
         public override AssetType AssetType { get; } = AssetType.RawImage;
+        public override LoadType LoadType { get; } = LoadType.Dynamic;
     }
 }

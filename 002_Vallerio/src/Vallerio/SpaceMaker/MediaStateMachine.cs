@@ -75,7 +75,7 @@ namespace Vallerio.SpaceMaker
                     youtubePlayer.OnVideoPlayerUrlSet += url =>
                     {
                         youtubePlayer.Pause();
-                        streamVideo.StreamUrl = url;
+                        OnMedia(url, rscURL);
                     };
                     streamVideo = GetComponentInChildren<StreamVideo>();
                     mediaStateView.UpdateState(MediaStateView.State.PlaceHolder);
@@ -254,6 +254,7 @@ namespace Vallerio.SpaceMaker
                 {
                     if (streamVideo != null)
                     {
+                        rscURL = remoteURL;
                         youtubePlayer.PreLoadVideo(remoteURL);
                     }
 
@@ -302,6 +303,7 @@ namespace Vallerio.SpaceMaker
 
         async UniTask OnMedia(string rscURL)
         {
+            SetRemoteMediaPath(rscURL);
         }
 
         private void OnMedia(string remoteRscURL, string rscURL)
