@@ -31,7 +31,7 @@ public sealed class Player : IDisposable
     };
 
     // "Class.field" of a GameObject or component field → the (other) components the code reads from that object (a
-    // first class derived from a component field's type is the class it holds); null leaves a GameObject field empty.
+    // first class derived from a component field's type is the class it holds); null leaves the field empty.
     // "Class.field i" is the object of entry i of a list; "child/A+B" is a child object holding A and B.
     public static readonly Dictionary<string, string[]> FieldObjects = new Dictionary<string, string[]>
     {
@@ -44,14 +44,31 @@ public sealed class Player : IDisposable
         { "ProjectListSectionView.toProjectButtonPrefab", new[] { "ToProjectButton" } },
         { "POVListView.assetsInfoCellViewPrefab", new[] { "POVListCellView" } },
         { "InventoryView.assetsInfoCellViewPrefab", new[] { "AssetInfoCellView" } },
-        { "AssetDecoratorSO.imageExporter", new[] { "ImageExporter" } },
+        { "AssetDecoratorSO.imageExporter", new[] { "Canvas", "image/Image+ImageExporter" } },
+        { "ImageExporter.targetImage", null },
         { "MyProjectListView.cellViewPrefab", new[] { "MyProjectListCell" } },
         { "ToolBarView.startPointButton", new[] { "ToggleButton" } },
         { "ToolBarView.showAutoPlayViewButton", new[] { "ToggleButton" } },
         { "PropertySO.propertyItemBox", new[] { "PropertyItemBox" } },
+        { "PropertyItemBox.content", new[] { "VerticalLayoutGroup" } },
         { "PropertySO.positionItem", new[] { "PositionBehaviour" } },
         { "PropertySO.rotationItem", new[] { "RotationBehaviour" } },
         { "PropertySO.scaleItem", new[] { "ScaleBehaviour" } },
+        { "PropertySO.rectPositionItem", new[] { "TriValuePropertyItem", "RectPositionBehaviour" } },
+        { "PropertySO.rectRotationItem", new[] { "TriValuePropertyItem", "RectRotationBehaviour" } },
+        { "PropertySO.rectSizeItem", new[] { "CoupleValuePropertyItem", "RectSizeBehaviour" } },
+        { "PropertySO.videoUrlItem", new[] { "VideoURLBehaviour" } },
+        { "PropertySO.imageUrlItem", new[] { "ImageURLBehaviour" } },
+        { "PropertySO.textContentItem", new[] { "TextContentBehaviour" } },
+        { "PropertySO.textFontTypeItem", new[] { "FontTypeBehaviour" } },
+        { "PropertySO.textColorItem", new[] { "ColorPropertyItem", "FontColorBehaviour" } },
+        { "PropertySO.textAlignItem", new[] { "TextAlignBehaviour" } },
+        { "TriValuePropertyItem.xValue", new[] { "Text Area/Placeholder/TextMeshProUGUI", "Text Area/Text/TextMeshProUGUI" } },
+        { "TriValuePropertyItem.yValue", new[] { "Text Area/Placeholder/TextMeshProUGUI", "Text Area/Text/TextMeshProUGUI" } },
+        { "TriValuePropertyItem.zValue", new[] { "Text Area/Placeholder/TextMeshProUGUI", "Text Area/Text/TextMeshProUGUI" } },
+        { "ColorPropertyItem.colorDisplay", new[] { "Button" } },
+        { "ColorPropertyItem.colorPickerPrefab", new[] { "ColorPickerPopup" } },
+        { "TextAlignBehaviour.toggleGroup", new[] { "left/Toggle+Image", "center/Toggle+Image", "right/Toggle+Image" } },
         { "ExplorerView.explorerItemPrefab", new[] { "ExplorerItem" } },
         { "StudioResourceView.assetsScrollCellPrefab", new[] { "Button", "AssetInfoButton" } },
         { "DetailViewResoruceSO.sideMenuTitleViewPerfab", new[] { "SideMenuTitleView" } },
@@ -103,6 +120,9 @@ public sealed class Player : IDisposable
         { "GizmoControl.toggles 0", new[] { "isOn=true" } },
         { "SceneControllerBehaviour.plane", new[] { "tag=DropArea", "layer=DropArea", "MeshRenderer.sharedMaterial=Grid", "MeshRenderer.localBounds=0 0 0 10 0 10", "MeshCollider.sharedMesh=10 0 10" } },
         { "FurnitureSO.furniturePerfabs", new[] { "MeshRenderer.sharedMaterial=Furniture", "MeshRenderer.localBounds=0 0 0 1 1 1", "MeshCollider.sharedMesh=1 1 1" } },
+        { "AssetDecoratorSO.imageExporter", new[] { "transform.localScale=0.01 0.01 0.01", "image.ImageExporter.targetImage=@" } },
+        { "TriValuePropertyItem", new[] { "xValue.textViewport=@xValue/Text Area", "yValue.textViewport=@yValue/Text Area", "zValue.textViewport=@zValue/Text Area" } },
+        { "TextAlignBehaviour", new[] { "toggleGroup.left.Toggle.group=@toggleGroup", "toggleGroup.center.Toggle.group=@toggleGroup", "toggleGroup.right.Toggle.group=@toggleGroup" } },
     };
 
     // "Class.field" of prefabs whose names don't say so (fields named *Prefab*, under a "Prefab" header, or of an
@@ -110,13 +130,27 @@ public sealed class Player : IDisposable
     public static readonly HashSet<string> PrefabFields = new HashSet<string> { "SceneControllerBehaviour.plane", "UndoRedoHistory.undoRedoActionItem", "FloorSelectionButton.floorButton" };
 
     // "Class.field.event" → the method of Class that the scene lists on that event of the object in its field, or of its
-    // component of that class (public handlers that no code calls).
+    // component of that class, or of its child at that path (public handlers that no code calls); "Class.event" is Class's
+    // own event, and "Other.method" the method of its object's component of class Other.
     public static readonly Dictionary<string, string> Wires = new Dictionary<string, string>
     {
         { "StudioLoginView.loginMenu.onLoginSuccess", "OnLoginSuccess" },
         { "StudioLoginView.loginMenu.onLoginFail", "OnLoginFail" },
         { "CreateProjectView.nameInput.onValueChanged", "OnNameInputValueChanged" },
         { "AssetInfoButton.Button.onClick", "OnClickButton" },
+        { "VideoURLBehaviour.inputField.onEndEdit", "OnEndEdit" },
+        { "RectPositionBehaviour.onUpdateX", "TriValuePropertyItem.WriteX" }, { "RectPositionBehaviour.onUpdateY", "TriValuePropertyItem.WriteY" },
+        { "RectPositionBehaviour.onUpdateZ", "TriValuePropertyItem.WriteZ" }, { "RectPositionBehaviour.TriValuePropertyItem.xValueOnEndEdit", "XValueOnEndEdit" },
+        { "RectPositionBehaviour.TriValuePropertyItem.yValueOnEndEdit", "YValueOnEndEdit" }, { "RectPositionBehaviour.TriValuePropertyItem.zValueOnEndEdit", "ZValueOnEndEdit" },
+        { "RectRotationBehaviour.onUpdateX", "TriValuePropertyItem.WriteX" }, { "RectRotationBehaviour.onUpdateY", "TriValuePropertyItem.WriteY" },
+        { "RectRotationBehaviour.onUpdateZ", "TriValuePropertyItem.WriteZ" }, { "RectRotationBehaviour.TriValuePropertyItem.xValueOnEndEdit", "XValueOnEndEdit" },
+        { "RectRotationBehaviour.TriValuePropertyItem.yValueOnEndEdit", "YValueOnEndEdit" }, { "RectRotationBehaviour.TriValuePropertyItem.zValueOnEndEdit", "ZValueOnEndEdit" },
+        { "RectSizeBehaviour.onUpdateWidth", "CoupleValuePropertyItem.WriteX" }, { "RectSizeBehaviour.onUpdateHeight", "CoupleValuePropertyItem.WriteY" },
+        { "RectSizeBehaviour.CoupleValuePropertyItem.xValueOnEndEdit", "WidthOnEndEdit" }, { "RectSizeBehaviour.CoupleValuePropertyItem.yValueOnEndEdit", "HeightOnEndEdit" },
+        { "FontColorBehaviour.onUpdateColor", "ColorPropertyItem.WriteColor" }, { "FontColorBehaviour.ColorPropertyItem.ValueOnEndEdit", "ColorValueOnEndEdit" },
+        { "FontColorBehaviour.ColorPropertyItem.OnValueChangedColorPicker", "OnChangeColorWithColorPicker" },
+        { "TextAlignBehaviour.toggleGroup/left.onValueChanged", "SetAlignLeft" }, { "TextAlignBehaviour.toggleGroup/center.onValueChanged", "SetAlignCenter" },
+        { "TextAlignBehaviour.toggleGroup/right.onValueChanged", "SetAlignRight" },
     };
 
     // "Class.field" of scene objects the scene holds hidden until the code shows them (dialogs).
@@ -419,12 +453,15 @@ public sealed class Player : IDisposable
         foreach (var wire in Wires)
         {
             var names = wire.Key.Split('.');
+            var to = wire.Value.Split('.');
             var flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-            if (owner.GetType().Name != names[0] || !(Member(owner, names[1], null, owner) is Object source) || source == null)
+            if (owner.GetType().Name != names[0] || !((names.Length == 2 ? owner : Member(owner, names[1], null, owner)) is Object source) || source == null)
                 continue;
-            var member = source.GetType().GetMember(names[2], flags).FirstOrDefault();
+            // A child object: its component that has the event.
+            source = source is GameObject go ? go.GetComponents<Component>().First(c => c.GetType().GetMember(names[names.Length - 1], flags).Length > 0) : source;
+            var member = source.GetType().GetMember(names[names.Length - 1], flags).FirstOrDefault();
             var e = (member as FieldInfo)?.GetValue(source) ?? (member as PropertyInfo)?.GetValue(source);
-            (e as UnityEngine.Events.UnityEventBase)?.AddPersistentListener(owner, wire.Value);
+            (e as UnityEngine.Events.UnityEventBase)?.AddPersistentListener(to.Length == 1 ? owner : (Object)Member(owner, to[0], null, owner), to[to.Length - 1]);
         }
     }
 
@@ -445,6 +482,13 @@ public sealed class Player : IDisposable
     // (made once, outside the scene) or an asset for an empty reference field.
     Object Make(FieldInfo f, Type type, string entry, Type declaring, Object owner, bool asset, int depth, List<Object> taken)
     {
+        // A font the scene names: a blank one of its own.
+        if (type == typeof(TMP_FontAsset))
+        {
+            var font = ScriptableObject.CreateInstance<TMP_FontAsset>();
+            font.name = f.Name;
+            return font;
+        }
         if (typeof(ScriptableObject).IsAssignableFrom(type))
             return type.IsAbstract ? null : Asset(type);
         // An image the scene names (a placeholder, an icon): a blank sprite.
@@ -459,7 +503,7 @@ public sealed class Player : IDisposable
         var key = declaring.Name + "." + f.Name;
         var field = key;
         var names = FieldObjects.TryGetValue(key + entry, out var listed) || FieldObjects.TryGetValue(key, out listed) ? listed : new string[0];
-        if (names == null && type == typeof(GameObject))
+        if (names == null)
             return null;
         // A component field whose listed first class derives from the field's type holds that class.
         var components = names?.Where(n => !n.Contains('/')).Select(FindType).Where(t => t != null).ToList() ?? new List<Type>();
@@ -503,12 +547,15 @@ public sealed class Player : IDisposable
         }
         else
             return null;
-        // "child/A+B": a child of that name holding A and B (what the code finds with GetComponentInChildren).
+        // "child/A+B": a child of that name holding A and B (what the code finds with GetComponentInChildren); "a/b/A" a
+        // child b of a child a.
         foreach (var child in names?.Where(n => n.Contains('/')) ?? Enumerable.Empty<string>())
         {
-            var holder = NewObject(child.Split('/')[0], (made as GameObject ?? ((Component)made).gameObject).transform, true);
-            foreach (var component in child.Split('/')[1].Split('+').Select(FindType))
-                Fill(holder.AddComponent(component), asset || prefab, depth + 1);
+            var holder = (made as GameObject ?? ((Component)made).gameObject).transform;
+            foreach (var name in child.Substring(0, child.LastIndexOf('/')).Split('/'))
+                holder = holder.Find(name) ?? NewObject(name, holder, true).transform;
+            foreach (var component in child.Substring(child.LastIndexOf('/') + 1).Split('+').Select(FindType))
+                Fill(holder.gameObject.AddComponent(component), asset || prefab, depth + 1);
         }
         if (prefab)
             prefabs[key] = made;
@@ -573,17 +620,21 @@ public sealed class Player : IDisposable
         return root;
     }
 
-    // A field or property of target, else the component of its object of that class; with a value, set to it.
+    // A field or property of target, else the component of its object of that class, else its child at that path; with a
+    // value, set to it.
     static object Member(object target, string name, string value, Object owner)
     {
         const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
         var f = target.GetType().GetField(name, flags);
         var p = f == null ? target.GetType().GetProperty(name, flags) : null;
         if (f == null && p == null)
-            return (target as GameObject ?? ((Component)target).gameObject).GetComponents<Component>().First(c => c.GetType().Name == name);
+        {
+            var go = target as GameObject ?? ((Component)target).gameObject;
+            return (object)go.GetComponents<Component>().FirstOrDefault(c => c.GetType().Name == name) ?? go.transform.Find(name).gameObject;
+        }
         if (value == null)
             return f != null ? f.GetValue(target) : p.GetValue(target);
-        var v = Parse(value, f?.FieldType ?? p.PropertyType, owner);
+        var v = Parse(value, f?.FieldType ?? p.PropertyType, value == "@" && target is Component c ? c.gameObject : owner);
         if (f != null)
             f.SetValue(target, v);
         else
@@ -591,11 +642,14 @@ public sealed class Player : IDisposable
         return v;
     }
 
-    // Scene text as the member's type: "@field" is the owner's field (in a bundle, "@path" the object at that path); a
+    // Scene text as the member's type: "@field" is the owner's field ("@field/path" the object at that path under it; in a
+    // bundle, "@path" the object at that path; "@" the member's own object); a
     // number or a layer name for an int, layer names for a mask, a name for a blank material, "x y z" for a vector ("x y"
     // for a Vector2), "centre size" for bounds, a box's size for a mesh.
     static object Parse(string text, Type type, Object owner)
     {
+        if (text.StartsWith("@") && text.Contains('/') && !(owner is GameObject))
+            owner = ((Component)owner.GetType().GetField(text.Substring(1, text.IndexOf('/') - 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(owner)).gameObject;
         if (text.StartsWith("@") && owner is GameObject root)
         {
             var at = text.IndexOf('/');
