@@ -1,4 +1,4 @@
-// Stand-in for TextMeshPro (TMPro): the dropdown; it keeps its options and value, shows the chosen option's text and raises onValueChanged (the option list is not built).
+// Stand-in for TextMeshPro (TMPro): the dropdown; it keeps its options and value, shows the chosen option's text, raises onValueChanged and, shown, builds its option list.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -41,12 +41,13 @@ namespace TMPro
         [SerializeField] private List<OptionData> m_Options = new List<OptionData>();
         [SerializeField] private int m_Value;
         [SerializeField] private DropdownEvent m_OnValueChanged = new DropdownEvent();
-        [NonSerialized] private bool m_Expanded;
+        [NonSerialized] private GameObject m_Dropdown;
+        [NonSerialized] private GameObject m_Blocker;
 
         public TMP_Text captionText { get => m_CaptionText; set { m_CaptionText = value; RefreshShownValue(); } }
         public List<OptionData> options { get => m_Options; set { m_Options = value; RefreshShownValue(); } }
         public DropdownEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-        public bool IsExpanded => m_Expanded;
+        public bool IsExpanded => m_Dropdown != null;
 
         public int value
         {
@@ -93,13 +94,42 @@ namespace TMPro
             RefreshShownValue();
         }
 
+        // The option list under the dropdown, "Dropdown List", an item per option, "Item <i>: <text>" with its label: a
+        // toggle, on for the chosen option, whose click picks that option and closes the list; a "Blocker" under the root
+        // closes it too.
         public void Show()
         {
-            if (IsActive() && IsInteractable())
-                m_Expanded = true;
+            if (!IsActive() || !IsInteractable() || m_Dropdown != null)
+                return;
+            m_Blocker = new GameObject("Blocker", typeof(RectTransform));
+            m_Blocker.transform.SetParent(transform.root, false);
+            m_Blocker.AddComponent<Button>().onClick.AddListener(Hide);
+            m_Dropdown = new GameObject("Dropdown List", typeof(RectTransform));
+            m_Dropdown.transform.SetParent(transform, false);
+            for (int i = 0; i < options.Count; i++)
+            {
+                var item = new GameObject("Item " + i + ": " + options[i].text, typeof(RectTransform));
+                item.transform.SetParent(m_Dropdown.transform, false);
+                var label = new GameObject("Item Label", typeof(RectTransform));
+                label.transform.SetParent(item.transform, false);
+                label.AddComponent<TextMeshProUGUI>().text = options[i].text;
+                var toggle = item.AddComponent<Toggle>();
+                toggle.SetIsOnWithoutNotify(i == m_Value);
+                var index = i;
+                toggle.onValueChanged.AddListener(_ =>
+                {
+                    value = index;
+                    Hide();
+                });
+            }
         }
 
-        public void Hide() => m_Expanded = false;
+        public void Hide()
+        {
+            Destroy(m_Dropdown);
+            Destroy(m_Blocker);
+            m_Dropdown = m_Blocker = null;
+        }
 
         public virtual void OnPointerClick(PointerEventData eventData) => Show();
         public virtual void OnSubmit(BaseEventData eventData) => Show();

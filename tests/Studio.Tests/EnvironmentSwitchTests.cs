@@ -19,9 +19,11 @@ namespace Studio.Tests
             Assert.Null(player.Find(Config));
             player.Click("BetaMark");
 
-            // The user's pick in the mode list (the option named Korea).
+            // The user's pick in the mode list: it opens, and the option named Korea is clicked.
             var modes = player.Find(Config + "modeDropDown").GetComponent<TMP_Dropdown>();
-            modes.value = modes.options.FindIndex(o => o.text == "Korea");
+            player.Click(Config + "modeDropDown");
+            player.Click(Config + "modeDropDown/Dropdown List/Item " + modes.options.FindIndex(o => o.text == "Korea") + ": Korea");
+            Assert.False(modes.IsExpanded);
             player.Click(Config + "doneButton");
             Assert.True(Host.RunUntil(() => Host.QuitRequested, 120));
 
