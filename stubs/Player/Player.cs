@@ -119,8 +119,12 @@ public sealed class Player : IDisposable
         { "AssetInfoButton.Button.onClick", "OnClickButton" },
     };
 
-    // "Class.field" of scene objects the scene holds hidden until the code shows them (dialogs).
-    public static readonly HashSet<string> HiddenFields = new HashSet<string> { "ProjectLoadSceneView.createProjectView", "XRStudioSceneView.createProjectView", "XRStudioSceneView.closePopupView", "XRStudioSceneView.uploadProjectView" };
+    // "Class.field" of scene objects the scene holds hidden until the code shows them (dialogs, the panels' dims).
+    public static readonly HashSet<string> HiddenFields = new HashSet<string> { "ProjectLoadSceneView.createProjectView", "XRStudioSceneView.createProjectView", "XRStudioSceneView.closePopupView", "XRStudioSceneView.uploadProjectView",
+        "ProgramBarView.dim", "ToolBarView.dim", "ToolBoxView.dim", "PropertyView.dim", "ExplorerView.dim" };
+
+    // "Class.field" of project objects that the scene holds for that field alone (a panel's own), not shared.
+    public static readonly HashSet<string> OwnFields = new HashSet<string> { "InventoryView.searchBehaviour", "ExplorerView.searchBehaviour" };
 
     // Stand-in classes a scene holds once, so that fields share them (the project's own classes always are).
     public static readonly HashSet<string> SharedStandIns = new HashSet<string> { "Camera", "Canvas", "EventSystem", "XRStudioController", "MapEventDispatcher", "StudioCameraCanvas", "SmoothCameraManager" };
@@ -485,7 +489,7 @@ public sealed class Player : IDisposable
         else if (typeof(Component).IsAssignableFrom(type) && (type = type.IsAbstract ? concrete.GetValueOrDefault(type) : type) != null)
         {
             // The project's own classes are shared, but not the scroller stand-in compiled with it (each list has its own).
-            if (!asset && !prefab && (type.Assembly != typeof(Host).Assembly && type.Namespace != "EnhancedUI.EnhancedScroller" || SharedStandIns.Contains(type.Name)))
+            if (!asset && !prefab && !OwnFields.Contains(key) && (type.Assembly != typeof(Host).Assembly && type.Namespace != "EnhancedUI.EnhancedScroller" || SharedStandIns.Contains(type.Name)))
             {
                 var shared = parts.FirstOrDefault(p => p != null && type.IsInstanceOfType(p) && !taken.Contains(p));
                 if (shared != null)
