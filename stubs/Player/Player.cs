@@ -31,7 +31,7 @@ public sealed class Player : IDisposable
     };
 
     // "Class.field" of a GameObject or component field → the (other) components the code reads from that object (a
-    // first class derived from a component field's type is the class it holds); null leaves a GameObject field empty.
+    // first class derived from a component field's type is the class it holds); null leaves the field empty.
     // "Class.field i" is the object of entry i of a list; "child/A+B" is a child object holding A and B.
     public static readonly Dictionary<string, string[]> FieldObjects = new Dictionary<string, string[]>
     {
@@ -49,9 +49,9 @@ public sealed class Player : IDisposable
         { "ToolBarView.startPointButton", new[] { "ToggleButton" } },
         { "ToolBarView.showAutoPlayViewButton", new[] { "ToggleButton" } },
         { "PropertySO.propertyItemBox", new[] { "PropertyItemBox" } },
-        { "PropertySO.positionItem", new[] { "PositionBehaviour" } },
-        { "PropertySO.rotationItem", new[] { "RotationBehaviour" } },
-        { "PropertySO.scaleItem", new[] { "ScaleBehaviour" } },
+        { "PropertySO.positionItem", new[] { "PositionBehaviour", "TriValuePropertyItem" } },
+        { "PropertySO.rotationItem", new[] { "RotationBehaviour", "TriValuePropertyItem" } },
+        { "PropertySO.scaleItem", new[] { "ScaleBehaviour", "TriValuePropertyItem" } },
         { "ExplorerView.explorerItemPrefab", new[] { "ExplorerItem" } },
         { "StudioResourceView.assetsScrollCellPrefab", new[] { "Button", "AssetInfoButton" } },
         { "DetailViewResoruceSO.sideMenuTitleViewPerfab", new[] { "SideMenuTitleView" } },
@@ -75,6 +75,19 @@ public sealed class Player : IDisposable
         { "TwoDimensionalAssetsSO.figureContentPrefabs 0", new[] { "SquareGraphics" } },
         { "TwoDimensionalAssetsSO.figureContentPrefabs 1", new[] { "TriangleGraphics" } },
         { "FloorSelectionButton.floorButton", new[] { "Button", "TextMeshProUGUI" } },
+        { "TriValuePropertyItem.xValue", new[] { "Text/TextMeshProUGUI" } }, { "TriValuePropertyItem.yValue", new[] { "Text/TextMeshProUGUI" } },
+        { "TriValuePropertyItem.zValue", new[] { "Text/TextMeshProUGUI" } },
+        { "PropertySO.colorItem", new[] { "ColorBehaviour", "ColorPropertyItem" } },
+        { "ColorPropertyItem.colorDisplay", new[] { "Button" } },
+        { "ColorPropertyItem.colorPickerPrefab", new[] { "ColorPickerPopup" } },
+        { "PropertySO.animTypeItem", new[] { "DropdownPropertyItem", "AnimTypeBehaviour" } },
+        { "PropertySO.animEaseTypeItem", new[] { "DropdownPropertyItem", "AnimEaseTypeBehaviour" } },
+        { "PropertySO.animDirectionItem", new[] { "DropdownPropertyItem", "AnimDirectionBehaviour" } },
+        { "DropdownPropertyItem.dropdown", null }, { "AnimTypeBehaviour.dropdown", null }, { "AnimEaseTypeBehaviour.dropdown", null }, { "AnimDirectionBehaviour.dropdown", null },
+        { "PropertySO.animNameItem", new[] { "SinglePropertyItem", "AnimNameBehaviour" } },
+        { "PropertySO.animDurationItem", new[] { "SinglePropertyItem", "AnimDurationBehaviour" } },
+        { "PropertySO.animDelayItem", new[] { "SinglePropertyItem", "AnimDelayBehaviour" } },
+        { "PropertySO.animLoopItem", new[] { "CheckboxPropertyItem", "IterationBehaviour" } },
     };
 
     // "Class.field" of a string field → the text the scene holds in it (a relative path is taken from the working
@@ -103,6 +116,10 @@ public sealed class Player : IDisposable
         { "GizmoControl.toggles 0", new[] { "isOn=true" } },
         { "SceneControllerBehaviour.plane", new[] { "tag=DropArea", "layer=DropArea", "MeshRenderer.sharedMaterial=Grid", "MeshRenderer.localBounds=0 0 0 10 0 10", "MeshCollider.sharedMesh=10 0 10" } },
         { "FurnitureSO.furniturePerfabs", new[] { "MeshRenderer.sharedMaterial=Furniture", "MeshRenderer.localBounds=0 0 0 1 1 1", "MeshCollider.sharedMesh=1 1 1" } },
+        { "TriValuePropertyItem", new[] { "xValue.textViewport=@xValue", "xValue.textComponent=@xValue/Text", "yValue.textViewport=@yValue", "yValue.textComponent=@yValue/Text", "zValue.textViewport=@zValue", "zValue.textComponent=@zValue/Text" } },
+        { "DropdownPropertyItem", new[] { "dropdown=@value" } },
+        { "AnimTypeBehaviour", new[] { "dropdown=@DropdownPropertyItem.value" } }, { "AnimEaseTypeBehaviour", new[] { "dropdown=@DropdownPropertyItem.value" } },
+        { "AnimDirectionBehaviour", new[] { "dropdown=@DropdownPropertyItem.value" } },
     };
 
     // "Class.field" of prefabs whose names don't say so (fields named *Prefab*, under a "Prefab" header, or of an
@@ -110,13 +127,28 @@ public sealed class Player : IDisposable
     public static readonly HashSet<string> PrefabFields = new HashSet<string> { "SceneControllerBehaviour.plane", "UndoRedoHistory.undoRedoActionItem", "FloorSelectionButton.floorButton" };
 
     // "Class.field.event" → the method of Class that the scene lists on that event of the object in its field, or of its
-    // component of that class (public handlers that no code calls).
+    // component of that class (public handlers that no code calls; in an item prefab, the item's own parts joined).
     public static readonly Dictionary<string, string> Wires = new Dictionary<string, string>
     {
         { "StudioLoginView.loginMenu.onLoginSuccess", "OnLoginSuccess" },
         { "StudioLoginView.loginMenu.onLoginFail", "OnLoginFail" },
         { "CreateProjectView.nameInput.onValueChanged", "OnNameInputValueChanged" },
         { "AssetInfoButton.Button.onClick", "OnClickButton" },
+        { "TriValuePropertyItem.PositionBehaviour.onUpdateX", "WriteX" }, { "TriValuePropertyItem.PositionBehaviour.onUpdateY", "WriteY" }, { "TriValuePropertyItem.PositionBehaviour.onUpdateZ", "WriteZ" },
+        { "PositionBehaviour.TriValuePropertyItem.xValueOnEndEdit", "XValueOnEndEdit" }, { "PositionBehaviour.TriValuePropertyItem.yValueOnEndEdit", "YValueOnEndEdit" }, { "PositionBehaviour.TriValuePropertyItem.zValueOnEndEdit", "ZValueOnEndEdit" },
+        { "TriValuePropertyItem.RotationBehaviour.onUpdateX", "WriteX" }, { "TriValuePropertyItem.RotationBehaviour.onUpdateY", "WriteY" }, { "TriValuePropertyItem.RotationBehaviour.onUpdateZ", "WriteZ" },
+        { "RotationBehaviour.TriValuePropertyItem.xValueOnEndEdit", "XValueOnEndEdit" }, { "RotationBehaviour.TriValuePropertyItem.yValueOnEndEdit", "YValueOnEndEdit" }, { "RotationBehaviour.TriValuePropertyItem.zValueOnEndEdit", "ZValueOnEndEdit" },
+        { "TriValuePropertyItem.ScaleBehaviour.onUpdateX", "WriteX" }, { "TriValuePropertyItem.ScaleBehaviour.onUpdateY", "WriteY" }, { "TriValuePropertyItem.ScaleBehaviour.onUpdateZ", "WriteZ" },
+        { "ScaleBehaviour.TriValuePropertyItem.xValueOnEndEdit", "XValueOnEndEdit" }, { "ScaleBehaviour.TriValuePropertyItem.yValueOnEndEdit", "YValueOnEndEdit" }, { "ScaleBehaviour.TriValuePropertyItem.zValueOnEndEdit", "ZValueOnEndEdit" },
+        { "ColorPropertyItem.ColorBehaviour.onUpdateColor", "WriteColor" }, { "ColorBehaviour.ColorPropertyItem.ValueOnEndEdit", "ColorValueOnEndEdit" },
+        { "ColorBehaviour.ColorPropertyItem.OnValueChangedColorPicker", "OnChangeColorWithColorPicker" },
+        { "DropdownPropertyItem.AnimTypeBehaviour.configDropdown", "ConfigDropdownWithType" }, { "AnimTypeBehaviour.DropdownPropertyItem.valueOnSelect", "OnSelectAnimType" },
+        { "DropdownPropertyItem.AnimEaseTypeBehaviour.configDropdown", "ConfigDropdownWithType" }, { "AnimEaseTypeBehaviour.DropdownPropertyItem.valueOnSelect", "OnSelectAnimType" },
+        { "DropdownPropertyItem.AnimDirectionBehaviour.configDropdown", "ConfigDropdownWithType" }, { "AnimDirectionBehaviour.DropdownPropertyItem.valueOnSelect", "OnSelectAnimDirection" },
+        { "SinglePropertyItem.AnimNameBehaviour.onUpdateName", "WriteValue" }, { "AnimNameBehaviour.SinglePropertyItem.valueOnEndEdit", "OnEndEditName" },
+        { "SinglePropertyItem.AnimDurationBehaviour.onUpdateDuration", "WriteValue" }, { "AnimDurationBehaviour.SinglePropertyItem.valueOnEndEdit", "OnEndEditDuration" },
+        { "SinglePropertyItem.AnimDelayBehaviour.onUpdateDelay", "WriteValue" }, { "AnimDelayBehaviour.SinglePropertyItem.valueOnEndEdit", "OnEndEditDelay" },
+        { "CheckboxPropertyItem.IterationBehaviour.onUpdateToggle", "WriteValue" }, { "IterationBehaviour.CheckboxPropertyItem.valueOnTick", "OnUpdateAnimIteration" },
     };
 
     // "Class.field" of scene objects the scene holds hidden until the code shows them (dialogs, the panels' dims).
@@ -428,6 +460,9 @@ public sealed class Player : IDisposable
                 continue;
             var member = source.GetType().GetMember(names[2], flags).FirstOrDefault();
             var e = (member as FieldInfo)?.GetValue(source) ?? (member as PropertyInfo)?.GetValue(source);
+            // An event field the source is not yet filled in is made, as its empty serialized value.
+            if (e == null && member is FieldInfo field)
+                field.SetValue(source, e = Plain(field.FieldType));
             (e as UnityEngine.Events.UnityEventBase)?.AddPersistentListener(owner, wire.Value);
         }
     }
@@ -463,7 +498,7 @@ public sealed class Player : IDisposable
         var key = declaring.Name + "." + f.Name;
         var field = key;
         var names = FieldObjects.TryGetValue(key + entry, out var listed) || FieldObjects.TryGetValue(key, out listed) ? listed : new string[0];
-        if (names == null && type == typeof(GameObject))
+        if (names == null)
             return null;
         // A component field whose listed first class derives from the field's type holds that class.
         var components = names?.Where(n => !n.Contains('/')).Select(FindType).Where(t => t != null).ToList() ?? new List<Type>();
@@ -481,9 +516,10 @@ public sealed class Player : IDisposable
         Object made;
         if (type == typeof(GameObject))
         {
+            // Its parts all held before each is filled, so that they can be joined.
             var go = NewObject(f.Name + entry, parent, true);
-            foreach (var component in components)
-                Fill(go.AddComponent(component), asset || prefab, depth + 1);
+            foreach (var component in components.Select(go.AddComponent).ToList())
+                Fill(component, asset || prefab, depth + 1);
             made = go;
         }
         else if (typeof(Component).IsAssignableFrom(type) && (type = type.IsAbstract ? concrete.GetValueOrDefault(type) : type) != null)
@@ -584,7 +620,7 @@ public sealed class Player : IDisposable
         var f = target.GetType().GetField(name, flags);
         var p = f == null ? target.GetType().GetProperty(name, flags) : null;
         if (f == null && p == null)
-            return (target as GameObject ?? ((Component)target).gameObject).GetComponents<Component>().First(c => c.GetType().Name == name);
+            return (target as GameObject ?? ((Component)target).gameObject).GetComponents<Component>().FirstOrDefault(c => c.GetType().Name == name);
         if (value == null)
             return f != null ? f.GetValue(target) : p.GetValue(target);
         var v = Parse(value, f?.FieldType ?? p.PropertyType, owner);
@@ -595,19 +631,20 @@ public sealed class Player : IDisposable
         return v;
     }
 
-    // Scene text as the member's type: "@field" is the owner's field (in a bundle, "@path" the object at that path); a
+    // Scene text as the member's type: "@a.b/c" the object at the owner's member path a.b (a field, or its object's component
+    // of that class), or at its child c (in a bundle, "@path" the object at that path), or its component of the type; a
     // number or a layer name for an int, layer names for a mask, a name for a blank material, "x y z" for a vector ("x y"
     // for a Vector2), "centre size" for bounds, a box's size for a mesh.
     static object Parse(string text, Type type, Object owner)
     {
-        if (text.StartsWith("@") && owner is GameObject root)
+        if (text.StartsWith("@"))
         {
             var at = text.IndexOf('/');
-            var part = at < 0 ? root.transform : root.transform.Find(text.Substring(at + 1));
+            var from = owner as GameObject ?? text.Substring(1, (at < 0 ? text.Length : at) - 1).Split('.').Aggregate((object)owner, (o, m) => Member(o, m, null, owner));
+            var part = (from as GameObject ?? ((Component)from).gameObject).transform;
+            part = at < 0 ? part : part.Find(text.Substring(at + 1));
             return type == typeof(GameObject) ? part.gameObject : (object)part.GetComponent(type);
         }
-        if (text.StartsWith("@"))
-            return owner.GetType().GetField(text.Substring(1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(owner);
         if (type == typeof(string))
             return text;
         if (type == typeof(int))
