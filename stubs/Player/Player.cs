@@ -83,6 +83,7 @@ public sealed class Player : IDisposable
         { "PropertySO.animTypeItem", new[] { "DropdownPropertyItem", "AnimTypeBehaviour" } },
         { "PropertySO.animEaseTypeItem", new[] { "DropdownPropertyItem", "AnimEaseTypeBehaviour" } },
         { "PropertySO.animDirectionItem", new[] { "DropdownPropertyItem", "AnimDirectionBehaviour" } },
+        { "DropdownPropertyItem.value", new[] { "Label/TextMeshProUGUI" } }, { "InventoryView.dropDown", new[] { "Label/TextMeshProUGUI" } },
         { "DropdownPropertyItem.dropdown", null }, { "AnimTypeBehaviour.dropdown", null }, { "AnimEaseTypeBehaviour.dropdown", null }, { "AnimDirectionBehaviour.dropdown", null },
         { "PropertySO.animNameItem", new[] { "SinglePropertyItem", "AnimNameBehaviour" } },
         { "PropertySO.animDurationItem", new[] { "SinglePropertyItem", "AnimDurationBehaviour" } },
@@ -117,7 +118,8 @@ public sealed class Player : IDisposable
         { "SceneControllerBehaviour.plane", new[] { "tag=DropArea", "layer=DropArea", "MeshRenderer.sharedMaterial=Grid", "MeshRenderer.localBounds=0 0 0 10 0 10", "MeshCollider.sharedMesh=10 0 10" } },
         { "FurnitureSO.furniturePerfabs", new[] { "MeshRenderer.sharedMaterial=Furniture", "MeshRenderer.localBounds=0 0 0 1 1 1", "MeshCollider.sharedMesh=1 1 1" } },
         { "TriValuePropertyItem", new[] { "xValue.textViewport=@xValue", "xValue.textComponent=@xValue/Text", "yValue.textViewport=@yValue", "yValue.textComponent=@yValue/Text", "zValue.textViewport=@zValue", "zValue.textComponent=@zValue/Text" } },
-        { "DropdownPropertyItem", new[] { "dropdown=@value" } },
+        { "DropdownPropertyItem", new[] { "dropdown=@value", "value.captionText=@value/Label" } },
+        { "InventoryView", new[] { "dropDown.captionText=@dropDown/Label" } },
         { "AnimTypeBehaviour", new[] { "dropdown=@DropdownPropertyItem.value" } }, { "AnimEaseTypeBehaviour", new[] { "dropdown=@DropdownPropertyItem.value" } },
         { "AnimDirectionBehaviour", new[] { "dropdown=@DropdownPropertyItem.value" } },
     };
@@ -185,6 +187,7 @@ public sealed class Player : IDisposable
         SceneManager.OnBuildScene = name => built = Build(name);
         SceneManager.InBuild = Scenes.ContainsKey;
         UnityEngine.AddressableAssets.Addressables.PrefabBuilder = Bundle;
+        ScriptableObject.FindAsset = NamedAsset;
         Application.logMessageReceived += OnLog;
         Settings(Path.Combine(AppContext.BaseDirectory, "settings.json"));
     }
@@ -208,6 +211,7 @@ public sealed class Player : IDisposable
         SceneManager.OnBuildScene = null;
         SceneManager.InBuild = null;
         UnityEngine.AddressableAssets.Addressables.PrefabBuilder = null;
+        ScriptableObject.FindAsset = null;
         Application.logMessageReceived -= OnLog;
     }
 
@@ -687,6 +691,13 @@ public sealed class Player : IDisposable
         return so;
     }
 
+    // An asset that an asset's data names by its class (AuthoringFactorySO's AnimationCurveSO): the one instance of it.
+    Object NamedAsset(string name, Type type)
+    {
+        var t = FindType(name);
+        return t != null && type.IsAssignableFrom(t) && typeof(ScriptableObject).IsAssignableFrom(t) && !t.IsAbstract ? Asset(t) : null;
+    }
+
     // The roots of the active scene, then those kept across loads (DontDestroyOnLoad), but not the prefabs.
     IEnumerable<GameObject> Roots()
     {
@@ -808,20 +819,23 @@ public sealed class Player : IDisposable
         Settle();
     }
 
-    // The hierarchy in place of a screen: indented names, [inactive], and the texts shown.
+    // The hierarchy in place of a screen: indented names, [inactive], and the texts shown; a 3D object shown by its path
+    // says where it stands in the world.
     public string Show(string path = null)
     {
         var text = new StringBuilder();
         foreach (var go in path == null ? Roots() : new[] { Find(path) ?? throw new ArgumentException("no object at " + path) })
-            Describe(go, 0, text);
+            Describe(go, 0, text, path != null);
         return text.ToString();
     }
 
-    static void Describe(GameObject go, int depth, StringBuilder text)
+    static void Describe(GameObject go, int depth, StringBuilder text, bool placed = false)
     {
         text.Append(' ', depth * 2).Append(go.name);
         if (!go.activeSelf)
             text.Append(" [inactive]");
+        if (placed && !(go.transform is RectTransform))
+            text.Append(" [at ").Append(go.transform.position).Append(", turned ").Append(go.transform.eulerAngles).Append(", scaled ").Append(go.transform.lossyScale).Append(']');
         foreach (var c in go.GetComponents<Component>())
         {
             if (TextOf(c.GetType())?.GetValue(c) is string s && s.Length > 0)

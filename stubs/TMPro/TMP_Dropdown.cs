@@ -68,6 +68,13 @@ namespace TMPro
                 m_OnValueChanged.Invoke(m_Value);
         }
 
+        // Options filled before it starts show in its caption.
+        protected override void Start()
+        {
+            base.Start();
+            RefreshShownValue();
+        }
+
         public void RefreshShownValue()
         {
             if (m_CaptionText != null)

@@ -262,7 +262,12 @@ namespace UnityEngine
     {
         public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
 
-        // The asset's data, when it ships as <output>/Assets/<TypeName>.json, is read into the new instance before Awake.
+        // Host-side (not Unity API): the asset that a reference in an asset's data names (the start gives its one instance
+        // of the class of that name); unset, such references stay empty.
+        public static Func<string, Type, Object> FindAsset { get; set; }
+
+        // The asset's data, when it ships as <output>/Assets/<TypeName>.json, is read into the new instance before Awake
+        // (a reference there names an asset, see FindAsset).
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
@@ -278,7 +283,7 @@ namespace UnityEngine
             }
             var data = System.IO.Path.Combine(AppContext.BaseDirectory, "Assets", type.Name + ".json");
             if (System.IO.File.Exists(data))
-                JsonUtility.FromJsonOverwrite(System.IO.File.ReadAllText(data), so);
+                JsonUtility.FromJsonOverwrite(System.IO.File.ReadAllText(data), so, FindAsset);
             Host.Send(so, "Awake");
             Host.Send(so, "OnEnable");
             return so;

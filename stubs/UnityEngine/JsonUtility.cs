@@ -33,14 +33,43 @@ namespace UnityEngine
                 return serializer.Deserialize(reader, type);
         }
 
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
+        public static void FromJsonOverwrite(string json, object objectToOverwrite) => FromJsonOverwrite(json, objectToOverwrite, null);
+
+        // Host-side (not JsonUtility API): with reference, UnityEngine.Object fields are read too, each a name that
+        // reference gives the object of (an asset's data naming other assets, or parts of its build).
+        public static void FromJsonOverwrite(string json, object objectToOverwrite, Func<string, Type, Object> reference)
         {
+            var s = reference == null ? serializer : JsonSerializer.Create(new JsonSerializerSettings { ContractResolver = withReferences, ObjectCreationHandling = ObjectCreationHandling.Replace, Converters = { new ReferenceConverter(reference) } });
             using (var reader = new JsonTextReader(new StringReader(json)))
-                serializer.Populate(reader, objectToOverwrite);
+                s.Populate(reader, objectToOverwrite);
+        }
+
+        static readonly UnityFieldResolver withReferences = new UnityFieldResolver { References = true };
+
+        class ReferenceConverter : JsonConverter
+        {
+            readonly Func<string, Type, Object> reference;
+
+            public ReferenceConverter(Func<string, Type, Object> reference) => this.reference = reference;
+
+            public override bool CanConvert(Type objectType) => typeof(Object).IsAssignableFrom(objectType);
+
+            public override bool CanWrite => false;
+
+            public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+            {
+                var name = reader.Value as string;
+                reader.Skip();
+                return name == null ? null : reference(name, objectType);
+            }
+
+            public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) => throw new NotSupportedException();
         }
 
         class UnityFieldResolver : DefaultContractResolver
         {
+            public bool References;
+
             protected override List<MemberInfo> GetSerializableMembers(Type objectType)
             {
                 var members = new List<MemberInfo>();
@@ -86,13 +115,15 @@ namespace UnityEngine
 
             static bool IsEngineBase(Type t) => typeof(Object).IsAssignableFrom(t) && t.Assembly == typeof(Object).Assembly;
 
-            static bool IsSerializable(Type t)
+            bool IsSerializable(Type t)
             {
                 if (t.IsArray)
                     return t.GetArrayRank() == 1 && IsSerializable(t.GetElementType());
                 if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
                     return IsSerializable(t.GetGenericArguments()[0]);
-                if (typeof(Object).IsAssignableFrom(t) || typeof(Delegate).IsAssignableFrom(t) || Nullable.GetUnderlyingType(t) != null)
+                if (typeof(Object).IsAssignableFrom(t))
+                    return References;
+                if (typeof(Delegate).IsAssignableFrom(t) || Nullable.GetUnderlyingType(t) != null)
                     return false;
                 if (t.IsPrimitive || t.IsEnum || t == typeof(string))
                     return true;

@@ -123,10 +123,8 @@ namespace UnityEngine
             this.outTangent = outTangent;
         }
 
-        public float time { get; set; }
-        public float value { get; set; }
-        public float inTangent { get; set; }
-        public float outTangent { get; set; }
+        // Fields, so that a curve's keys read and write plainly in an asset's data.
+        public float time, value, inTangent, outTangent;
     }
 
     // Keys sorted by time; Evaluate clamps outside the keys and interpolates with cubic Hermite splines.
