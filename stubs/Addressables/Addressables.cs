@@ -32,6 +32,8 @@ namespace UnityEngine.AddressableAssets
         static readonly ResourceManager resourceManager = new ResourceManager();
         static readonly List<IResourceLocator> locators = new List<IResourceLocator>();
         static readonly Dictionary<IResourceLocation, Object> loaded = new Dictionary<IResourceLocation, Object>();
+        // A ScriptableObject location → its catalog's prefab (the first GameObject location), whose parts its data names.
+        static readonly Dictionary<IResourceLocation, IResourceLocation> builds = new Dictionary<IResourceLocation, IResourceLocation>();
 
         // Called with every web request Addressables makes (here: remote catalogs), before it is sent.
         public static Action<UnityWebRequest> WebRequestOverride
@@ -45,6 +47,7 @@ namespace UnityEngine.AddressableAssets
         {
             locators.Clear();
             loaded.Clear();
+            builds.Clear();
         }
 
         // Reads a catalog from a local path, a file:// URL or an http(s) URL, and adds its locator to those searched.
@@ -93,15 +96,19 @@ namespace UnityEngine.AddressableAssets
             {
                 var catalog = JsonConvert.DeserializeObject<CatalogData>(json);
                 var locator = new ResourceLocationMap(catalog.locatorId ?? catalogPath);
+                var made = new List<IResourceLocation>();
                 foreach (var entry in catalog.locations)
                 {
                     var type = FindType(entry.resourceType);
                     var location = new ResourceLocationBase(entry.primaryKey, Beside(catalogPath, entry.internalId),
                         entry.providerId ?? "UnityEngine.ResourceManagement.ResourceProviders.BundledAssetProvider", type);
+                    made.Add(location);
                     locator.Add(entry.primaryKey, location);
                     foreach (var key in entry.keys ?? new List<string>())
                         locator.Add(key, location);
                 }
+                foreach (var data in made.Where(l => typeof(ScriptableObject).IsAssignableFrom(l.ResourceType)))
+                    builds[data] = made.FirstOrDefault(l => l.ResourceType == typeof(GameObject));
                 locators.RemoveAll(l => l.LocatorId == locator.LocatorId);
                 locators.Add(locator);
                 op.Complete(locator);
@@ -164,7 +171,8 @@ namespace UnityEngine.AddressableAssets
 
         // One asset per location, loaded once: a GameObject is the prefab its bundle (the file internalId names) describes
         // (see PrefabBuilder), named after the primary key; a Texture2D is the image in that file; a ScriptableObject is a
-        // fresh instance of the location's type. Other types fail.
+        // new instance of the location's type holding the data in that file (see Populate), a fresh one without a file.
+        // Other types fail.
         public static AsyncOperationHandle<TObject> LoadAssetAsync<TObject>(IResourceLocation location)
         {
             var op = new AsyncOp<TObject>();
@@ -183,6 +191,8 @@ namespace UnityEngine.AddressableAssets
                         op.Fail(e);
                     }
                 }, op.Fail);
+            else if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract && !string.IsNullOrEmpty(location.InternalId))
+                Fetch(location.InternalId, data => Populate(op, location, ScriptableObject.CreateInstance(type), System.Text.Encoding.UTF8.GetString(data)), op.Fail);
             else if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
                 Loaded(op, location, ScriptableObject.CreateInstance(type));
             else
@@ -195,6 +205,43 @@ namespace UnityEngine.AddressableAssets
             asset.name = location.PrimaryKey;
             loaded[location] = asset;
             op.Complete((TObject)(object)asset);
+        }
+
+        // A ScriptableObject's data: its serialized fields as JSON (as JsonUtility reads them), where a reference names a
+        // part of its build's prefab (the catalog's GameObject, loaded first): an object by its path from the root (as the
+        // bundle writes it) or its component of the member's type; a material by its name on a renderer of the prefab.
+        static void Populate<TObject>(AsyncOp<TObject> op, IResourceLocation location, ScriptableObject so, string json)
+        {
+            void Read(GameObject prefab)
+            {
+                try
+                {
+                    JsonUtility.FromJsonOverwrite(json, so, (name, type) => Part(prefab, name, type));
+                    Loaded(op, location, so);
+                }
+                catch (Exception e)
+                {
+                    op.Fail(e);
+                }
+            }
+            if (!builds.TryGetValue(location, out var build) || build == null)
+            {
+                Read(null);
+                return;
+            }
+            var prefabLoad = LoadAssetAsync<GameObject>(build);
+            prefabLoad.Task.GetAwaiter().OnCompleted(() => Read(prefabLoad.Result));
+        }
+
+        static Object Part(GameObject prefab, string name, Type type)
+        {
+            if (prefab == null)
+                return null;
+            if (type == typeof(Material))
+                return prefab.GetComponentsInChildren<Renderer>(true).SelectMany(r => r.sharedMaterials).FirstOrDefault(m => m != null && m.name == name);
+            var at = name.IndexOf('/');
+            var part = at < 0 ? prefab.transform : prefab.transform.Find(name.Substring(at + 1));
+            return part == null ? null : type == typeof(GameObject) ? part.gameObject : (Object)part.GetComponent(type);
         }
 
         static Texture2D Texture(byte[] data)

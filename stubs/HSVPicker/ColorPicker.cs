@@ -1,7 +1,9 @@
-// Stand-in for HSVPicker (HSVPicker): the colour picker's current colour and its change event (the picker's sliders and boxes are not drawn).
+// Stand-in for HSVPicker (HSVPicker): the colour picker's current colour, its change event and its preset swatches (the picker's sliders and boxes are not drawn).
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.UI;
 
 namespace HSVPicker
 {
@@ -16,6 +18,9 @@ namespace HSVPicker
 
         public ColorChangedEvent onValueChanged = new ColorChangedEvent();
 
+        // The preset colours the picker offers.
+        public List<Color> presets = new List<Color> { Color.white, Color.black, Color.red, Color.yellow, Color.green, Color.blue };
+
         // Setting another colour raises onValueChanged with it.
         public Color CurrentColor
         {
@@ -26,6 +31,20 @@ namespace HSVPicker
                     return;
                 color = value;
                 onValueChanged.Invoke(color);
+            }
+        }
+
+        // The swatches, "Presets/Preset <RRGGBB>": a click on one makes its colour the current colour.
+        void Awake()
+        {
+            var holder = new GameObject("Presets", typeof(RectTransform));
+            holder.transform.SetParent(transform, false);
+            foreach (var preset in presets)
+            {
+                var swatch = new GameObject("Preset " + ColorUtility.ToHtmlStringRGB(preset), typeof(RectTransform));
+                swatch.transform.SetParent(holder.transform, false);
+                swatch.AddComponent<Image>().color = preset;
+                swatch.AddComponent<Button>().onClick.AddListener(() => CurrentColor = preset);
             }
         }
     }

@@ -139,10 +139,11 @@ namespace Studio.Tests
             var manager = Manager();
             string chair = "Chair" + tag, meta = "ChairMeta" + tag;
             var catalog = "{\"locations\":[{\"primaryKey\":\"" + chair + "\",\"internalId\":\"chair.bundle\",\"resourceType\":\"UnityEngine.GameObject\"},"
-                + "{\"primaryKey\":\"" + meta + "\",\"internalId\":\"chair.bundle\",\"resourceType\":\"AddressableResourceMetaSO\"}]}";
+                + "{\"primaryKey\":\"" + meta + "\",\"internalId\":\"meta.json\",\"resourceType\":\"AddressableResourceMetaSO\"}]}";
             var id = Await(manager.CreateAddressableContainer("Furniture", "Chair", chair));
             var catalogUuid = Await(manager.UploadCatalogJSON(id.ToString(), Os, LocalFile("catalog.json", catalog), null));
             Host.Await(manager.UploadAddressableResource(catalogUuid, id, Os, LocalFile("chair.bundle", new byte[10]), null).AsTask());
+            Host.Await(manager.UploadAddressableResource(catalogUuid, id, Os, LocalFile("meta.json", "{}"), null).AsTask());
             var catalogUri = Await(manager.GetAddressableAsset(id, Os)).resources.First().catalogUri;
 
             // The catalog itself is fetched with the token header the helper adds to Addressables' requests.
