@@ -1,7 +1,8 @@
 // Assets for the studio, made and uploaded as a user does (see README "Assets for the studio"). What it offers:
 // - Build: one Addressables build in WaitingUploadResource/<Main>/<Sub>/<Name>/<Os>/ (catalog_1.json, catalog_1.hash,
 //   the bundle's text and, with Thumbnail, thumbnail.png), e.g. Model("Chair") for a 1x1x1 3D model, or
-//   new Build { Main = "2Dasset", Sub = "interior_frame", Name = "Frame", Bundle = "Frame: Canvas\n..." }.
+//   new Build { Main = "2Dasset", Sub = "interior_frame", Name = "Frame", Bundle = "Frame: Canvas\n..." }; Meta, when set,
+//   is its AddressableResourceMetaSO's data (meta.json).
 // - Upload(player, folder, builds): writes the builds under folder and uploads them all with the StudioResourceView
 //   tool scene that the Player builds (its showUploadReadyResourceButton, then uploadAllResourceButton).
 // - OpenStudio(player): ProjectLoadScene as a first run shows it (quick guide closed), a new project on the first
@@ -25,7 +26,7 @@ namespace Studio.Tests
 
         public sealed class Build
         {
-            public string Main = "3Dasset", Sub = "furniture", Name, Bundle, Os = StudioAssets.Os;
+            public string Main = "3Dasset", Sub = "furniture", Name, Bundle, Meta, Os = StudioAssets.Os;
             public bool Thumbnail = true;
         }
 
@@ -47,6 +48,11 @@ namespace Studio.Tests
             {
                 locations.Add(new { primaryKey = key + "_thumbnail", internalId = "thumbnail.png", resourceType = "UnityEngine.Texture2D" });
                 File.WriteAllBytes(Path.Combine(dir, "thumbnail.png"), Png);
+            }
+            if (build.Meta != null)
+            {
+                locations.Add(new { primaryKey = key + "_meta", internalId = "meta.json", resourceType = "AddressableResourceMetaSO" });
+                File.WriteAllText(Path.Combine(dir, "meta.json"), build.Meta);
             }
             File.WriteAllText(Path.Combine(dir, "catalog_1.json"), JsonConvert.SerializeObject(new { locations }));
             File.WriteAllText(Path.Combine(dir, "catalog_1.hash"), "1");

@@ -10,7 +10,7 @@ namespace Studio.Tests
 {
     /// <summary>
     /// The studio's toolbox with assets uploaded to the content service as a user uploads them: browsing its list
-    /// (thumbnails, the mouse wheel) and placing an asset by clicking its row.
+    /// (thumbnails, the mouse wheel, the category list, the search) and placing an asset by clicking its row.
     /// </summary>
     public class ToolboxTests : StudioTest, IClassFixture<ContentServer>
     {
@@ -29,6 +29,35 @@ namespace Studio.Tests
             var toolbox = scene.Player.Find(Toolbox).GetComponent<InventoryView>();
             Assert.Equal(toolbox.GetNumberOfCells(null) - 1, scene.Player.Find(Rows).GetComponentsInChildren<AssetInfoCellView>().Last().dataIndex);
             Assert.Throws<System.InvalidOperationException>(() => scene.Row("Desk"));
+            Assert.Empty(scene.Player.Errors);
+        }
+
+        [Fact]
+        public void TheCategoryListAndTheSearchNarrowTheRowsAndTheExplorerSearchesItsOwn()
+        {
+            var lamps = new[] { Model("Lantern"), Model("Sconce") };
+            foreach (var lamp in lamps)
+                lamp.Sub = "lighting";
+            using var scene = StudioScene.Open(lamps.Append(Model("Stove")).ToArray());
+            const string Explorer = "XRStudioSceneView/explorerView/";
+            string[] Shown(string path) => scene.Player.Find(path).GetComponentsInChildren<TMPro.TMP_Text>().Select(t => t.text).OrderBy(t => t).ToArray();
+
+            scene.Player.Click(Toolbox + "/dropDown");
+            scene.Player.Click(Toolbox + "/dropDown/Dropdown List/" + scene.Player.Find(Toolbox + "/dropDown/Dropdown List").transform.Cast<Transform>().Single(i => i.name.EndsWith(": lighting")).name);
+            Assert.Equal(new[] { "Lantern", "Sconce" }, Shown(Rows));
+            Assert.Equal("lighting", Shown(Toolbox + "/dropDown").Single());
+            scene.Player.TypeInto(Toolbox + "/searchBehaviour/inputField", "SC");
+            Assert.Equal(new[] { "Sconce" }, Shown(Rows));
+            scene.Player.TypeInto(Toolbox + "/searchBehaviour/inputField", "stove");
+            Assert.Empty(Shown(Rows));
+            scene.Player.TypeInto(Toolbox + "/searchBehaviour/inputField", "");
+            Assert.Equal(new[] { "Lantern", "Sconce" }, Shown(Rows));
+
+            scene.Place("Lantern");
+            scene.Place("Sconce");
+            scene.Player.TypeInto(Explorer + "searchBehaviour/inputField", "lant");
+            Assert.Equal(new[] { "Lantern" }, Shown(Explorer + "content"));
+            Assert.Equal(2, Shown(Rows).Length);
             Assert.Empty(scene.Player.Errors);
         }
 
