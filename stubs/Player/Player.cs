@@ -51,9 +51,9 @@ public sealed class Player : IDisposable
         { "ToolBarView.showAutoPlayViewButton", new[] { "ToggleButton" } },
         { "PropertySO.propertyItemBox", new[] { "PropertyItemBox" } },
         { "PropertyItemBox.content", new[] { "VerticalLayoutGroup" } },
-        { "PropertySO.positionItem", new[] { "PositionBehaviour" } },
-        { "PropertySO.rotationItem", new[] { "RotationBehaviour" } },
-        { "PropertySO.scaleItem", new[] { "ScaleBehaviour" } },
+        { "PropertySO.positionItem", new[] { "PositionBehaviour", "TriValuePropertyItem" } },
+        { "PropertySO.rotationItem", new[] { "RotationBehaviour", "TriValuePropertyItem" } },
+        { "PropertySO.scaleItem", new[] { "ScaleBehaviour", "TriValuePropertyItem" } },
         { "PropertySO.rectPositionItem", new[] { "TriValuePropertyItem", "RectPositionBehaviour" } },
         { "PropertySO.rectRotationItem", new[] { "TriValuePropertyItem", "RectRotationBehaviour" } },
         { "PropertySO.rectSizeItem", new[] { "CoupleValuePropertyItem", "RectSizeBehaviour" } },
@@ -95,6 +95,16 @@ public sealed class Player : IDisposable
         { "MakeAutoPlayView.cellViewPrefab", new[] { "AutoPlayFrameCell", "Image" } },
         { "AutoPlayFrameCell.eidtorFrameButton", new[] { "Image" } },
         { "ExplorerView.content", new[] { "VerticalLayoutGroup" } },
+        { "PropertySO.colorItem", new[] { "ColorBehaviour", "ColorPropertyItem" } },
+        { "PropertySO.animTypeItem", new[] { "DropdownPropertyItem", "AnimTypeBehaviour" } },
+        { "PropertySO.animEaseTypeItem", new[] { "DropdownPropertyItem", "AnimEaseTypeBehaviour" } },
+        { "PropertySO.animDirectionItem", new[] { "DropdownPropertyItem", "AnimDirectionBehaviour" } },
+        { "DropdownPropertyItem.value", new[] { "Label/TextMeshProUGUI" } }, { "InventoryView.dropDown", new[] { "Label/TextMeshProUGUI" } },
+        { "DropdownPropertyItem.dropdown", null }, { "AnimTypeBehaviour.dropdown", null }, { "AnimEaseTypeBehaviour.dropdown", null }, { "AnimDirectionBehaviour.dropdown", null },
+        { "PropertySO.animNameItem", new[] { "SinglePropertyItem", "AnimNameBehaviour" } },
+        { "PropertySO.animDurationItem", new[] { "SinglePropertyItem", "AnimDurationBehaviour" } },
+        { "PropertySO.animDelayItem", new[] { "SinglePropertyItem", "AnimDelayBehaviour" } },
+        { "PropertySO.animLoopItem", new[] { "CheckboxPropertyItem", "IterationBehaviour" } },
     };
 
     // "Class.field" of a string field → the text the scene holds in it (a relative path is taken from the working
@@ -135,8 +145,12 @@ public sealed class Player : IDisposable
         { "ExplorerItem.bottomArea", new[] { "transform.anchorMin=0.5 0.25", "transform.anchorMax=0.5 0.25" } },
         { "AutoPlayFrameCell.eidtorFrameButton", new[] { "transform.anchorMin=1 1", "transform.anchorMax=1 1", "transform.sizeDelta=24 24", "transform.anchoredPosition=-16 -16" } },
         { "AssetDecoratorSO.imageExporter", new[] { "transform.localScale=0.01 0.01 0.01", "image.ImageExporter.targetImage=@" } },
-        { "TriValuePropertyItem", new[] { "xValue.textViewport=@xValue/Text Area", "yValue.textViewport=@yValue/Text Area", "zValue.textViewport=@zValue/Text Area" } },
+        { "TriValuePropertyItem", new[] { "xValue.textViewport=@xValue/Text Area", "xValue.textComponent=@xValue/Text Area/Text", "yValue.textViewport=@yValue/Text Area", "yValue.textComponent=@yValue/Text Area/Text", "zValue.textViewport=@zValue/Text Area", "zValue.textComponent=@zValue/Text Area/Text" } },
         { "TextAlignBehaviour", new[] { "toggleGroup.left.Toggle.group=@toggleGroup", "toggleGroup.center.Toggle.group=@toggleGroup", "toggleGroup.right.Toggle.group=@toggleGroup" } },
+        { "DropdownPropertyItem", new[] { "dropdown=@value", "value.captionText=@value/Label" } },
+        { "InventoryView", new[] { "dropDown.captionText=@dropDown/Label" } },
+        { "AnimTypeBehaviour", new[] { "dropdown=@DropdownPropertyItem.value" } }, { "AnimEaseTypeBehaviour", new[] { "dropdown=@DropdownPropertyItem.value" } },
+        { "AnimDirectionBehaviour", new[] { "dropdown=@DropdownPropertyItem.value" } },
     };
 
     // "Class.field" of prefabs whose names don't say so (fields named *Prefab*, under a "Prefab" header, or of an
@@ -144,8 +158,9 @@ public sealed class Player : IDisposable
     public static readonly HashSet<string> PrefabFields = new HashSet<string> { "SceneControllerBehaviour.plane", "UndoRedoHistory.undoRedoActionItem", "FloorSelectionButton.floorButton" };
 
     // "Class.field.event" → the method of Class that the scene lists on that event of the object in its field, or of its
-    // component of that class, or of its child at that path (public handlers that no code calls); "Class.event" is Class's
-    // own event, and "Other.method" the method of its object's component of class Other.
+    // component of that class, or of its child at that path (public handlers that no code calls; in an item prefab, the
+    // item's own parts joined); "Class.event" is Class's own event, and "Other.method" the method of its object's
+    // component of class Other.
     public static readonly Dictionary<string, string> Wires = new Dictionary<string, string>
     {
         { "StudioLoginView.loginMenu.onLoginSuccess", "OnLoginSuccess" },
@@ -166,10 +181,29 @@ public sealed class Player : IDisposable
         { "FontColorBehaviour.ColorPropertyItem.OnValueChangedColorPicker", "OnChangeColorWithColorPicker" },
         { "TextAlignBehaviour.toggleGroup/left.onValueChanged", "SetAlignLeft" }, { "TextAlignBehaviour.toggleGroup/center.onValueChanged", "SetAlignCenter" },
         { "TextAlignBehaviour.toggleGroup/right.onValueChanged", "SetAlignRight" },
+        { "TriValuePropertyItem.PositionBehaviour.onUpdateX", "WriteX" }, { "TriValuePropertyItem.PositionBehaviour.onUpdateY", "WriteY" }, { "TriValuePropertyItem.PositionBehaviour.onUpdateZ", "WriteZ" },
+        { "PositionBehaviour.TriValuePropertyItem.xValueOnEndEdit", "XValueOnEndEdit" }, { "PositionBehaviour.TriValuePropertyItem.yValueOnEndEdit", "YValueOnEndEdit" }, { "PositionBehaviour.TriValuePropertyItem.zValueOnEndEdit", "ZValueOnEndEdit" },
+        { "TriValuePropertyItem.RotationBehaviour.onUpdateX", "WriteX" }, { "TriValuePropertyItem.RotationBehaviour.onUpdateY", "WriteY" }, { "TriValuePropertyItem.RotationBehaviour.onUpdateZ", "WriteZ" },
+        { "RotationBehaviour.TriValuePropertyItem.xValueOnEndEdit", "XValueOnEndEdit" }, { "RotationBehaviour.TriValuePropertyItem.yValueOnEndEdit", "YValueOnEndEdit" }, { "RotationBehaviour.TriValuePropertyItem.zValueOnEndEdit", "ZValueOnEndEdit" },
+        { "TriValuePropertyItem.ScaleBehaviour.onUpdateX", "WriteX" }, { "TriValuePropertyItem.ScaleBehaviour.onUpdateY", "WriteY" }, { "TriValuePropertyItem.ScaleBehaviour.onUpdateZ", "WriteZ" },
+        { "ScaleBehaviour.TriValuePropertyItem.xValueOnEndEdit", "XValueOnEndEdit" }, { "ScaleBehaviour.TriValuePropertyItem.yValueOnEndEdit", "YValueOnEndEdit" }, { "ScaleBehaviour.TriValuePropertyItem.zValueOnEndEdit", "ZValueOnEndEdit" },
+        { "ColorPropertyItem.ColorBehaviour.onUpdateColor", "WriteColor" }, { "ColorBehaviour.ColorPropertyItem.ValueOnEndEdit", "ColorValueOnEndEdit" },
+        { "ColorBehaviour.ColorPropertyItem.OnValueChangedColorPicker", "OnChangeColorWithColorPicker" },
+        { "DropdownPropertyItem.AnimTypeBehaviour.configDropdown", "ConfigDropdownWithType" }, { "AnimTypeBehaviour.DropdownPropertyItem.valueOnSelect", "OnSelectAnimType" },
+        { "DropdownPropertyItem.AnimEaseTypeBehaviour.configDropdown", "ConfigDropdownWithType" }, { "AnimEaseTypeBehaviour.DropdownPropertyItem.valueOnSelect", "OnSelectAnimType" },
+        { "DropdownPropertyItem.AnimDirectionBehaviour.configDropdown", "ConfigDropdownWithType" }, { "AnimDirectionBehaviour.DropdownPropertyItem.valueOnSelect", "OnSelectAnimDirection" },
+        { "SinglePropertyItem.AnimNameBehaviour.onUpdateName", "WriteValue" }, { "AnimNameBehaviour.SinglePropertyItem.valueOnEndEdit", "OnEndEditName" },
+        { "SinglePropertyItem.AnimDurationBehaviour.onUpdateDuration", "WriteValue" }, { "AnimDurationBehaviour.SinglePropertyItem.valueOnEndEdit", "OnEndEditDuration" },
+        { "SinglePropertyItem.AnimDelayBehaviour.onUpdateDelay", "WriteValue" }, { "AnimDelayBehaviour.SinglePropertyItem.valueOnEndEdit", "OnEndEditDelay" },
+        { "CheckboxPropertyItem.IterationBehaviour.onUpdateToggle", "WriteValue" }, { "IterationBehaviour.CheckboxPropertyItem.valueOnTick", "OnUpdateAnimIteration" },
     };
 
-    // "Class.field" of scene objects the scene holds hidden until the code shows them (dialogs).
-    public static readonly HashSet<string> HiddenFields = new HashSet<string> { "ProjectLoadSceneView.createProjectView", "XRStudioSceneView.createProjectView", "XRStudioSceneView.closePopupView", "XRStudioSceneView.uploadProjectView", "MakeAutoPlayView.deleteAllPopupView" };
+    // "Class.field" of scene objects the scene holds hidden until the code shows them (dialogs, the panels' dims).
+    public static readonly HashSet<string> HiddenFields = new HashSet<string> { "ProjectLoadSceneView.createProjectView", "XRStudioSceneView.createProjectView", "XRStudioSceneView.closePopupView", "XRStudioSceneView.uploadProjectView",
+        "ProgramBarView.dim", "ToolBarView.dim", "ToolBoxView.dim", "PropertyView.dim", "ExplorerView.dim" };
+
+    // "Class.field" of project objects that the scene holds for that field alone (a panel's own), not shared.
+    public static readonly HashSet<string> OwnFields = new HashSet<string> { "InventoryView.searchBehaviour", "ExplorerView.searchBehaviour" };
 
     // Stand-in classes a scene holds once, so that fields share them (the project's own classes always are).
     public static readonly HashSet<string> SharedStandIns = new HashSet<string> { "Camera", "Canvas", "EventSystem", "XRStudioController", "MapEventDispatcher", "StudioCameraCanvas", "SmoothCameraManager", "SequenceAnimation" };
@@ -201,6 +235,7 @@ public sealed class Player : IDisposable
         SceneManager.OnBuildScene = name => built = Build(name);
         SceneManager.InBuild = Scenes.ContainsKey;
         UnityEngine.AddressableAssets.Addressables.PrefabBuilder = Bundle;
+        ScriptableObject.FindAsset = NamedAsset;
         Application.logMessageReceived += OnLog;
         Settings(Path.Combine(AppContext.BaseDirectory, "settings.json"));
     }
@@ -224,6 +259,7 @@ public sealed class Player : IDisposable
         SceneManager.OnBuildScene = null;
         SceneManager.InBuild = null;
         UnityEngine.AddressableAssets.Addressables.PrefabBuilder = null;
+        ScriptableObject.FindAsset = null;
         Application.logMessageReceived -= OnLog;
     }
 
@@ -487,6 +523,9 @@ public sealed class Player : IDisposable
             source = source is GameObject go ? go.GetComponents<Component>().First(c => c.GetType().GetMember(names[names.Length - 1], flags).Length > 0) : source;
             var member = source.GetType().GetMember(names[names.Length - 1], flags).FirstOrDefault();
             var e = (member as FieldInfo)?.GetValue(source) ?? (member as PropertyInfo)?.GetValue(source);
+            // An event field the source is not yet filled in is made, as its empty serialized value.
+            if (e == null && member is FieldInfo field)
+                field.SetValue(source, e = Plain(field.FieldType));
             (e as UnityEngine.Events.UnityEventBase)?.AddPersistentListener(to.Length == 1 ? owner : (Object)Member(owner, to[0], null, owner), to[to.Length - 1]);
         }
     }
@@ -549,15 +588,16 @@ public sealed class Player : IDisposable
         Object made;
         if (type == typeof(GameObject))
         {
+            // Its parts all held before each is filled, so that they can be joined.
             var go = NewObject(f.Name + entry, parent, true);
-            foreach (var component in components)
-                Fill(go.AddComponent(component), asset || prefab, depth + 1);
+            foreach (var component in components.Select(go.AddComponent).ToList())
+                Fill(component, asset || prefab, depth + 1);
             made = go;
         }
         else if (typeof(Component).IsAssignableFrom(type) && (type = type.IsAbstract ? concrete.GetValueOrDefault(type) : type) != null)
         {
             // The project's own classes are shared, but not the scroller stand-in compiled with it (each list has its own).
-            if (!asset && !prefab && (type.Assembly != typeof(Host).Assembly && type.Namespace != "EnhancedUI.EnhancedScroller" || SharedStandIns.Contains(type.Name)))
+            if (!asset && !prefab && !OwnFields.Contains(key) && (type.Assembly != typeof(Host).Assembly && type.Namespace != "EnhancedUI.EnhancedScroller" || SharedStandIns.Contains(type.Name)))
             {
                 var shared = parts.FirstOrDefault(p => p != null && type.IsInstanceOfType(p) && !taken.Contains(p));
                 if (shared != null)
@@ -658,7 +698,7 @@ public sealed class Player : IDisposable
         if (f == null && p == null)
         {
             var go = target as GameObject ?? ((Component)target).gameObject;
-            return (object)go.GetComponents<Component>().FirstOrDefault(c => c.GetType().Name == name) ?? go.transform.Find(name).gameObject;
+            return (object)go.GetComponents<Component>().FirstOrDefault(c => c.GetType().Name == name) ?? go.transform.Find(name)?.gameObject;
         }
         if (value == null)
             return f != null ? f.GetValue(target) : p.GetValue(target);
@@ -670,22 +710,20 @@ public sealed class Player : IDisposable
         return v;
     }
 
-    // Scene text as the member's type: "@field" is the owner's field ("@field/path" the object at that path under it; in a
-    // bundle, "@path" the object at that path; "@" the member's own object); a number or a layer name for an int, layer
-    // names for a mask, a name for a blank material, a name for an enum, "x y z" for a vector ("x y" for a Vector2),
-    // "centre size" for bounds, a box's size for a mesh.
+    // Scene text as the member's type: "@a.b/c" the object at the owner's member path a.b (a field, or its object's component
+    // of that class), or at its child c (in a bundle, "@path" the object at that path; "@" the member's own object), or its
+    // component of the type; a number or a layer name for an int, layer names for a mask, a name for a blank material, a
+    // name for an enum, "x y z" for a vector ("x y" for a Vector2), "centre size" for bounds, a box's size for a mesh.
     static object Parse(string text, Type type, Object owner)
     {
-        if (text.StartsWith("@") && text.Contains('/') && !(owner is GameObject))
-            owner = ((Component)owner.GetType().GetField(text.Substring(1, text.IndexOf('/') - 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(owner)).gameObject;
-        if (text.StartsWith("@") && owner is GameObject root)
+        if (text.StartsWith("@"))
         {
             var at = text.IndexOf('/');
-            var part = at < 0 ? root.transform : root.transform.Find(text.Substring(at + 1));
+            var from = owner as GameObject ?? text.Substring(1, (at < 0 ? text.Length : at) - 1).Split('.').Aggregate((object)owner, (o, m) => Member(o, m, null, owner));
+            var part = (from as GameObject ?? ((Component)from).gameObject).transform;
+            part = at < 0 ? part : part.Find(text.Substring(at + 1));
             return type == typeof(GameObject) ? part.gameObject : (object)part.GetComponent(type);
         }
-        if (text.StartsWith("@"))
-            return owner.GetType().GetField(text.Substring(1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(owner);
         if (type == typeof(string))
             return text;
         if (type == typeof(int))
@@ -730,6 +768,13 @@ public sealed class Player : IDisposable
         assets[type] = so;
         Fill(so, true, 0);
         return so;
+    }
+
+    // An asset that an asset's data names by its class (AuthoringFactorySO's AnimationCurveSO): the one instance of it.
+    Object NamedAsset(string name, Type type)
+    {
+        var t = FindType(name);
+        return t != null && type.IsAssignableFrom(t) && typeof(ScriptableObject).IsAssignableFrom(t) && !t.IsAbstract ? Asset(t) : null;
     }
 
     // The roots of the active scene, then those kept across loads (DontDestroyOnLoad), but not the prefabs.
@@ -913,20 +958,23 @@ public sealed class Player : IDisposable
         Settle();
     }
 
-    // The hierarchy in place of a screen: indented names, [inactive], and the texts shown.
+    // The hierarchy in place of a screen: indented names, [inactive], and the texts shown; a 3D object shown by its path
+    // says where it stands in the world.
     public string Show(string path = null)
     {
         var text = new StringBuilder();
         foreach (var go in path == null ? Roots() : new[] { Find(path) ?? throw new ArgumentException("no object at " + path) })
-            Describe(go, 0, text);
+            Describe(go, 0, text, path != null);
         return text.ToString();
     }
 
-    static void Describe(GameObject go, int depth, StringBuilder text)
+    static void Describe(GameObject go, int depth, StringBuilder text, bool placed = false)
     {
         text.Append(' ', depth * 2).Append(go.name);
         if (!go.activeSelf)
             text.Append(" [inactive]");
+        if (placed && !(go.transform is RectTransform))
+            text.Append(" [at ").Append(go.transform.position).Append(", turned ").Append(go.transform.eulerAngles).Append(", scaled ").Append(go.transform.lossyScale).Append(']');
         foreach (var c in go.GetComponents<Component>())
         {
             if (TextOf(c.GetType())?.GetValue(c) is string s && s.Length > 0)
