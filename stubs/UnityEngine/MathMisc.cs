@@ -62,10 +62,11 @@ namespace UnityEngine
         public static bool Approximately(float a, float b) => Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
     }
 
-    // The int value is the data. Layer names: Unity's built-in ones, then each new name takes the next free user layer.
+    // The int value is the data. Layer names: Unity's built-in ones, the project's (its settings' Gizmo and Object, as its
+    // Layers enum lists them), then each new name takes the next free user layer.
     public struct LayerMask
     {
-        private static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
+        private static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "Gizmo", "Object" };
         private static readonly List<string> layers = new List<string>(names);
 
         private int m_Mask;
