@@ -376,7 +376,7 @@ namespace Vallerio.SpaceMaker
                     }
                     else if (gizmoAxis == GizmoAxis.Y_AXIS && planeAxis == PlaneAxis.XZ)
                     {
-                        return new Plane(transform.right, transform.position);
+                        return new Plane(-transform.forward, transform.position);
                     }
                     else if (gizmoAxis == GizmoAxis.Z_AXIS && planeAxis == PlaneAxis.XZ)
                     {
