@@ -24,7 +24,7 @@ public sealed class Player : IDisposable
         { "XRStudioScene", new[] { "ProjectSceneScope", "XRStudioSceneView", "UniversalStateBroker", "Gizmo+DebugDrawer", "InputBroker", "CameraCaptureComponent", "RecycleBin", "XRStudioController", "MapEventDispatcher", "StudioCameraCanvas", "Camera+SmoothCameraManager" } },
         { "PlaceSDKDeinitScene", new[] { "PlaceSDKDeinitScene" } },
         { "StudioSceneView", new[] { "ProjectSceneScope", "StudioSceneView" } },
-        { "SceneControllerBehaviour", new[] { "ProjectSceneScope", "SceneControllerBehaviour+SelectedObjectDragDropBehaviour", "UIBehaviour", "UIBehaviour/GridCreatorUI", "UIBehaviour/ObjectListUIBehaviour", "UIBehaviour/GizmoControl", "UIBehaviour/HierarchyUIBehaviour", "ScreenInputTrigger", "GizmoBehaviour+DebugDrawer" } },
+        { "SceneControllerBehaviour", new[] { "ProjectSceneScope", "SceneControllerBehaviour+SelectedObjectDragDropBehaviour", "UIBehaviour", "UIBehaviour/GridCreatorUI", "UIBehaviour/ObjectListUIBehaviour", "UIBehaviour/GizmoControl", "UIBehaviour/HierarchyUIBehaviour", "ScreenInputTrigger", "GizmoBehaviour+DebugDrawer+GizmoSelector" } },
         { "StudioView", new[] { "ProjectSceneScope", "StudioView", "Gizmo+DebugDrawer", "UniversalStateBroker", "InputBroker" } },
         { "StudioResourceView", new[] { "StudioResourceView" } },
         { "StudioResourceCaptureView", new[] { "StudioResourceCaptureView" } },
@@ -69,6 +69,10 @@ public sealed class Player : IDisposable
         { "FurnitureSO.furniturePerfabs", new[] { "MeshRenderer", "MeshCollider" } },
         { "ObjectListUIBehaviour.buttonPrefab", new[] { "GetObjectButton", "Button", "TextMeshProUGUI" } },
         { "GizmoBehaviour.targetObject", null },
+        { "GizmoBehaviour.positionGizmo", new[] { "xAxis/BoxCollider", "yAxis/BoxCollider", "zAxis/BoxCollider" } },
+        { "GizmoBehaviour.rotationGizmo", new[] { "xAxis/BoxCollider", "yAxis/BoxCollider", "zAxis/BoxCollider" } },
+        { "GizmoBehaviour.scaleGizmo", new[] { "xAxis/BoxCollider", "yAxis/BoxCollider", "zAxis/BoxCollider" } },
+        { "GizmoBehaviour.anchorObject", new[] { "XY_Front/BoxCollider", "XY_Back/BoxCollider", "YZ_Left/BoxCollider", "YZ_Right/BoxCollider", "XZ_Bottom/BoxCollider", "XZ_Top/BoxCollider" } },
         { "StudioView.assetButtonGameObject", new[] { "AssetButtonView", "Image" } },
         { "StudioView.toolBarGameObject", new[] { "ToolBarView" } },
         { "ToolBarView.toolButtons", new[] { "ToolBarButtonView" } },
@@ -92,17 +96,31 @@ public sealed class Player : IDisposable
         { "TwoDimensionalAssetsSO.figureContentPrefabs", 2 },
     };
 
+    // A grid gizmo's handle set: an object per axis, its box at the axis's end, on the gizmo layer.
+    static readonly string[] gizmoHandles = { "xAxis.layer=Gizmo", "xAxis.transform.localPosition=1.5 0 0", "yAxis.layer=Gizmo", "yAxis.transform.localPosition=0 1.5 0", "zAxis.layer=Gizmo", "zAxis.transform.localPosition=0 0 1.5" };
+
     // "Class.field" (then "Class.field i" for entry i) → what the scene sets on the object made for that field, or
     // "Class" → on each component of that class it holds: "member=value", the member a path from the object (a class
     // name is its component: "MeshRenderer.localBounds"), the value read as Parse says. Boxes stand for missing meshes.
     public static readonly Dictionary<string, string[]> Members = new Dictionary<string, string[]>
     {
-        { "ScreenInputTrigger", new[] { "layerMaskForRay=Default" } },
+        { "ScreenInputTrigger", new[] { "layerMaskForRay=Default", "layerMaskForGizmo=Gizmo" } },
         { "ScreenInputTrigger.mainCamera", new[] { "transform.position=5 10 -5", "transform.eulerAngles=45 0 0" } },
         { "GizmoControl.toggles", new[] { "group=@toggleGroup" } },
         { "GizmoControl.toggles 0", new[] { "isOn=true" } },
         { "SceneControllerBehaviour.plane", new[] { "tag=DropArea", "layer=DropArea", "MeshRenderer.sharedMaterial=Grid", "MeshRenderer.localBounds=0 0 0 10 0 10", "MeshCollider.sharedMesh=10 0 10" } },
         { "FurnitureSO.furniturePerfabs", new[] { "MeshRenderer.sharedMaterial=Furniture", "MeshRenderer.localBounds=0 0 0 1 1 1", "MeshCollider.sharedMesh=1 1 1" } },
+        { "GizmoBehaviour", new[] { "layerMaskForPlane=GizmoPlane" } },
+        { "GizmoBehaviour.positionGizmo", gizmoHandles }, { "GizmoBehaviour.rotationGizmo", gizmoHandles }, { "GizmoBehaviour.scaleGizmo", gizmoHandles },
+        // The drag planes: the faces of a box around the gizmo's centre, named by the axes they hold, so that the camera's
+        // ray to the centre passes the face it looks at most squarely.
+        { "GizmoBehaviour.anchorObject", new[] { "XY_Front.layer=GizmoPlane", "XY_Front.BoxCollider.center=0 0 -1", "XY_Front.BoxCollider.size=2 2 0",
+            "XY_Back.layer=GizmoPlane", "XY_Back.BoxCollider.center=0 0 1", "XY_Back.BoxCollider.size=2 2 0", "YZ_Left.layer=GizmoPlane", "YZ_Left.BoxCollider.center=-1 0 0",
+            "YZ_Left.BoxCollider.size=0 2 2", "YZ_Right.layer=GizmoPlane", "YZ_Right.BoxCollider.center=1 0 0", "YZ_Right.BoxCollider.size=0 2 2",
+            "XZ_Bottom.layer=GizmoPlane", "XZ_Bottom.BoxCollider.center=0 -1 0", "XZ_Bottom.BoxCollider.size=2 0 2", "XZ_Top.layer=GizmoPlane", "XZ_Top.BoxCollider.center=0 1 0", "XZ_Top.BoxCollider.size=2 0 2" } },
+        { "GizmoSelector", new[] { "positionParts.xAxisObject=@GizmoBehaviour/positionGizmo/xAxis", "positionParts.yAxisObject=@GizmoBehaviour/positionGizmo/yAxis", "positionParts.zAxisObject=@GizmoBehaviour/positionGizmo/zAxis",
+            "rotationParts.xAxisObject=@GizmoBehaviour/rotationGizmo/xAxis", "rotationParts.yAxisObject=@GizmoBehaviour/rotationGizmo/yAxis", "rotationParts.zAxisObject=@GizmoBehaviour/rotationGizmo/zAxis",
+            "scaleParts.xAxisObject=@GizmoBehaviour/scaleGizmo/xAxis", "scaleParts.yAxisObject=@GizmoBehaviour/scaleGizmo/yAxis", "scaleParts.zAxisObject=@GizmoBehaviour/scaleGizmo/zAxis" } },
     };
 
     // "Class.field" of prefabs whose names don't say so (fields named *Prefab*, under a "Prefab" header, or of an
@@ -119,8 +137,9 @@ public sealed class Player : IDisposable
         { "AssetInfoButton.Button.onClick", "OnClickButton" },
     };
 
-    // "Class.field" of scene objects the scene holds hidden until the code shows them (dialogs).
-    public static readonly HashSet<string> HiddenFields = new HashSet<string> { "ProjectLoadSceneView.createProjectView", "XRStudioSceneView.createProjectView", "XRStudioSceneView.closePopupView", "XRStudioSceneView.uploadProjectView" };
+    // "Class.field" of scene objects the scene holds hidden until the code shows them (dialogs, the grid gizmo's parts).
+    public static readonly HashSet<string> HiddenFields = new HashSet<string> { "ProjectLoadSceneView.createProjectView", "XRStudioSceneView.createProjectView", "XRStudioSceneView.closePopupView", "XRStudioSceneView.uploadProjectView",
+        "GizmoBehaviour.anchorObject", "GizmoBehaviour.positionGizmo", "GizmoBehaviour.rotationGizmo", "GizmoBehaviour.scaleGizmo" };
 
     // Stand-in classes a scene holds once, so that fields share them (the project's own classes always are).
     public static readonly HashSet<string> SharedStandIns = new HashSet<string> { "Camera", "Canvas", "EventSystem", "XRStudioController", "MapEventDispatcher", "StudioCameraCanvas", "SmoothCameraManager" };
@@ -573,14 +592,18 @@ public sealed class Player : IDisposable
         return root;
     }
 
-    // A field or property of target, else the component of its object of that class; with a value, set to it.
+    // A field or property of target, else the component of its object of that class, else its child of that name; with a
+    // value, set to it.
     static object Member(object target, string name, string value, Object owner)
     {
         const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
         var f = target.GetType().GetField(name, flags);
         var p = f == null ? target.GetType().GetProperty(name, flags) : null;
         if (f == null && p == null)
-            return (target as GameObject ?? ((Component)target).gameObject).GetComponents<Component>().First(c => c.GetType().Name == name);
+        {
+            var go = target as GameObject ?? ((Component)target).gameObject;
+            return (object)go.GetComponents<Component>().FirstOrDefault(c => c.GetType().Name == name) ?? go.transform.Find(name).gameObject;
+        }
         if (value == null)
             return f != null ? f.GetValue(target) : p.GetValue(target);
         var v = Parse(value, f?.FieldType ?? p.PropertyType, owner);
@@ -591,12 +614,13 @@ public sealed class Player : IDisposable
         return v;
     }
 
-    // Scene text as the member's type: "@field" is the owner's field (in a bundle, "@path" the object at that path); a
-    // number or a layer name for an int, layer names for a mask, a name for a blank material, "x y z" for a vector ("x y"
-    // for a Vector2), "centre size" for bounds, a box's size for a mesh.
+    // Scene text as the member's type: "@field" is the owner's field (in a bundle, "@path" the object at that path, as is
+    // "@<object>/<path>" from a component's object); a number or a layer name for an int, layer names for a mask, a name
+    // for a blank material, "x y z" for a vector ("x y" for a Vector2), "centre size" for bounds, a box's size for a mesh.
     static object Parse(string text, Type type, Object owner)
     {
-        if (text.StartsWith("@") && owner is GameObject root)
+        var root = owner as GameObject ?? (text.StartsWith("@") && text.Contains('/') ? (owner as Component)?.gameObject : null);
+        if (text.StartsWith("@") && root != null)
         {
             var at = text.IndexOf('/');
             var part = at < 0 ? root.transform : root.transform.Find(text.Substring(at + 1));
