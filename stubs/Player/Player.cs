@@ -24,7 +24,7 @@ public sealed class Player : IDisposable
         { "XRStudioScene", new[] { "ProjectSceneScope", "XRStudioSceneView", "UniversalStateBroker", "Gizmo+DebugDrawer", "InputBroker", "CameraCaptureComponent", "RecycleBin", "XRStudioController", "MapEventDispatcher", "StudioCameraCanvas", "Camera+SmoothCameraManager+SequenceAnimation" } },
         { "PlaceSDKDeinitScene", new[] { "PlaceSDKDeinitScene" } },
         { "StudioSceneView", new[] { "ProjectSceneScope", "StudioSceneView" } },
-        { "SceneControllerBehaviour", new[] { "ProjectSceneScope", "SceneControllerBehaviour+SelectedObjectDragDropBehaviour", "UIBehaviour", "UIBehaviour/GridCreatorUI", "UIBehaviour/ObjectListUIBehaviour", "UIBehaviour/GizmoControl", "UIBehaviour/HierarchyUIBehaviour", "ScreenInputTrigger", "GizmoBehaviour+DebugDrawer" } },
+        { "SceneControllerBehaviour", new[] { "ProjectSceneScope", "SceneControllerBehaviour+SelectedObjectDragDropBehaviour", "UIBehaviour", "UIBehaviour/GridCreatorUI", "UIBehaviour/ObjectListUIBehaviour", "UIBehaviour/GizmoControl", "UIBehaviour/HierarchyUIBehaviour", "ScreenInputTrigger", "GizmoBehaviour+DebugDrawer+GizmoSelector" } },
         { "StudioView", new[] { "ProjectSceneScope", "StudioView", "Gizmo+DebugDrawer", "UniversalStateBroker", "InputBroker" } },
         { "StudioResourceView", new[] { "StudioResourceView" } },
         { "StudioResourceCaptureView", new[] { "StudioResourceCaptureView" } },
@@ -86,6 +86,10 @@ public sealed class Player : IDisposable
         { "FurnitureSO.furniturePerfabs", new[] { "MeshRenderer", "MeshCollider" } },
         { "ObjectListUIBehaviour.buttonPrefab", new[] { "GetObjectButton", "Button", "TextMeshProUGUI" } },
         { "GizmoBehaviour.targetObject", null },
+        { "GizmoBehaviour.positionGizmo", new[] { "xAxis/BoxCollider", "yAxis/BoxCollider", "zAxis/BoxCollider" } },
+        { "GizmoBehaviour.rotationGizmo", new[] { "xAxis/BoxCollider", "yAxis/BoxCollider", "zAxis/BoxCollider" } },
+        { "GizmoBehaviour.scaleGizmo", new[] { "xAxis/BoxCollider", "yAxis/BoxCollider", "zAxis/BoxCollider" } },
+        { "GizmoBehaviour.anchorObject", new[] { "XY_Front/BoxCollider", "XY_Back/BoxCollider", "YZ_Left/BoxCollider", "YZ_Right/BoxCollider", "XZ_Bottom/BoxCollider", "XZ_Top/BoxCollider" } },
         { "StudioView.assetButtonGameObject", new[] { "AssetButtonView", "Image" } },
         { "StudioView.toolBarGameObject", new[] { "ToolBarView" } },
         { "ToolBarView.toolButtons", new[] { "ToolBarButtonView" } },
@@ -122,12 +126,15 @@ public sealed class Player : IDisposable
         { "TwoDimensionalAssetsSO.figureContentPrefabs", 2 },
     };
 
+    // A grid gizmo's handle set: an object per axis, its box at the axis's end, on the gizmo layer.
+    static readonly string[] gizmoHandles = { "xAxis.layer=Gizmo", "xAxis.transform.localPosition=1.5 0 0", "yAxis.layer=Gizmo", "yAxis.transform.localPosition=0 1.5 0", "zAxis.layer=Gizmo", "zAxis.transform.localPosition=0 0 1.5" };
+
     // "Class.field" (then "Class.field i" for entry i) → what the scene sets on the object made for that field, or
     // "Class" → on each component of that class it holds: "member=value", the member a path from the object (a class
     // name is its component: "MeshRenderer.localBounds"), the value read as Parse says. Boxes stand for missing meshes.
     public static readonly Dictionary<string, string[]> Members = new Dictionary<string, string[]>
     {
-        { "ScreenInputTrigger", new[] { "layerMaskForRay=Default" } },
+        { "ScreenInputTrigger", new[] { "layerMaskForRay=Default", "layerMaskForGizmo=Gizmo" } },
         // The grid scene's controller, where new furniture is made, stands at the world's origin, not at its canvas's centre.
         { "SceneControllerBehaviour", new[] { "transform.position=0 0 0" } },
         { "ScreenInputTrigger.mainCamera", new[] { "transform.position=5 10 -5", "transform.eulerAngles=45 0 0" } },
@@ -151,6 +158,17 @@ public sealed class Player : IDisposable
         { "InventoryView", new[] { "dropDown.captionText=@dropDown/Label" } },
         { "AnimTypeBehaviour", new[] { "dropdown=@DropdownPropertyItem.value" } }, { "AnimEaseTypeBehaviour", new[] { "dropdown=@DropdownPropertyItem.value" } },
         { "AnimDirectionBehaviour", new[] { "dropdown=@DropdownPropertyItem.value" } },
+        { "GizmoBehaviour", new[] { "layerMaskForPlane=GizmoPlane" } },
+        { "GizmoBehaviour.positionGizmo", gizmoHandles }, { "GizmoBehaviour.rotationGizmo", gizmoHandles }, { "GizmoBehaviour.scaleGizmo", gizmoHandles },
+        // The drag planes: the faces of a box around the gizmo's centre, named by the axes they hold, so that the camera's
+        // ray to the centre passes the face it looks at most squarely.
+        { "GizmoBehaviour.anchorObject", new[] { "XY_Front.layer=GizmoPlane", "XY_Front.BoxCollider.center=0 0 -1", "XY_Front.BoxCollider.size=2 2 0",
+            "XY_Back.layer=GizmoPlane", "XY_Back.BoxCollider.center=0 0 1", "XY_Back.BoxCollider.size=2 2 0", "YZ_Left.layer=GizmoPlane", "YZ_Left.BoxCollider.center=-1 0 0",
+            "YZ_Left.BoxCollider.size=0 2 2", "YZ_Right.layer=GizmoPlane", "YZ_Right.BoxCollider.center=1 0 0", "YZ_Right.BoxCollider.size=0 2 2",
+            "XZ_Bottom.layer=GizmoPlane", "XZ_Bottom.BoxCollider.center=0 -1 0", "XZ_Bottom.BoxCollider.size=2 0 2", "XZ_Top.layer=GizmoPlane", "XZ_Top.BoxCollider.center=0 1 0", "XZ_Top.BoxCollider.size=2 0 2" } },
+        { "GizmoSelector", new[] { "positionParts.xAxisObject=@GizmoBehaviour/positionGizmo/xAxis", "positionParts.yAxisObject=@GizmoBehaviour/positionGizmo/yAxis", "positionParts.zAxisObject=@GizmoBehaviour/positionGizmo/zAxis",
+            "rotationParts.xAxisObject=@GizmoBehaviour/rotationGizmo/xAxis", "rotationParts.yAxisObject=@GizmoBehaviour/rotationGizmo/yAxis", "rotationParts.zAxisObject=@GizmoBehaviour/rotationGizmo/zAxis",
+            "scaleParts.xAxisObject=@GizmoBehaviour/scaleGizmo/xAxis", "scaleParts.yAxisObject=@GizmoBehaviour/scaleGizmo/yAxis", "scaleParts.zAxisObject=@GizmoBehaviour/scaleGizmo/zAxis" } },
     };
 
     // "Class.field" of prefabs whose names don't say so (fields named *Prefab*, under a "Prefab" header, or of an
@@ -198,9 +216,11 @@ public sealed class Player : IDisposable
         { "CheckboxPropertyItem.IterationBehaviour.onUpdateToggle", "WriteValue" }, { "IterationBehaviour.CheckboxPropertyItem.valueOnTick", "OnUpdateAnimIteration" },
     };
 
-    // "Class.field" of scene objects the scene holds hidden until the code shows them (dialogs, the panels' dims).
+    // "Class.field" of scene objects the scene holds hidden until the code shows them (dialogs, the panels' dims, the grid
+    // gizmo's parts).
     public static readonly HashSet<string> HiddenFields = new HashSet<string> { "ProjectLoadSceneView.createProjectView", "XRStudioSceneView.createProjectView", "XRStudioSceneView.closePopupView", "XRStudioSceneView.uploadProjectView",
-        "ProgramBarView.dim", "ToolBarView.dim", "ToolBoxView.dim", "PropertyView.dim", "ExplorerView.dim" };
+        "ProgramBarView.dim", "ToolBarView.dim", "ToolBoxView.dim", "PropertyView.dim", "ExplorerView.dim",
+        "GizmoBehaviour.anchorObject", "GizmoBehaviour.positionGizmo", "GizmoBehaviour.rotationGizmo", "GizmoBehaviour.scaleGizmo" };
 
     // "Class.field" of project objects that the scene holds for that field alone (a panel's own), not shared.
     public static readonly HashSet<string> OwnFields = new HashSet<string> { "InventoryView.searchBehaviour", "ExplorerView.searchBehaviour" };
