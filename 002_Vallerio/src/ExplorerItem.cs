@@ -67,6 +67,8 @@ public class ExplorerItem : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
         {
             // Sets the arrow and the children's visibility from the saved fold state.
             OnClickFoldingToggle(!explorerAsset.IsChildClosed.Value);
+            // The toggle shows that state too, so that the next click flips it (a rebuilt row starts open).
+            foldingToggle.SetIsOnWithoutNotify(!explorerAsset.IsChildClosed.Value);
         }
         explorerAsset.IsSelected.Subscribe(OnFocusChangeColor).AddTo(this);
         explorerAsset.IsShow.Subscribe(Show).AddTo(this);
