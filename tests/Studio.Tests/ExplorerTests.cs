@@ -22,8 +22,7 @@ namespace Studio.Tests
             var lamp = scene.Place("Lamp");
             var player = scene.Player;
             var camera = Camera.main.transform;
-            var start = camera.position;
-            string[] Names(Transform parent) => parent.Cast<Transform>().Where(t => t.GetComponent<ExplorerAsset>() != null).Select(t => t.name).ToArray();
+            string[] Names() => scene.Layer.transform.Cast<Transform>().Select(t => t.name).ToArray();
             void Drag(int from, string to)
             {
                 player.Press(Row + from);
@@ -31,12 +30,15 @@ namespace Studio.Tests
                 player.Release();
             }
 
+            // A double click takes the camera to the marker nearest the asset (on some maps the one it stands at), facing it.
             player.Click(Row + "0", clicks: 2);
-            Assert.NotEqual(start, camera.position);
+            var marker = player.Find("XRStudioController").GetComponentsInChildren<PovController>().OrderBy(p => Vector3.Distance(p.transform.position, chair.transform.position)).First();
+            Assert.Equal(marker.transform.position, camera.position);
             Assert.True(Vector3.Angle(camera.forward, chair.transform.position - camera.position) < 0.1f);
 
+            // Dropped on a row's top quarter: above it, keeping its name; on its middle: into it; on its own child: refused.
             Drag(2, Row + "0 @" + Row + "0/topArea");
-            Assert.Equal(new[] { "Lamp", "Chair", "Table" }, Names(scene.Layer.transform));
+            Assert.Equal(new[] { "Lamp", "Chair", "Table" }, Names());
             Drag(0, Row + "2");
             Assert.Same(table.transform, lamp.transform.parent);
             Assert.Equal("Lamp", lamp.name);
