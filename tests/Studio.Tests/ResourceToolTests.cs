@@ -71,7 +71,7 @@ namespace Studio.Tests
             Assert.Contains(item, titles);
             // A row's click loads its catalog and places the asset's prefab.
             player.Click(View + "assetsScrollViewContent/assetsScrollCellPrefab(Clone)");
-            Assert.NotNull(GameObject.Find(item + "(Clone)"));
+            Assert.True(Host.RunUntil(() => GameObject.Find(item + "(Clone)") != null, 600));
             Assert.Empty(player.Errors);
         }
 
