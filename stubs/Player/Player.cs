@@ -763,8 +763,6 @@ public sealed class Player : IDisposable
             return new Bounds(new Vector3(v[0], v[1], v[2]), new Vector3(v[3], v[4], v[5]));
         if (type == typeof(Mesh))
             return new Mesh { vertices = Enumerable.Range(0, 8).Select(i => new Vector3(((i & 1) - 0.5f) * v[0], ((i >> 1 & 1) - 0.5f) * v[1], ((i >> 2 & 1) - 0.5f) * v[2])).ToArray() };
-        if (type == typeof(Vector2))
-            return new Vector2(v[0], v[1]);
         return new Vector3(v[0], v[1], v[2]);
     }
 
