@@ -31,6 +31,8 @@ namespace Vallerio.SpaceMaker
                 // The pivot and axes are sampled at press and stay fixed while the drag lasts.
                 pivotPoint = gizmo.transform.position;
                 this.axisInfo.Set(gizmo.TargetObject.transform, ref pivotPoint, gizmo.Space);
+                // The turn starts from the target's rotation, which Rotate hands back to the target.
+                gizmo.transform.rotation = gizmo.TargetObject.transform.rotation;
 
                 switch (dragAxis)
                 {
