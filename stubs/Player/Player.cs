@@ -21,7 +21,7 @@ public sealed class Player : IDisposable
     public static readonly Dictionary<string, string[]> Scenes = new Dictionary<string, string[]>
     {
         { "ProjectLoadScene", new[] { "ProjectSceneScope", "ProjectLoadSceneView", "BetaMark" } },
-        { "XRStudioScene", new[] { "ProjectSceneScope", "XRStudioSceneView", "UniversalStateBroker", "Gizmo+DebugDrawer", "InputBroker", "CameraCaptureComponent", "RecycleBin", "XRStudioController", "MapEventDispatcher", "StudioCameraCanvas", "Camera+SmoothCameraManager+SequenceAnimation" } },
+        { "XRStudioScene", new[] { "ProjectSceneScope", "XRStudioSceneView", "UniversalStateBroker", "Gizmo+DebugDrawer", "InputBroker", "CameraCaptureComponent", "RecycleBin", "XRStudioController", "MapEventDispatcher", "StudioCameraCanvas", "Camera+SmoothCameraManager+SequenceAnimation", "SmoothTextureManager" } },
         { "PlaceSDKDeinitScene", new[] { "PlaceSDKDeinitScene" } },
         { "StudioSceneView", new[] { "ProjectSceneScope", "StudioSceneView" } },
         { "SceneControllerBehaviour", new[] { "ProjectSceneScope", "SceneControllerBehaviour+SelectedObjectDragDropBehaviour", "UIBehaviour", "UIBehaviour/GridCreatorUI", "UIBehaviour/ObjectListUIBehaviour", "UIBehaviour/GizmoControl", "UIBehaviour/HierarchyUIBehaviour", "ScreenInputTrigger", "GizmoBehaviour+DebugDrawer+GizmoSelector" } },
@@ -86,6 +86,9 @@ public sealed class Player : IDisposable
         { "FurnitureSO.furniturePerfabs", new[] { "MeshRenderer", "MeshCollider" } },
         { "ObjectListUIBehaviour.buttonPrefab", new[] { "GetObjectButton", "Button", "TextMeshProUGUI" } },
         { "GizmoBehaviour.targetObject", null },
+        { "Gizmo.positionGizmo", HandleSet("positionGizmo", "Pole", "Handle") }, { "Gizmo.rotationGizmo", HandleSet("rotationGizmo", "Torus") },
+        { "Gizmo.scaleGizmo", HandleSet("scaleGizmo", "Pole", "Handle+GizmoScaleMgr") }, { "GizmoBase.pointerEventBridges", null },
+        { "Gizmo.anchorObject", new[] { "XY_Plane/BoxCollider", "YZ_Plane/BoxCollider", "XZ_Plane/BoxCollider" } },
         { "GizmoBehaviour.positionGizmo", new[] { "xAxis/BoxCollider", "yAxis/BoxCollider", "zAxis/BoxCollider" } },
         { "GizmoBehaviour.rotationGizmo", new[] { "xAxis/BoxCollider", "yAxis/BoxCollider", "zAxis/BoxCollider" } },
         { "GizmoBehaviour.scaleGizmo", new[] { "xAxis/BoxCollider", "yAxis/BoxCollider", "zAxis/BoxCollider" } },
@@ -159,6 +162,14 @@ public sealed class Player : IDisposable
         { "AnimTypeBehaviour", new[] { "dropdown=@DropdownPropertyItem.value" } }, { "AnimEaseTypeBehaviour", new[] { "dropdown=@DropdownPropertyItem.value" } },
         { "AnimDirectionBehaviour", new[] { "dropdown=@DropdownPropertyItem.value" } },
         { "GizmoBehaviour", new[] { "layerMaskForPlane=GizmoPlane" } },
+        // The studio gizmo: its handle sets joined, its drag planes through the centre (named by the axes they hold), and
+        // the panorama sphere whose size bounds a move.
+        { "Gizmo", new[] { "planeLayer=GizmoPlane" } },
+        { "Gizmo.positionGizmo", HandleSettings("positionGizmo", "Pole", "Handle") }, { "Gizmo.rotationGizmo", HandleSettings("rotationGizmo", "Torus") },
+        { "Gizmo.scaleGizmo", HandleSettings("scaleGizmo", "Pole", "Handle+GizmoScaleMgr") },
+        { "Gizmo.anchorObject", new[] { "XY_Plane.layer=GizmoPlane", "XY_Plane.BoxCollider.size=100 100 0", "YZ_Plane.layer=GizmoPlane", "YZ_Plane.BoxCollider.size=0 100 100",
+            "XZ_Plane.layer=GizmoPlane", "XZ_Plane.BoxCollider.size=100 0 100" } },
+        { "SmoothTextureManager", new[] { "transform.localScale=200 200 200" } },
         { "GizmoBehaviour.positionGizmo", gizmoHandles }, { "GizmoBehaviour.rotationGizmo", gizmoHandles }, { "GizmoBehaviour.scaleGizmo", gizmoHandles },
         // The drag planes: the faces of a box around the gizmo's centre, named by the axes they hold, so that the camera's
         // ray to the centre passes the face it looks at most squarely.
@@ -170,6 +181,38 @@ public sealed class Player : IDisposable
             "rotationParts.xAxisObject=@GizmoBehaviour/rotationGizmo/xAxis", "rotationParts.yAxisObject=@GizmoBehaviour/rotationGizmo/yAxis", "rotationParts.zAxisObject=@GizmoBehaviour/rotationGizmo/zAxis",
             "scaleParts.xAxisObject=@GizmoBehaviour/scaleGizmo/xAxis", "scaleParts.yAxisObject=@GizmoBehaviour/scaleGizmo/yAxis", "scaleParts.zAxisObject=@GizmoBehaviour/scaleGizmo/zAxis" } },
     };
+
+    // A studio gizmo's handle set, the object in Gizmo's field of that name holding the GizmoBase of its class: per axis an
+    // object holding its parts (of two, the first halfway along the axis; the last at its end), each a box on the gizmo
+    // layer with a pointer bridge of its kind ("Handle+GizmoScaleMgr": and that class); the set's parts and bridges joined.
+    static string[] HandleSet(string field, params string[] kinds)
+    {
+        return new[] { Class(field) }.Concat(from axis in "xyz" from kind in kinds
+            select axis + "Axis/" + kind.Split('+')[0] + "/BoxCollider+GizmoPointerEventBridge" + kind.Substring(kind.Split('+')[0].Length)).ToArray();
+    }
+
+    static string[] HandleSettings(string field, params string[] kinds)
+    {
+        var settings = new List<string>();
+        var bridges = new List<string>();
+        foreach (var axis in "xyz")
+        {
+            for (int k = 0; k < kinds.Length; k++)
+            {
+                var part = axis + "Axis." + kinds[k].Split('+')[0];
+                var end = k < kinds.Length - 1 ? "0.5" : "1";
+                settings.AddRange(new[] { part + ".layer=Gizmo", part + ".BoxCollider.size=0.2 0.2 0.2", part + ".GizmoPointerEventBridge.part=" + kinds[k].Split('+')[0],
+                    part + ".transform.localPosition=" + (axis == 'x' ? end + " 0 0" : axis == 'y' ? "0 " + end + " 0" : "0 0 " + end) });
+                bridges.Add("@" + field + "/" + part.Replace('.', '/'));
+            }
+            settings.Add(Class(field) + ".parts." + axis + "AxisObject=@" + field + "/" + axis + "Axis");
+        }
+        settings.Add(Class(field) + ".pointerEventBridges=" + string.Join(",", bridges));
+        settings.Add(Class(field) + ".gizmoLayer=Gizmo");
+        return settings.ToArray();
+    }
+
+    static string Class(string field) => char.ToUpper(field[0]) + field.Substring(1);
 
     // "Class.field" of prefabs whose names don't say so (fields named *Prefab*, under a "Prefab" header, or of an
     // asset are prefabs too): made outside the scene, never awake, for the code to Instantiate.
@@ -227,6 +270,9 @@ public sealed class Player : IDisposable
 
     // Stand-in classes a scene holds once, so that fields share them (the project's own classes always are).
     public static readonly HashSet<string> SharedStandIns = new HashSet<string> { "Camera", "Canvas", "EventSystem", "XRStudioController", "MapEventDispatcher", "StudioCameraCanvas", "SmoothCameraManager", "SequenceAnimation" };
+
+    // Root classes whose objects stand in the world, not on a canvas (the gizmos, the panorama sphere the map is drawn on).
+    public static readonly HashSet<string> WorldRoots = new HashSet<string> { "Gizmo", "GizmoBehaviour", "SmoothTextureManager" };
 
     // "Class.field" of a component field the scene points at the component of that type on the owner's own object.
     public static readonly HashSet<string> OwnObjectFields = new HashSet<string> { "ToggleButton.button" };
@@ -400,7 +446,13 @@ public sealed class Player : IDisposable
                 parts.AddRange(types.Select(t => child.AddComponent(t)));
                 continue;
             }
-            var go = NewObject(types[0].Name, null, true);
+            var go = NewObject(types[0].Name, null, !WorldRoots.Contains(types[0].Name));
+            objects.Add(go);
+            if (WorldRoots.Contains(types[0].Name))
+            {
+                parts.AddRange(types.Select(t => go.AddComponent(t)));
+                continue;
+            }
             parts.Add(go.AddComponent<Canvas>());
             // An overlay canvas covers the screen at a scale of 1: its rect is the screen's, its centre at the screen's.
             var screen = (RectTransform)go.transform;
@@ -409,7 +461,6 @@ public sealed class Player : IDisposable
             go.AddComponent<CanvasScaler>().referenceResolution = screen.sizeDelta;
             go.AddComponent<GraphicRaycaster>();
             parts.AddRange(types.Select(t => go.AddComponent(t)));
-            objects.Add(go);
         }
         foreach (var part in parts.ToArray())
             Fill(part, false, 0);
@@ -605,11 +656,13 @@ public sealed class Player : IDisposable
         if (prefab && prefabs.TryGetValue(key, out var cached) && cached != null)
             return cached;
         var parent = prefab ? PrefabRoot : ((Component)owner).transform;
+        // A scene object under a 3D object is a 3D object too.
+        var world = !prefab && !(parent is RectTransform);
         Object made;
         if (type == typeof(GameObject))
         {
             // Its parts all held before each is filled, so that they can be joined.
-            var go = NewObject(f.Name + entry, parent, true);
+            var go = NewObject(f.Name + entry, parent, !world);
             foreach (var component in components.Select(go.AddComponent).ToList())
                 Fill(component, asset || prefab, depth + 1);
             made = go;
@@ -624,7 +677,7 @@ public sealed class Player : IDisposable
                     return Set(field, entry, shared, owner);
             }
             // A Transform field of a UI object holds a UI child (with a RectTransform), as in the scene.
-            var ui = type.Namespace != "UnityEngine" || type == typeof(RectTransform) || type == typeof(Transform) && parent is RectTransform;
+            var ui = !world && type.Namespace != "UnityEngine" || type == typeof(RectTransform) || type == typeof(Transform) && parent is RectTransform;
             var c = NewObject(f.Name + entry, parent, ui).AddComponent(type);
             if (!asset && !prefab)
                 parts.Add(c);
@@ -641,7 +694,7 @@ public sealed class Player : IDisposable
         {
             var holder = (made as GameObject ?? ((Component)made).gameObject).transform;
             foreach (var name in child.Substring(0, child.LastIndexOf('/')).Split('/'))
-                holder = holder.Find(name) ?? NewObject(name, holder, true).transform;
+                holder = holder.Find(name) ?? NewObject(name, holder, !world).transform;
             foreach (var component in child.Substring(child.LastIndexOf('/') + 1).Split('+').Select(FindType))
                 Fill(holder.gameObject.AddComponent(component), asset || prefab, depth + 1);
         }
@@ -652,11 +705,11 @@ public sealed class Player : IDisposable
         return Set(field, entry, made, owner);
     }
 
-    // Sets the Members of key (then of key + entry) on the object made for it.
+    // Sets the Members of key (then of key + entry) on the object made for it (a GameObject's "@path" is from it).
     static Object Set(string key, string entry, Object made, Object owner)
     {
         foreach (var setting in (Members.GetValueOrDefault(key) ?? new string[0]).Concat(entry.Length > 0 ? Members.GetValueOrDefault(key + entry) ?? new string[0] : new string[0]))
-            Apply(setting, made, owner);
+            Apply(setting, made, made is GameObject ? made : owner);
         return made;
     }
 
@@ -713,7 +766,9 @@ public sealed class Player : IDisposable
     static object Member(object target, string name, string value, Object owner)
     {
         const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-        var f = target.GetType().GetField(name, flags);
+        FieldInfo f = null;
+        for (var t = target.GetType(); f == null && t != null; t = t.BaseType)
+            f = t.GetField(name, flags);
         var p = f == null ? target.GetType().GetProperty(name, flags) : null;
         if (f == null && p == null)
         {
@@ -731,11 +786,20 @@ public sealed class Player : IDisposable
     }
 
     // Scene text as the member's type: "@a.b/c" the object at the owner's member path a.b (a field, or its object's component
-    // of that class), or at its child c (in a bundle, "@path" the object at that path; "@" the member's own object), or its
-    // component of the type; a number or a layer name for an int, layer names for a mask, a name for a blank material, a
-    // name for an enum, "x y z" for a vector ("x y" for a Vector2), "centre size" for bounds, a box's size for a mesh.
+    // of that class), or at its child c (in a bundle or a GameObject, "@path" the object at that path; "@" the member's own
+    // object), or its component of the type; a number or a layer name for an int, layer names for a mask, a name for a blank
+    // material, a name for an enum, "x y z" for a vector ("x y" for a Vector2), "centre size" for bounds, a box's size for a
+    // mesh; an array's entries split by commas.
     static object Parse(string text, Type type, Object owner)
     {
+        if (type.IsArray)
+        {
+            var items = text.Split(',');
+            var array = Array.CreateInstance(type.GetElementType(), items.Length);
+            for (int i = 0; i < items.Length; i++)
+                array.SetValue(Parse(items[i], type.GetElementType(), owner), i);
+            return array;
+        }
         if (text.StartsWith("@"))
         {
             var at = text.IndexOf('/');
@@ -867,7 +931,7 @@ public sealed class Player : IDisposable
     {
         var cut = path.LastIndexOf(" @", StringComparison.Ordinal);
         var go = Shown(cut < 0 ? path : path.Substring(0, cut));
-        point = go == null ? Vector2.zero : (Vector2)go.transform.position;
+        point = go == null ? Vector2.zero : ScreenPoint(go);
         at = cut >= 0;
         if (go == null || !at)
             return go;
@@ -878,10 +942,11 @@ public sealed class Player : IDisposable
             point = new Vector2(x, y);
             return go;
         }
-        var other = Find(path.Substring(cut + 2)) ?? throw new ArgumentException("no object at " + path.Substring(cut + 2));
-        point = other.transform is RectTransform ? (Vector2)other.transform.position : (Vector2)Camera.main.WorldToScreenPoint(other.transform.position);
+        point = ScreenPoint(Find(path.Substring(cut + 2)) ?? throw new ArgumentException("no object at " + path.Substring(cut + 2)));
         return go;
     }
+
+    static Vector2 ScreenPoint(GameObject go) => go.transform is RectTransform ? (Vector2)go.transform.position : (Vector2)Camera.main.WorldToScreenPoint(go.transform.position);
 
     // The user's drag: the button pressed on an object, the pointer moved over objects 10 pixels a frame (a drag takes
     // hold at the first step, just past the threshold, as a hand's does), then released over the last one.
@@ -892,9 +957,8 @@ public sealed class Player : IDisposable
         var go = Target(path, out var point, out _);
         if (go == null)
             return false;
-        EventSystem.PointerMove(point, go);
-        Host.Frame();
-        EventSystem.PointerDown(go, point);
+        InFrame(() => EventSystem.PointerMove(point, go));
+        InFrame(() => EventSystem.PointerDown(go, point));
         over = go;
         Settle();
         return true;
@@ -909,8 +973,8 @@ public sealed class Player : IDisposable
         var steps = Math.Max(1, (int)Math.Ceiling((point - from).magnitude / 10f));
         for (int i = 1; i <= steps; i++)
         {
-            EventSystem.PointerMove(from + (point - from) * ((float)i / steps), go);
-            Host.Frame();
+            var at = from + (point - from) * ((float)i / steps);
+            InFrame(() => EventSystem.PointerMove(at, go));
         }
         over = go;
         Settle();
@@ -919,8 +983,22 @@ public sealed class Player : IDisposable
 
     public void Release()
     {
-        EventSystem.PointerUp(over);
+        InFrame(() => EventSystem.PointerUp(over));
         Settle();
+    }
+
+    // Runs one frame with the input delivered in its Update phase, as Unity's EventSystem sends events from its Update:
+    // after the fixed step, before the scripts' Update.
+    public static void InFrame(Action input)
+    {
+        Action hook = null;
+        hook = () =>
+        {
+            Host.Update -= hook;
+            input();
+        };
+        Host.Update += hook;
+        Host.Frame();
     }
 
     static PropertyInfo TextOf(Type type) => type.GetProperties(BindingFlags.Public | BindingFlags.Instance).FirstOrDefault(p => p.Name == "text" && p.PropertyType == typeof(string));

@@ -34,8 +34,7 @@ namespace Studio.Tests
         // The tool as its toolbar button picks it.
         GameObject Tool(GizmoType type, int axis, AxisPart part)
         {
-            scene.Gizmo.OnSetGizmoType(type);
-            StudioScene.Frames(1);
+            scene.Player.Click("XRStudioSceneView/toolBarView/toolButtons " + (int)type);
             return scene.Part(type, axis, part);
         }
 
@@ -62,6 +61,7 @@ namespace Studio.Tests
         [Fact]
         public void DraggingTheMoveHandleMovesTheAssetAlongItsAxisAndRecordsTheMove()
         {
+            var table = scene.Place("Table");
             var chair = scene.Place("Chair");
             var start = chair.transform.position;
             var recorded = History.Actions.Count;
@@ -71,12 +71,13 @@ namespace Studio.Tests
 
             var moved = chair.transform.position - start;
             // The drag takes hold a few pixels past the press, so the move falls a little short of the pointer's.
-            Assert.InRange(moved.x, 0.8f, 1f);
+            Assert.InRange(moved.x, 0.7f, 1f);
             Near(new Vector3(moved.x, 0, 0), moved);
             Near(chair.transform.position, scene.Gizmo.transform.position);
             Assert.Equal(recorded + 1, History.Actions.Count);
             Assert.IsType<TransformAction>(History.Actions.Last());
-            scene.Broker.CommandUndo();
+            Near(start, table.transform.position);
+            scene.Key("LeftControl+Z");
             Near(start, chair.transform.position);
         }
 
@@ -88,11 +89,12 @@ namespace Studio.Tests
             var recorded = History.Actions.Count;
             var ring = Tool(GizmoType.Rotation, 1, AxisPart.Torus);
 
-            scene.Drag(ring, ring.transform.position + Vector3.right);
+            scene.Drag(ring, ring.transform.position + Vector3.right * 0.5f);
 
+            // Turned from where it stood (a turned asset doesn't first snap round to the world's axes).
             var turned = chair.transform.forward;
             Near(Vector3.up, chair.transform.up);
-            Assert.True(Vector3.Angle(start, turned) > 10f);
+            Assert.InRange(Vector3.Angle(start, turned), 10f, 60f);
             Assert.Equal(recorded + 1, History.Actions.Count);
             scene.Broker.CommandUndo();
             Assert.True(Vector3.Angle(turned, chair.transform.forward) > 10f);

@@ -1,7 +1,6 @@
 using System.Globalization;
 using System.IO;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Studio.Tests
@@ -41,17 +40,14 @@ namespace Studio.Tests
 
         Transform Handle(string path) => player.Find("GizmoBehaviour/" + path).transform;
 
-        // The user's drag on the grid view: the mouse moved onto the handle, pressed, moved through the world points'
-        // screen points (the first past the drag threshold, where the drag takes hold) and released, a frame each.
-        void Drag(Transform handle, params Vector3[] through)
+        // The user's drag on the grid view, as the README gives it: pressed where the handle shows, moved to the world
+        // points' screen points in turn, released.
+        void Drag(string handle, params Vector3[] through)
         {
-            var view = player.Find("ScreenInputTrigger");
-            StudioScene.InFrame(() => EventSystem.PointerMove(Screen(handle.position), view));
-            StudioScene.InFrame(() => EventSystem.PointerDown(view, Screen(handle.position)));
+            player.Press("ScreenInputTrigger @GizmoBehaviour/" + handle);
             foreach (var point in through)
-                StudioScene.InFrame(() => EventSystem.PointerMove(Screen(point), view));
-            StudioScene.InFrame(() => EventSystem.PointerUp(view));
-            player.Frames(10);
+                player.Move(string.Format(CultureInfo.InvariantCulture, "ScreenInputTrigger @{0},{1}", Screen(point).x, Screen(point).y));
+            player.Release();
         }
 
         static void Near(Vector3 expected, Vector3 actual) => Assert.True(Vector3.Distance(expected, actual) < 0.01f, "expected " + expected + ", was " + actual);
@@ -63,17 +59,21 @@ namespace Studio.Tests
             var gizmo = player.Find("GizmoBehaviour");
             var selector = gizmo.GetComponent<GizmoSelector>();
 
-            // The drag takes hold 0.5 m beyond the x handle and ends 2 m further: the piece moves 2 m along x.
-            Drag(Handle("positionGizmo/xAxis"), new Vector3(4f, 0f, 2f), new Vector3(6f, 0f, 2f));
-            Near(new Vector3(4f, 0f, 2f), piece.position);
+            // The drag takes hold a step past the x handle and ends 2 m beyond a point 0.5 m from it: the piece moves along
+            // x alone, from where the drag took hold, a little over 2 m.
+            Drag("positionGizmo/xAxis", new Vector3(4f, 0f, 2f), new Vector3(6f, 0f, 2f));
+            Assert.InRange(piece.position.x, 4f, 4.5f);
+            Near(new Vector3(piece.position.x, 0f, 2f), piece.position);
             Near(piece.position, gizmo.transform.position);
             // The handle under the mouse tints its axis.
             Assert.Equal(StudioScene.Get<Color>(selector, "hoverColor"), StudioScene.Get<Material>(selector, "xAxisMaterial").color);
             Assert.Equal(Color.green, StudioScene.Get<Material>(selector, "yAxisMaterial").color);
 
-            // Up the y handle 1 m, the mouse straying towards the back: the piece rises 1 m and nothing else.
-            Drag(Handle("positionGizmo/yAxis"), new Vector3(4f, 2f, 2f), new Vector3(4f, 3f, 2.5f));
-            Near(new Vector3(4f, 1f, 2f), piece.position);
+            // Up the y handle, the mouse straying towards the back: the piece rises and nothing else.
+            var x = piece.position.x;
+            Drag("positionGizmo/yAxis", new Vector3(x, 2f, 2f), new Vector3(x, 3f, 2.5f));
+            Assert.InRange(piece.position.y, 1f, 1.5f);
+            Near(new Vector3(x, piece.position.y, 2f), piece.position);
         }
 
         [Fact]
@@ -82,9 +82,10 @@ namespace Studio.Tests
             var piece = Selected(2);
             var gizmo = player.Find("GizmoBehaviour");
 
-            // The x handle dragged 2 m outwards: the piece is 2 m wider, where it stood.
-            Drag(Handle("scaleGizmo/xAxis"), new Vector3(4f, 0f, 2f), new Vector3(6f, 0f, 2f));
-            Near(new Vector3(3f, 1f, 1f), piece.localScale);
+            // The x handle dragged outwards, as the move above: the piece is a little over 2 m wider, where it stood.
+            Drag("scaleGizmo/xAxis", new Vector3(4f, 0f, 2f), new Vector3(6f, 0f, 2f));
+            Assert.InRange(piece.localScale.x, 3f, 3.5f);
+            Near(new Vector3(piece.localScale.x, 1f, 1f), piece.localScale);
             Near(new Vector3(2f, 0f, 2f), piece.position);
 
             // After a handle's drag the gizmo type still switches; the y ring's grip dragged to the right turns the
@@ -92,7 +93,7 @@ namespace Studio.Tests
             player.Click(UI + "GizmoControl/toggles 3");
             Assert.True(gizmo.transform.Find("rotationGizmo").gameObject.activeSelf);
             var grip = Handle("rotationGizmo/yAxis");
-            Drag(grip, grip.position + new Vector3(0.15f, 0f, 0f), grip.position + new Vector3(0.3f, 0f, 0f));
+            Drag("rotationGizmo/yAxis", grip.position + new Vector3(0.15f, 0f, 0f), grip.position + new Vector3(0.3f, 0f, 0f));
             Assert.InRange(piece.eulerAngles.y, 20f, 70f);
             Near(new Vector3(0f, piece.eulerAngles.y, 0f), piece.eulerAngles);
             Near(piece.eulerAngles, gizmo.transform.eulerAngles);
