@@ -208,7 +208,7 @@ public class ExplorerAsset : MonoBehaviour, ISearchable
             return;
         }
 
-        var name = target.GetComponent<StateMachine>().GetUniqueObjectNameFromParent(transform);
+        var name = target.transform.parent == transform ? target.name : target.GetComponent<StateMachine>().GetUniqueObjectNameFromParent(transform);
         target.GetComponent<PlacedAsset>().ChangeName(name);
 
         // Reopens a collapsed branch so the dropped item becomes visible.

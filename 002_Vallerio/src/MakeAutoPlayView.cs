@@ -315,6 +315,8 @@ public class MakeAutoPlayView : InjectorBehaviour, IEnhancedScrollerDelegate
         
         previewAutoPlayButton.onClick.AddListener(() =>
         {
+            // A cell picked in edit mode is no interior jump of this preview.
+            selectedDataIndex = -1;
             universalStateBroker.SetPreviewFlag(true);
             autoPlayAnimaionPlayer.Config(SceneViewModel.CurrentMapKey(), SceneViewModel.CurrentUniqueNameKey(), viewModel.ConvertFrameToPath(),() =>
             {

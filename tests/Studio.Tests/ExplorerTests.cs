@@ -36,7 +36,8 @@ namespace Studio.Tests
             Assert.Equal(marker.transform.position, camera.position);
             Assert.True(Vector3.Angle(camera.forward, chair.transform.position - camera.position) < 0.1f);
 
-            // Dropped on a row's top quarter: above it, keeping its name; on its middle: into it; on its own child: refused.
+            // Dropped on a row's top quarter: above it, keeping its name; on its middle: into it (its own parent's too, keeping
+            // its name); on its own child: refused.
             Drag(2, Row + "0 @" + Row + "0/topArea");
             Assert.Equal(new[] { "Lamp", "Chair", "Table" }, Names());
             Drag(0, Row + "2");
@@ -44,6 +45,8 @@ namespace Studio.Tests
             Assert.Equal("Lamp", lamp.name);
             Drag(1, Row + "2");
             Assert.Same(scene.Layer.transform, table.transform.parent);
+            Drag(2, Row + "1");
+            Assert.Equal("Lamp", lamp.name);
 
             // Folded, the branch stays folded when the rows are rebuilt, and one click opens it again.
             player.Click(Row + "1/foldingToggle");

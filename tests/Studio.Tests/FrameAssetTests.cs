@@ -22,7 +22,7 @@ namespace Studio.Tests
         static Build TwoD(string sub, string name, string bundle) => new Build { Main = "2Dasset", Sub = sub, Name = name, Bundle = bundle };
 
         // File > Save, Close without saving again, and the saved project opened from the start's list; its asset of that name.
-        static GameObject SaveAndReopen(StudioScene scene, string name)
+        internal static GameObject SaveAndReopen(StudioScene scene, string name)
         {
             const string Menu = "XRStudioSceneView/programBarView/";
             foreach (var item in new[] { 0, 2 })

@@ -152,10 +152,13 @@ namespace Studio.Tests
         {
             FrameAt(0);
             FrameAt(1);
+            player.Click(Strip + "addFrameButton");
+            // A middle frame clicked in edit mode first: the tour still ends back in edit mode.
+            player.Click(Surface + "1");
             GoTo(0);
             player.Click(Strip + "previewAutoPlayButton");
             Assert.False(Shown(Bar) || Shown(Studio + "propertyView") || Shown(Studio + "explorerView"));
-            Assert.True(Host.RunUntil(() => Shown(Bar), 600));
+            Assert.True(Host.RunUntil(() => Shown(Bar), 900));
             Near(Pov(1).position, Camera.main.transform.position);
 
             player.Click(Strip + "previewAutoPlayButton");

@@ -70,6 +70,8 @@ namespace Studio.Tests
             new PlacedAssetAnimationComponent { enable = true, type = AnimType.Position, duration = 4 }.Process(copy);
             StudioScene.Frames(30);
             Assert.True(copy.transform.position.y > 0.05f);
+            // Reopened in edit mode, the saved animation stands still.
+            Assert.Equal(Vector3.one, FrameAssetTests.SaveAndReopen(scene, "Chair").transform.localScale);
             Assert.Empty(scene.Player.Errors);
         }
 
@@ -93,6 +95,8 @@ namespace Studio.Tests
             Assert.Equal("FF0000", Text(scene, Colour + "colorValue"));
             var saved = Saved(scene, "Sofa");
             Assert.Equal((1f, 0f), (Value(saved, "Components", "Component", "color", "r"), Value(saved, "Components", "Component", "color", "g")));
+            // Reopened, the model's node loads its build again: the seat comes back, recoloured.
+            Assert.Equal(Color.red, FrameAssetTests.SaveAndReopen(scene, "Sofa").transform.Find("Seat").GetComponent<Renderer>().sharedMaterial.color);
             Assert.Empty(scene.Player.Errors);
         }
     }

@@ -10,6 +10,9 @@ namespace Vallerio.SpaceMaker.Authoring
     {
         public override Transform Transform => transform;
 
+        // A placed 3D model's node loads its prefab, as the dynamic asset nodes do (its model's children are not saved).
+        public override LoadType LoadType => Components.Exists(c => c.ComponentType == ComponentType.PlacedAsset) ? LoadType.Dynamic : LoadType.Static;
+
         public Transform transform = new Transform();
     }
 }

@@ -96,6 +96,15 @@ namespace Vallerio.SpaceMaker
                     }
                 });
             }
+
+            // In edit mode an animation taken on stands still at its start pose: a saved one
+            // plays from its load.
+            if (!isPlayAnimation.Value)
+            {
+                animation.ResetToStartTransform();
+                animation.ResetElapsedTime();
+                animation.SetIsPlay(false);
+            }
         }
 
         public void ClearAnimations()
