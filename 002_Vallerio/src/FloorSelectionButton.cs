@@ -57,7 +57,7 @@ public class FloorSelectionButton : TooltipButton
         for (var i = 0; i < spots.Count; i++)
         {
             var button = Instantiate(floorButton, floorListGO.transform);
-            button.GetComponentInChildren<TMP_Text>().text = spots[i].spotName.ko;
+            button.GetComponentInChildren<TMP_Text>(true).text = spots[i].spotName.ko;
             button.gameObject.SetActive(true);
             spotButtons.Add(button);
             // These spot buttons only hide the list; they post no floor change.

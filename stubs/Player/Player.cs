@@ -107,6 +107,8 @@ public sealed class Player : IDisposable
         { "PropertySO.animEaseTypeItem", new[] { "DropdownPropertyItem", "AnimEaseTypeBehaviour" } },
         { "PropertySO.animDirectionItem", new[] { "DropdownPropertyItem", "AnimDirectionBehaviour" } },
         { "DropdownPropertyItem.value", new[] { "Label/TextMeshProUGUI" } }, { "InventoryView.dropDown", new[] { "Label/TextMeshProUGUI" } },
+        { "MakerConfigView.domainDropDown", new[] { "Label/TextMeshProUGUI" } }, { "MakerConfigView.modeDropDown", new[] { "Label/TextMeshProUGUI" } },
+        { "MakerConfigView.stepDropDown", new[] { "Label/TextMeshProUGUI" } },
         { "DropdownPropertyItem.dropdown", null }, { "AnimTypeBehaviour.dropdown", null }, { "AnimEaseTypeBehaviour.dropdown", null }, { "AnimDirectionBehaviour.dropdown", null },
         { "PropertySO.animNameItem", new[] { "SinglePropertyItem", "AnimNameBehaviour" } },
         { "PropertySO.animDurationItem", new[] { "SinglePropertyItem", "AnimDurationBehaviour" } },
@@ -118,7 +120,7 @@ public sealed class Player : IDisposable
     // directory, as the editor takes it from the project folder).
     public static readonly Dictionary<string, string> Values = new Dictionary<string, string>
     {
-        { "StudioResourceView.WaitingUploadResourcePath", "WaitingUploadResource" },
+        { "StudioResourceView.WaitingUploadResourcePath", "WaitingUploadResource" }, { "ClosePopupView.titleText", "{0}" },
     };
 
     // "Class.field" of a list of references → the number of entries the scene holds in it, each made as a field's
@@ -159,6 +161,9 @@ public sealed class Player : IDisposable
         { "TextAlignBehaviour", new[] { "toggleGroup.left.Toggle.group=@toggleGroup", "toggleGroup.center.Toggle.group=@toggleGroup", "toggleGroup.right.Toggle.group=@toggleGroup" } },
         { "DropdownPropertyItem", new[] { "dropdown=@value", "value.captionText=@value/Label" } },
         { "InventoryView", new[] { "dropDown.captionText=@dropDown/Label" } },
+        { "MakerConfigView", new[] { "domainDropDown.captionText=@domainDropDown/Label", "modeDropDown.captionText=@modeDropDown/Label", "stepDropDown.captionText=@stepDropDown/Label" } },
+        // A place slot is empty (-1) until its Configuration gives it a place.
+        { "ToProjectButton", new[] { "buttonIndex=-1" } },
         { "AnimTypeBehaviour", new[] { "dropdown=@DropdownPropertyItem.value" } }, { "AnimEaseTypeBehaviour", new[] { "dropdown=@DropdownPropertyItem.value" } },
         { "AnimDirectionBehaviour", new[] { "dropdown=@DropdownPropertyItem.value" } },
         { "GizmoBehaviour", new[] { "layerMaskForPlane=GizmoPlane" } },
@@ -229,7 +234,7 @@ public sealed class Player : IDisposable
         { "CreateProjectView.nameInput.onValueChanged", "OnNameInputValueChanged" },
         { "AssetInfoButton.Button.onClick", "OnClickButton" },
         { "ExplorerItem.foldingToggle.onValueChanged", "OnClickFoldingToggle" },
-        { "VideoURLBehaviour.inputField.onEndEdit", "OnEndEdit" },
+        { "VideoURLBehaviour.inputField.onEndEdit", "OnEndEdit" }, { "MediaStateView.stateButton.onClick", "OnPlayIconClick" },
         { "RectPositionBehaviour.onUpdateX", "TriValuePropertyItem.WriteX" }, { "RectPositionBehaviour.onUpdateY", "TriValuePropertyItem.WriteY" },
         { "RectPositionBehaviour.onUpdateZ", "TriValuePropertyItem.WriteZ" }, { "RectPositionBehaviour.TriValuePropertyItem.xValueOnEndEdit", "XValueOnEndEdit" },
         { "RectPositionBehaviour.TriValuePropertyItem.yValueOnEndEdit", "YValueOnEndEdit" }, { "RectPositionBehaviour.TriValuePropertyItem.zValueOnEndEdit", "ZValueOnEndEdit" },
@@ -262,6 +267,7 @@ public sealed class Player : IDisposable
     // "Class.field" of scene objects the scene holds hidden until the code shows them (dialogs, the panels' dims, the grid
     // gizmo's parts).
     public static readonly HashSet<string> HiddenFields = new HashSet<string> { "ProjectLoadSceneView.createProjectView", "XRStudioSceneView.createProjectView", "XRStudioSceneView.closePopupView", "XRStudioSceneView.uploadProjectView",
+        "MyProjectListView.notLogInView", "MakeAutoPlayView.deleteAllPopupView", "FloorSelectionButton.floorListGO", "SpaceDetailView.spaceView",
         "ProgramBarView.dim", "ToolBarView.dim", "ToolBoxView.dim", "PropertyView.dim", "ExplorerView.dim",
         "GizmoBehaviour.anchorObject", "GizmoBehaviour.positionGizmo", "GizmoBehaviour.rotationGizmo", "GizmoBehaviour.scaleGizmo" };
 

@@ -17,8 +17,13 @@ namespace Studio.Tests
     {
         const string Stream = "https://media.example/video/a.mp4";
 
-        readonly Sprite play = Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), Vector2.zero);
-        readonly Sprite loading = Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), Vector2.zero);
+        // The video's bundle (README "Assets for the studio"): player, audio and picture, the overlay's icon and button.
+        const string Bundle = "Video: Canvas+RawImage+VideoPlayer+AudioSource+StreamVideo\nVideo/State: MediaStateView+Button\nVideo/State/Icon: Image\n"
+            + "Video/State: MediaStateView.stateImage=@Video/State/Icon\nVideo/State: MediaStateView.stateButton=@Video/State\n"
+            + "Video: StreamVideo.videoPlayer=@Video\nVideo: StreamVideo.audioSource=@Video\nVideo: StreamVideo.rawImage=@Video\n"
+            + "Video: StreamVideo.mediaStateView=@Video/State\n";
+
+        readonly Player player = new Player(System.IO.TextWriter.Null);
         GameObject canvas;
 
         public MediaTests()
@@ -28,24 +33,21 @@ namespace Studio.Tests
             canvas.AddComponent<Canvas>();
         }
 
-        // The video prefab: player, audio and picture, with the overlay's icon and button on one object.
+        public override void Dispose()
+        {
+            player.Dispose();
+            base.Dispose();
+        }
+
+        // The video prefab as the start builds it from its bundle, its overlay's button wired as the prefab holds it.
         StreamVideo Video(string name, string url)
         {
-            var go = Ui(name, canvas);
-            go.SetActive(false);
-            var view = Ui("State", go).AddComponent<MediaStateView>();
-            view.stateImage = Ui("Icon", view.gameObject).AddComponent<Image>();
-            view.stateButton = view.gameObject.AddComponent<Button>();
-            view.stateButton.onClick.AddListener(view.OnPlayIconClick);
-            view.play = view.pause = view.stop = play;
-            view.loading = loading;
-            var video = go.AddComponent<StreamVideo>();
-            video.videoPlayer = go.AddComponent<VideoPlayer>();
-            video.audioSource = go.AddComponent<AudioSource>();
-            video.rawImage = go.AddComponent<RawImage>();
-            video.mediaStateView = view;
+            var prefab = UnityEngine.AddressableAssets.Addressables.PrefabBuilder(Bundle);
+            prefab.SetActive(false);
+            var video = UnityEngine.Object.Instantiate(prefab, canvas.transform).GetComponent<StreamVideo>();
+            video.name = name;
             video.StreamUrl = url;
-            go.SetActive(true);
+            video.gameObject.SetActive(true);
             return video;
         }
 
@@ -60,7 +62,7 @@ namespace Studio.Tests
             var b = Video("B", Stream);
             Assert.True(Host.RunUntil(() => a.videoSize != null && b.videoSize != null, 10));
             Assert.Same(a.videoPlayer.texture, a.rawImage.texture);
-            Assert.Same(play, a.mediaStateView.stateImage.sprite);
+            Assert.Same(a.mediaStateView.play, a.mediaStateView.stateImage.sprite);
             Assert.Equal(0, a.videoPlayer.frame);
 
             EventSystem.Click(Overlay(a));
@@ -120,7 +122,7 @@ namespace Studio.Tests
             video.SetStreamUrl(Stream, "resource");
             Host.RunFrames(3);
             Assert.False(video.videoPlayer.isPrepared);
-            Assert.Same(loading, video.mediaStateView.stateImage.sprite);
+            Assert.Same(video.mediaStateView.loading, video.mediaStateView.stateImage.sprite);
 
             video.videoPlayer.enabled = true;
             video.OnPrepare();
