@@ -140,10 +140,7 @@ public class ExplorerAsset : MonoBehaviour, ISearchable
             return;
         }
 
-        // The name is made unique against the new parent's children before the move; an item moved
-        // within its own parent keeps its name, already unique there.
-        var name = target.transform.parent == Parent.transform ? target.name : target.GetComponent<StateMachine>().GetUniqueObjectNameFromParent(Parent.transform);
-        target.GetComponent<PlacedAsset>().ChangeName(name);
+        NameUnder(Parent.transform, target);
 
         // Detaching to outside the root and waiting a frame lets the hierarchy change
         // notifications settle before the final parent and index are set.
@@ -167,8 +164,7 @@ public class ExplorerAsset : MonoBehaviour, ISearchable
             return;
         }
 
-        var name = target.transform.parent == Parent.transform ? target.name : target.GetComponent<StateMachine>().GetUniqueObjectNameFromParent(Parent.transform);
-        target.GetComponent<PlacedAsset>().ChangeName(name);
+        NameUnder(Parent.transform, target);
 
         if (HasChild && !IsChildClosed.Value)
         {
@@ -208,8 +204,7 @@ public class ExplorerAsset : MonoBehaviour, ISearchable
             return;
         }
 
-        var name = target.transform.parent == transform ? target.name : target.GetComponent<StateMachine>().GetUniqueObjectNameFromParent(transform);
-        target.GetComponent<PlacedAsset>().ChangeName(name);
+        NameUnder(transform, target);
 
         // Reopens a collapsed branch so the dropped item becomes visible.
         target.transform.SetParent(transform);
@@ -217,6 +212,14 @@ public class ExplorerAsset : MonoBehaviour, ISearchable
         {
             ShowChildren(true);
         }
+    }
+
+    // The target's name is made unique against the new parent's children before the move; an item moved within its own
+    // parent keeps its name, already unique there.
+    private static void NameUnder(UnityEngine.Transform parent, ExplorerAsset target)
+    {
+        var name = target.transform.parent == parent ? target.name : target.GetComponent<StateMachine>().GetUniqueObjectNameFromParent(parent);
+        target.GetComponent<PlacedAsset>().ChangeName(name);
     }
 
     public void Found(bool isFound)

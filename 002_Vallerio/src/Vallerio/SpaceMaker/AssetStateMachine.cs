@@ -97,9 +97,9 @@ namespace Vallerio.SpaceMaker
                 });
             }
 
-            // In edit mode an animation taken on stands still at its start pose: a saved one
-            // plays from its load.
-            if (!isPlayAnimation.Value)
+            // In edit mode an animation taken on while it runs (a saved one plays from its load)
+            // stops at its start pose; one added in the studio is not running and stays as it is.
+            if (!isPlayAnimation.Value && animation.IsPlaying)
             {
                 animation.ResetToStartTransform();
                 animation.ResetElapsedTime();
