@@ -30,6 +30,8 @@ public sealed class Player : IDisposable
         { "StudioResourceCaptureView", new[] { "StudioResourceCaptureView" } },
     };
 
+    static readonly string[] dragPlanes = { "XY_Front", "XY_Back", "YZ_Left", "YZ_Right", "XZ_Bottom", "XZ_Top" };
+
     // "Class.field" of a GameObject or component field → the (other) components the code reads from that object (a
     // first class derived from a component field's type is the class it holds); null leaves the field empty.
     // "Class.field i" is the object of entry i of a list; "child/A+B" is a child object holding A and B.
@@ -88,11 +90,11 @@ public sealed class Player : IDisposable
         { "GizmoBehaviour.targetObject", null },
         { "Gizmo.positionGizmo", HandleSet("positionGizmo", "Pole", "Handle") }, { "Gizmo.rotationGizmo", HandleSet("rotationGizmo", "Torus") },
         { "Gizmo.scaleGizmo", HandleSet("scaleGizmo", "Pole", "Handle+GizmoScaleMgr") }, { "GizmoBase.pointerEventBridges", null },
-        { "Gizmo.anchorObject", new[] { "XY_Plane/BoxCollider", "YZ_Plane/BoxCollider", "XZ_Plane/BoxCollider" } },
+        { "Gizmo.anchorObject", dragPlanes.Select(face => face + "/BoxCollider").ToArray() },
         { "GizmoBehaviour.positionGizmo", new[] { "xAxis/BoxCollider", "yAxis/BoxCollider", "zAxis/BoxCollider" } },
         { "GizmoBehaviour.rotationGizmo", new[] { "xAxis/BoxCollider", "yAxis/BoxCollider", "zAxis/BoxCollider" } },
         { "GizmoBehaviour.scaleGizmo", new[] { "xAxis/BoxCollider", "yAxis/BoxCollider", "zAxis/BoxCollider" } },
-        { "GizmoBehaviour.anchorObject", new[] { "XY_Front/BoxCollider", "XY_Back/BoxCollider", "YZ_Left/BoxCollider", "YZ_Right/BoxCollider", "XZ_Bottom/BoxCollider", "XZ_Top/BoxCollider" } },
+        { "GizmoBehaviour.anchorObject", dragPlanes.Select(face => face + "/BoxCollider").ToArray() },
         { "StudioView.assetButtonGameObject", new[] { "AssetButtonView", "Image" } },
         { "StudioView.toolBarGameObject", new[] { "ToolBarView" } },
         { "ToolBarView.toolButtons", new[] { "ToolBarButtonView" } },
@@ -167,21 +169,15 @@ public sealed class Player : IDisposable
         { "AnimTypeBehaviour", new[] { "dropdown=@DropdownPropertyItem.value" } }, { "AnimEaseTypeBehaviour", new[] { "dropdown=@DropdownPropertyItem.value" } },
         { "AnimDirectionBehaviour", new[] { "dropdown=@DropdownPropertyItem.value" } },
         { "GizmoBehaviour", new[] { "layerMaskForPlane=GizmoPlane" } },
-        // The studio gizmo: its handle sets joined, its drag planes through the centre (named by the axes they hold), and
-        // the panorama sphere whose size bounds a move.
+        // The studio gizmo: its handle sets joined, its drag planes around its handles (to their ends), and the panorama
+        // sphere whose size bounds a move.
         { "Gizmo", new[] { "planeLayer=GizmoPlane" } },
         { "Gizmo.positionGizmo", HandleSettings("positionGizmo", "Pole", "Handle") }, { "Gizmo.rotationGizmo", HandleSettings("rotationGizmo", "Torus") },
         { "Gizmo.scaleGizmo", HandleSettings("scaleGizmo", "Pole", "Handle+GizmoScaleMgr") },
-        { "Gizmo.anchorObject", new[] { "XY_Plane.layer=GizmoPlane", "XY_Plane.BoxCollider.size=100 100 0", "YZ_Plane.layer=GizmoPlane", "YZ_Plane.BoxCollider.size=0 100 100",
-            "XZ_Plane.layer=GizmoPlane", "XZ_Plane.BoxCollider.size=100 0 100" } },
+        { "Gizmo.anchorObject", DragPlanes("1.1", "2.2") },
         { "SmoothTextureManager", new[] { "transform.localScale=200 200 200" } },
         { "GizmoBehaviour.positionGizmo", gizmoHandles }, { "GizmoBehaviour.rotationGizmo", gizmoHandles }, { "GizmoBehaviour.scaleGizmo", gizmoHandles },
-        // The drag planes: the faces of a box around the gizmo's centre, named by the axes they hold, so that the camera's
-        // ray to the centre passes the face it looks at most squarely.
-        { "GizmoBehaviour.anchorObject", new[] { "XY_Front.layer=GizmoPlane", "XY_Front.BoxCollider.center=0 0 -1", "XY_Front.BoxCollider.size=2 2 0",
-            "XY_Back.layer=GizmoPlane", "XY_Back.BoxCollider.center=0 0 1", "XY_Back.BoxCollider.size=2 2 0", "YZ_Left.layer=GizmoPlane", "YZ_Left.BoxCollider.center=-1 0 0",
-            "YZ_Left.BoxCollider.size=0 2 2", "YZ_Right.layer=GizmoPlane", "YZ_Right.BoxCollider.center=1 0 0", "YZ_Right.BoxCollider.size=0 2 2",
-            "XZ_Bottom.layer=GizmoPlane", "XZ_Bottom.BoxCollider.center=0 -1 0", "XZ_Bottom.BoxCollider.size=2 0 2", "XZ_Top.layer=GizmoPlane", "XZ_Top.BoxCollider.center=0 1 0", "XZ_Top.BoxCollider.size=2 0 2" } },
+        { "GizmoBehaviour.anchorObject", DragPlanes("1", "2") },
         { "GizmoSelector", new[] { "positionParts.xAxisObject=@GizmoBehaviour/positionGizmo/xAxis", "positionParts.yAxisObject=@GizmoBehaviour/positionGizmo/yAxis", "positionParts.zAxisObject=@GizmoBehaviour/positionGizmo/zAxis",
             "rotationParts.xAxisObject=@GizmoBehaviour/rotationGizmo/xAxis", "rotationParts.yAxisObject=@GizmoBehaviour/rotationGizmo/yAxis", "rotationParts.zAxisObject=@GizmoBehaviour/rotationGizmo/zAxis",
             "scaleParts.xAxisObject=@GizmoBehaviour/scaleGizmo/xAxis", "scaleParts.yAxisObject=@GizmoBehaviour/scaleGizmo/yAxis", "scaleParts.zAxisObject=@GizmoBehaviour/scaleGizmo/zAxis" } },
@@ -216,6 +212,14 @@ public sealed class Player : IDisposable
         settings.Add(Class(field) + ".gizmoLayer=Gizmo");
         return settings.ToArray();
     }
+
+    // A gizmo's drag planes: the faces of a box around its centre (half the box's side from it), named by the axes they
+    // hold, so that the camera's ray to the centre passes the face it looks at most squarely.
+    static string[] DragPlanes(string half, string side) => dragPlanes.SelectMany((face, i) => new[] { face + ".layer=GizmoPlane",
+        face + ".BoxCollider.center=" + Across(i, (i % 2 == 0 ? "-" : "") + half, "0"), face + ".BoxCollider.size=" + Across(i, "0", side) }).ToArray();
+
+    // A face's three numbers: the one across it (z for XY, x for YZ, y for XZ), then the others in their places.
+    static string Across(int face, string across, string other) => string.Join(" ", "xyz".Select(axis => axis == "zxy"[face / 2] ? across : other));
 
     static string Class(string field) => char.ToUpper(field[0]) + field.Substring(1);
 

@@ -79,6 +79,11 @@ namespace Studio.Tests
             Near(start, table.transform.position);
             scene.Key("LeftControl+Z");
             Near(start, chair.transform.position);
+            // Straight ahead of the camera, the y handle drags on the face the camera sees, not on a plane holding it (a
+            // hand's drag, a little off the screen's middle column: a pointer right on the axis's cross plane moves nothing).
+            handle = Tool(GizmoType.Position, 1, AxisPart.Handle);
+            scene.Drag(handle, handle.transform.position + new Vector3(0.1f, 1, 0));
+            Assert.InRange(chair.transform.position.y - start.y, 0.7f, 1f);
         }
 
         [Fact]
@@ -117,6 +122,8 @@ namespace Studio.Tests
             Assert.Equal(recorded + 1, History.Actions.Count);
             scene.Broker.CommandUndo();
             Near(Vector3.one, chair.transform.localScale);
+            scene.Drag(handle, handle.transform.position + Vector3.left * 0.5f);
+            Assert.InRange(chair.transform.localScale.x, 0.4f, 0.8f);
         }
 
         [Fact]

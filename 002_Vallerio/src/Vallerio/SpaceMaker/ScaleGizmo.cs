@@ -220,7 +220,7 @@ namespace Vallerio.SpaceMaker
                 }
 
                 // handle이 axis 방향에 놓였는지 판단
-                var positive = IsAxisDir(ref rayPoint2, gizmo.AnchorObject.transform.position, planeInfo,
+                var positive = IsAxisDir(ref rayPoint2, gizmo.AnchorObject.transform.position - offset, planeInfo,
                     out var angle2);
                 isPositive = positive;
                 // Only the distance is used, so the direction of the delta comes solely from
