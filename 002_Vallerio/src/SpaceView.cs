@@ -32,6 +32,22 @@ public class SpaceView : InjectorBehaviour
 
     [DI(DIScope.GlobalScene)] private SpaceViewModel spaceViewModel { get; }
 
+    // The actions are observed from Awake: the click that first shows the space view posts its first action, a frame
+    // before Start.
+    void Awake()
+    {
+        spaceViewModel.OnSpaceDetailAction.AddObserver(this, (spaceDetailAction) => {
+            // The views are reset first, so the slide panel and options are hidden before the
+            // layout is resized.
+            InitializeView(spaceDetailAction);
+
+            ResizeRectTf(spaceDetailAction);
+            // The bottom bar uses the side menu width only; the slide panel width is added once an
+            // edit item is picked.
+            bottomMenuView.RearrangeRectTf(spaceDetailAction, rightSideMenuView.Width);
+        });
+    }
+
     // Start is called before the first frame update
     /// <summary>
     /// LiveEvent의 구독을 실시합니다.
@@ -53,17 +69,6 @@ public class SpaceView : InjectorBehaviour
     /// </summary>
     private void Binding()
     {
-        spaceViewModel.OnSpaceDetailAction.AddObserver(this, (spaceDetailAction) => {
-            // The views are reset first, so the slide panel and options are hidden before the
-            // layout is resized.
-            InitializeView(spaceDetailAction);
-
-            ResizeRectTf(spaceDetailAction);
-            // The bottom bar uses the side menu width only; the slide panel width is added once an
-            // edit item is picked.
-            bottomMenuView.RearrangeRectTf(spaceDetailAction, rightSideMenuView.Width);
-        });
-
         spaceViewModel.OnChangePlayState.AddObserver(this, (playStateItem) => {
 
             if (playStateItem == null) return;

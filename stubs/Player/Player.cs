@@ -166,6 +166,9 @@ public sealed class Player : IDisposable
         { "MakerConfigView", new[] { "domainDropDown.captionText=@domainDropDown/Label", "modeDropDown.captionText=@modeDropDown/Label", "stepDropDown.captionText=@stepDropDown/Label" } },
         // A place slot is empty (-1) until its Configuration gives it a place.
         { "ToProjectButton", new[] { "buttonIndex=-1" } },
+        // A dialog's buttons are in it.
+        { "MakeAutoPlayView.deleteAllDoneButton", new[] { "transform.parent=@deleteAllPopupView" } }, { "MakeAutoPlayView.deleteAllCancelButton", new[] { "transform.parent=@deleteAllPopupView" } },
+        { "MyProjectListView.logInButton", new[] { "transform.parent=@notLogInView" } },
         { "AnimTypeBehaviour", new[] { "dropdown=@DropdownPropertyItem.value" } }, { "AnimEaseTypeBehaviour", new[] { "dropdown=@DropdownPropertyItem.value" } },
         { "AnimDirectionBehaviour", new[] { "dropdown=@DropdownPropertyItem.value" } },
         { "GizmoBehaviour", new[] { "layerMaskForPlane=GizmoPlane" } },
@@ -271,7 +274,7 @@ public sealed class Player : IDisposable
     // "Class.field" of scene objects the scene holds hidden until the code shows them (dialogs, the panels' dims, the grid
     // gizmo's parts).
     public static readonly HashSet<string> HiddenFields = new HashSet<string> { "ProjectLoadSceneView.createProjectView", "XRStudioSceneView.createProjectView", "XRStudioSceneView.closePopupView", "XRStudioSceneView.uploadProjectView",
-        "MyProjectListView.notLogInView", "MakeAutoPlayView.deleteAllPopupView", "FloorSelectionButton.floorListGO", "SpaceDetailView.spaceView",
+        "MyProjectListView.notLogInView", "MakeAutoPlayView.deleteAllPopupView", "FloorSelectionButton.floorListGO", "SpaceDetailView.spaceView", "ToProjectButton.border",
         "ProgramBarView.dim", "ToolBarView.dim", "ToolBoxView.dim", "PropertyView.dim", "ExplorerView.dim",
         "GizmoBehaviour.anchorObject", "GizmoBehaviour.positionGizmo", "GizmoBehaviour.rotationGizmo", "GizmoBehaviour.scaleGizmo" };
 
@@ -285,7 +288,7 @@ public sealed class Player : IDisposable
     public static readonly HashSet<string> WorldRoots = new HashSet<string> { "Gizmo", "GizmoBehaviour", "SmoothTextureManager" };
 
     // "Class.field" of a component field the scene points at the component of that type on the owner's own object.
-    public static readonly HashSet<string> OwnObjectFields = new HashSet<string> { "ToggleButton.button" };
+    public static readonly HashSet<string> OwnObjectFields = new HashSet<string> { "ToggleButton.button", "ToolBarButtonView.button" };
 
     static readonly Dictionary<Type, Type> concrete = new Dictionary<Type, Type>
     {

@@ -105,6 +105,7 @@ namespace Studio.Tests
             var spots = Host.Await(repo.FetchSpotList(place.placeId).AsTask()).Select(s => s.spotName.ko);
             OpenPlace(0);
             player.Click(Detail + "exploreButton");
+            Assert.False(Shown(Space + "topMenuView/barArea"));
             player.Click(Space + "bottomMenuView/perspectiveGroup/floorSelectionButton");
 
             var list = player.Find(Space + "bottomMenuView/perspectiveGroup/floorSelectionButton/floorListGO");

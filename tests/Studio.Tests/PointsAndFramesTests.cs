@@ -121,10 +121,10 @@ namespace Studio.Tests
             Assert.Equal(3, Frames.Select(f => f.thumbNailPath).Distinct().Count(File.Exists));
 
             player.Click(Strip + "deleteAllButton");
-            player.Click(Strip + "deleteAllCancelButton");
+            player.Click(Strip + "deleteAllPopupView/deleteAllCancelButton");
             Assert.Equal(3, Frames.Count);
             player.Click(Strip + "deleteAllButton");
-            player.Click(Strip + "deleteAllDoneButton");
+            player.Click(Strip + "deleteAllPopupView/deleteAllDoneButton");
             Assert.Null(Frames);
         }
 
