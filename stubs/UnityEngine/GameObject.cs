@@ -284,8 +284,7 @@ namespace UnityEngine
             var data = System.IO.Path.Combine(AppContext.BaseDirectory, "Assets", type.Name + ".json");
             if (System.IO.File.Exists(data))
                 JsonUtility.FromJsonOverwrite(System.IO.File.ReadAllText(data), so, FindAsset ?? ((name, asset) => null));
-            Host.Send(so, "Awake");
-            Host.Send(so, "OnEnable");
+            Host.Load(so);
             return so;
         }
     }

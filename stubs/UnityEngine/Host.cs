@@ -26,6 +26,7 @@ namespace UnityEngine
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<KeyValuePair<Object, float>> pendingDestroy = new List<KeyValuePair<Object, float>>();
+        static readonly List<ScriptableObject> assets = new List<ScriptableObject>();
         static bool inFrame, inEndOfFrame, initialized;
         static List<MethodInfo> initializers;
 
@@ -114,11 +115,18 @@ namespace UnityEngine
             t.GetAwaiter().GetResult();
         }
 
-        // Destroys every object, clears queues and time; the next frame runs the [RuntimeInitializeOnLoadMethod]s again.
+        // Destroys every object, ScriptableObjects too (as the end of a run does), clears queues and time; the next frame
+        // runs the [RuntimeInitializeOnLoadMethod]s again.
         public static void Reset()
         {
             foreach (var root in SceneManager.AllRoots())
                 DestroyNow(root.gameObjectRef);
+            foreach (var so in assets.ToArray())
+            {
+                if (so)
+                    DestroyNow(so);
+            }
+            assets.Clear();
             behaviours.Clear();
             coroutines.Clear();
             pendingDestroy.Clear();
@@ -194,6 +202,14 @@ namespace UnityEngine
                 Debug.LogException(e.InnerException);
                 return null;
             }
+        }
+
+        // A new ScriptableObject (made or cloned): Awake and OnEnable; Reset destroys it.
+        internal static void Load(ScriptableObject so)
+        {
+            assets.Add(so);
+            Send(so, "Awake");
+            Send(so, "OnEnable");
         }
 
         // Calls a message such as Awake or OnDestroy; an IEnumerator Start runs as a coroutine.

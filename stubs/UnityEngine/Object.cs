@@ -105,11 +105,8 @@ namespace UnityEngine
             {
                 var copy = original.CloneAsset();
                 copy.name = original.name + "(Clone)";
-                if (copy is ScriptableObject)
-                {
-                    Host.Send(copy, "Awake");
-                    Host.Send(copy, "OnEnable");
-                }
+                if (copy is ScriptableObject so)
+                    Host.Load(so);
                 return copy;
             }
 
