@@ -543,8 +543,8 @@ namespace Vallerio.SpaceMaker.Authoring
         }
 
         /// <summary>
-        /// Unlike GenerateAsync, this does not wait for ToGenerate. Dynamic asset loads and
-        /// DynamicProcess can still be running when later nodes or the binding passes run.
+        /// Like GenerateAsync, this waits for each ToGenerate, so dynamic asset loads and
+        /// DynamicProcess finish before later nodes or the binding passes run.
         /// </summary>
         private IEnumerator Generate(RxJob job, Document document, GameObject rootObject)
         {
@@ -554,8 +554,12 @@ namespace Vallerio.SpaceMaker.Authoring
             foreach (var node in document.node.GetEnumerable())
             {
                 var root = node.Parent != null ? node.Parent.RefGameObject : rootObject;
-                // Returns at once; any awaited work inside continues in the background.
-                ToGenerate(document, node, root).ToCoroutine();
+                // Waits until the node, including any awaited work inside, is fully built.
+                yield return ToGenerate(document, node, root).ToCoroutine(exception =>
+                {
+                    if (job != null)
+                        job.Exception = exception;
+                });
 
                 if (node.NodeType != NodeType.Object)
                 {
