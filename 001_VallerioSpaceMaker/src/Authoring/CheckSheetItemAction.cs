@@ -143,7 +143,8 @@ namespace Vallerio.SpaceMaker.Authoring
             if (identity != null)
             {
                 Identity.Value = identity.GetIdentity();
-                inputField.text = identity.GetTitle();
+                if (inputField != null)
+                    inputField.text = identity.GetTitle();
                 TryAddToCheckSheetWatcher();
             }
             else
