@@ -53,11 +53,11 @@ namespace Vallerio.SpaceMaker.Authoring
                 stateButtonBinder.Build(mediaStateView.stateButton.gameObject.GetInstanceID());
             }
 
-            photoUrl      = "asset://" + mediaStateView.photo.name;
-            playUrl       = "asset://" + mediaStateView.play.name;
-            pauseUrl      = "asset://" + mediaStateView.pause.name;
-            stopUrl       = "asset://" + mediaStateView.stop.name;
-            loadingUrl    = "asset://" + mediaStateView.loading.name;
+            photoUrl      = "asset://" + (mediaStateView.photo ? mediaStateView.photo.name : string.Empty);
+            playUrl       = "asset://" + (mediaStateView.play ? mediaStateView.play.name : string.Empty);
+            pauseUrl      = "asset://" + (mediaStateView.pause ? mediaStateView.pause.name : string.Empty);
+            stopUrl       = "asset://" + (mediaStateView.stop ? mediaStateView.stop.name : string.Empty);
+            loadingUrl    = "asset://" + (mediaStateView.loading ? mediaStateView.loading.name : string.Empty);
 
             return this;
         }
