@@ -18,7 +18,7 @@ namespace Vallerio.SpaceMaker.Authoring
             // Listeners that are Off are left out, so they are gone after a save and load.
             for (var i = 0; i < unityEvent.GetPersistentEventCount(); ++i)
             {
-                if (unityEvent.GetPersistentListenerState(i) != UnityEventCallState.Off)
+                if (unityEvent.GetPersistentListenerState(i) != UnityEventCallState.Off && unityEvent.GetPersistentTarget(i) != null)
                 {
                     ActionDescList.Add(new UnityActionDesc()
                     {
