@@ -247,11 +247,11 @@ namespace Vallerio.SpaceMaker.Graphics
         {
             if (this.anchorShape == AnchorShape.Circle)
             {
-                // The round marker is a sprite rectangle of anchorSize centred on the offset;
-                // multiplying by scalar mirrors it with a flipped rect, so a negative width or
-                // height still gives a positive-size quad.
-                style.anchorLeftBottomPos = (this.offset + this.anchorSize * -0.5f) * style.scalar;
-                style.anchorRightTopPos = (this.offset + this.anchorSize * 0.5f) * style.scalar;
+                // The round marker is a sprite rectangle of anchorSize centred on anchorCenter;
+                // multiplying its size by scalar mirrors it with a flipped rect, so a negative width
+                // or height still gives a positive-size quad.
+                style.anchorLeftBottomPos = style.anchorCenter + this.anchorSize * -0.5f * style.scalar;
+                style.anchorRightTopPos = style.anchorCenter + this.anchorSize * 0.5f * style.scalar;
 
                 if (style.direction != AnchorDirection.Unknown)
                 {
