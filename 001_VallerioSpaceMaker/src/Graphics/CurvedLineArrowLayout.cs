@@ -252,8 +252,11 @@ namespace Vallerio.SpaceMaker.Graphics
             if (tailorInfo == null) return;
 
             // Stores the handle as an offset from the centre in units of the span size, so it
-            // keeps its relative place when the anchors move. A zero-size axis divides by zero.
-            Vector2 newPivot = (pos - tailorInfo.center) / tailorInfo.absoluteSize;
+            // keeps its relative place when the anchors move. A zero-size axis keeps a zero pivot.
+            Vector2 offset = pos - tailorInfo.center;
+            Vector2 newPivot = new Vector2(
+                tailorInfo.absoluteSize.x != 0f ? offset.x / tailorInfo.absoluteSize.x : 0f,
+                tailorInfo.absoluteSize.y != 0f ? offset.y / tailorInfo.absoluteSize.y : 0f);
             handlePivot = newPivot;
             UpdateRect(tailorInfo);
             Adjust(tailorInfo);
