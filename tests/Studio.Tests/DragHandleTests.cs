@@ -113,7 +113,7 @@ namespace Studio.Tests
             var moved = new UnityEvent<GameObject, Axis>();
             moved.AddListener(layout.ProcessRatioUpdate);
             divider.AddComponent<RatioPropertyControl>().Set("thumb", thumb).Set("applyAxis", Axis.Y).Set("updateAnchorPosition", moved);
-            ((RectTransform)first.transform).anchorMax = new Vector2(0.5f, 1f);
+            ((RectTransform)first.transform).anchorMin = new Vector2(0f, 0.5f);
             Host.Frame();
             // Start puts the divider at the first pane's share: half of the 400-high box.
             Assert.Equal(0, Anchored(thumb).y, 3);

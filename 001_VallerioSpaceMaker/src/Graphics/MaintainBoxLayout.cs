@@ -24,12 +24,14 @@ namespace Vallerio.SpaceMaker.Graphics
         private Canvas canvas;
 
         /// <summary>
-        /// Starts from the first layout's anchorMax.x as the ratio, even when the axis is Y.
+        /// Starts from the first layout's split edge as the ratio: anchorMax.x on X, anchorMin.y on Y.
         /// </summary>
         private void Start()
         {
             // 초기 비율용
-            var ratio = firstLayoutObject.GetComponent<RectTransform>().anchorMax.x; 
+            var axis = ratioControlObject.GetComponentInParent<RatioPropertyControl>(true).ApplyAxis;
+            var lrt = firstLayoutObject.GetComponent<RectTransform>();
+            var ratio = axis == UnityEngine.Animations.Axis.Y ? lrt.anchorMin.y : lrt.anchorMax.x; 
             SetRatioControlPositionOnLoad(ratio);
         }
 
