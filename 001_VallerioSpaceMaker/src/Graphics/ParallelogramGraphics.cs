@@ -25,10 +25,10 @@ namespace Vallerio.SpaceMaker.Graphics
             var bounds = RectTransformUtility.CalculateRelativeRectTransformBounds(transform.parent, thumbObject.transform);
             var rect = MeasureRect();
 
-            // The thumb's centre is turned into a fraction of the rect width. Example: rect x from
-            // 0 to 200 with the thumb at 150 gives 0.75. The result is not clamped to the 0–0.5
-            // range of the inspector field.
-            topVetexRatio = (bounds.center.x - rect.leftBottom.x) / (rect.rightTop.x - rect.leftBottom.x);
+            // The thumb's centre is turned into a fraction of the rect width, less the quarter-width
+            // thumb offset. Example: rect x from 0 to 200 with the thumb at 150 gives 0.5. The result
+            // is clamped to the 0–0.5 range of the inspector field.
+            topVetexRatio = Mathf.Clamp((bounds.center.x - rect.leftBottom.x) / (rect.rightTop.x - rect.leftBottom.x) - 0.25f, 0f, 0.5f);
 
             // The mesh is dirtied so the new slant takes effect on the next rebuild.
             SetVerticesDirty();
