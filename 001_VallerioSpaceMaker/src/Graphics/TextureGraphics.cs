@@ -135,10 +135,10 @@ namespace Vallerio.SpaceMaker.Graphics
 
         private void MeasureStyle(FigureRect rect, ref TextureStyle style)
         {
-            // The scalar is applied after the offset and size are added. On a flipped axis the
-            // whole position is mirrored, including the offset.
-            style.leftBottomPos = (style.directionCenter + offset + (size * -0.5f)) * style.scalar;
-            style.rightTopPos = (style.directionCenter + offset + (size * 0.5f)) * style.scalar;
+            // The scalar is applied to the offset and size, not to the anchor point. On a flipped
+            // axis the offset and size are mirrored around the anchor.
+            style.leftBottomPos = style.directionCenter + (offset + (size * -0.5f)) * style.scalar;
+            style.rightTopPos = style.directionCenter + (offset + (size * 0.5f)) * style.scalar;
         }
 
         private void DrawFigure(VertexHelper vh, ref TextureStyle style, Color color)
