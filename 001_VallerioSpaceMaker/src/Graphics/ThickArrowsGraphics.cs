@@ -143,9 +143,9 @@ namespace Vallerio.SpaceMaker.Graphics
 
         private void UpdateTicknessRatioControl(FigureRect rect)
         {
-            // Maps thicknessRatio 0..1 onto the quarter to half height range on the left edge;
-            // with height 40 and ratio 0.5 the thumb is at bottom + 5 + 10 = 15.
-            var anchoredPosition = new Vector2(rect.leftBottom.x, rect.leftBottom.y + rect.size.y * 0.5f * thicknessRatio + rect.size.y * 0.25f);
+            // Maps thicknessRatio 0..1 onto the centre to top range on the left edge;
+            // with height 40 and ratio 0.5 the thumb is at bottom + 10 + 20 = 30.
+            var anchoredPosition = new Vector2(rect.leftBottom.x, rect.leftBottom.y + rect.size.y * 0.5f * thicknessRatio + rect.size.y * 0.5f);
             this.thicknessRatioControl?.UpdateThumbAnchorPosition(anchoredPosition);
         }
 
@@ -164,10 +164,10 @@ namespace Vallerio.SpaceMaker.Graphics
                 bottomPos = new Vector2(rect.leftBottom.x + rect.size.x * this.arrowRatio, rect.leftBottom.y),
                 topPos = new Vector2(rect.leftTop.x + rect.size.x * this.arrowRatio, rect.leftTop.y),
                 headPos = new Vector2(rect.rightTop.x, rect.center.y),
-                leftBottomPos = new Vector2(left, centerY) * Vector2.right + Vector2.down * thickHalf,
-                leftTopPos = new Vector2(left, centerY) * Vector2.right + Vector2.up * thickHalf,
-                rightBottomPos = new Vector2(right, centerY) * Vector2.right + Vector2.down * thickHalf,
-                rightTopPos = new Vector2(right, centerY) * Vector2.right + Vector2.up * thickHalf,
+                leftBottomPos = new Vector2(left, centerY) + Vector2.down * thickHalf,
+                leftTopPos = new Vector2(left, centerY) + Vector2.up * thickHalf,
+                rightBottomPos = new Vector2(right, centerY) + Vector2.down * thickHalf,
+                rightTopPos = new Vector2(right, centerY) + Vector2.up * thickHalf,
             };
         }
 
