@@ -21,14 +21,14 @@ namespace Vallerio.SpaceMaker.Graphics
         private RatioPropertyControl topVetexRatioControl;
 
         /// <summary>
-        /// Converts the thumb's x offset from the left edge into the ratio without clamping, so
-        /// values can exceed the 0..0.5 range shown in the inspector.
+        /// Converts the thumb's x offset from the left edge, less the quarter-width thumb offset,
+        /// into the ratio, clamped to the 0..0.5 range shown in the inspector.
         /// </summary>
         public void ProcessTopVectexRatio(GameObject thumbObject)
         {
             var localThumbCenterPosition = RectTransformUtility.CalculateRelativeRectTransformBounds(this.transform.parent, thumbObject.transform);
             var figureRect = MeasureRect();
-            this.topVetexRatio = (localThumbCenterPosition.center.x - figureRect.leftBottom.x) / (figureRect.rightTop.x - figureRect.leftBottom.x);
+            this.topVetexRatio = Mathf.Clamp((localThumbCenterPosition.center.x - figureRect.leftBottom.x) / (figureRect.rightTop.x - figureRect.leftBottom.x) - 0.25f, 0f, 0.5f);
 
             this.SetVerticesDirty();
             this.SetMaterialDirty();
@@ -163,6 +163,8 @@ namespace Vallerio.SpaceMaker.Graphics
                 Vector2Ex.IntersectPoint(ref style.rightBottomBorderPos, ref rb, ref rt, ref bl, ref br);
                 Vector2Ex.IntersectPoint(ref style.rightTopBorderPos, ref rb, ref rt, ref tl, ref tr);
             }
+
+            Correction(rect, ref style);
         }
 
         /// <summary>
@@ -171,19 +173,21 @@ namespace Vallerio.SpaceMaker.Graphics
         /// </summary>
         private void Correction(FigureRect rect, ref TrapezoidStyle style)
         {
-            if (style.leftTopPos.x > rect.center.x)
+            // A negative width mirrors the rect, so left and right swap sides of the centre.
+            var side = Mathf.Sign(rect.size.x);
+            if ((style.leftTopPos.x - rect.center.x) * side > 0)
             {
                 style.leftTopPos.x = rect.center.x;
             }
-            if (style.rightTopPos.x < rect.center.x)
+            if ((style.rightTopPos.x - rect.center.x) * side < 0)
             {
                 style.rightTopPos.x = rect.center.x;
             }
-            if (style.leftTopBorderPos.x > rect.center.x)
+            if ((style.leftTopBorderPos.x - rect.center.x) * side > 0)
             {
                 style.leftTopBorderPos.x = rect.center.x;
             }
-            if (style.rightTopBorderPos.x < rect.center.x)
+            if ((style.rightTopBorderPos.x - rect.center.x) * side < 0)
             {
                 style.rightTopBorderPos.x = rect.center.x;
             }
