@@ -43,11 +43,15 @@ public class AllSpaceScrollCell : EnhancedScrollerCellView
         title.text = place.placeName.ko;
 
         var imageURL = place.placeImageUrl;
-        // With no image URL, a recycled cell keeps the thumbnail from its previous use.
+        // With no image URL, the thumbnail from the cell's previous use is cleared.
         if (imageURL != null && imageURL != "")
         {
             Debug.LogWarning(imageURL);
             Davinci.get().load(imageURL).into(thumbnailImage).setCached(false).start();
+        }
+        else
+        {
+            thumbnailImage.sprite = null;
         }
     }
 
