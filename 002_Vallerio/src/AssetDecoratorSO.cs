@@ -112,7 +112,7 @@ public class AssetDecoratorSO : ScriptableObject
         {
             foreach (var animation in animations)
             {
-                AddAnimationTracker(assetGO);
+                AddAnimationTracker(assetGO, animation);
             }
         }
         
@@ -383,9 +383,13 @@ public class AssetDecoratorSO : ScriptableObject
     /// </summary>
     public void AddAnimationTracker(GameObject go)
     {
+        AddAnimationTracker(go, go.GetOrAddComponent<PlacedAssetAnimation>());
+    }
+
+    private void AddAnimationTracker(GameObject go, PlacedAssetAnimation placedAssetAnimation)
+    {
         var stateManager = go.GetComponent<AssetStateMachine>();
 
-        var placedAssetAnimation = go.GetOrAddComponent<PlacedAssetAnimation>();
         placedAssetAnimation.SetCurveSO(animationCurveSO);
 
         var transformAnimationTracker = go.AddComponent<AnimationTracker>();
