@@ -58,7 +58,7 @@ public class CameraController : MonoBehaviour
 
     private void MoveCamera(Vector3 dir)
     {
-        // The step is one unit-length direction per frame, so speed depends on frame rate.
-        transform.position += dir;
+        // The step is MOVE_SPEED along a unit-length direction per frame, so speed depends on frame rate.
+        transform.position += dir * MOVE_SPEED;
     }
 }
