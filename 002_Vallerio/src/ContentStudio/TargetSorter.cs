@@ -33,11 +33,14 @@ public class TargetSorter : MonoBehaviour
 
     private void SortTargetObj()
     {
-        // TargetType values from 0 up to the map size are tried in order. The first type with a
+        // TargetType values present in the map are tried in enum order. The first type with a
         // hit wins, and later types are not tested.
-        for (int i = 0; i < targetLayerMap.Count; i++)
+        foreach (TargetType targetType in System.Enum.GetValues(typeof(TargetType)))
         {
-            TargetType targetType = (TargetType)i;
+            if (!targetLayerMap.TryGetValue(targetType, out _))
+            {
+                continue;
+            }
             isHit = RaycastForTargetType(targetType, out RaycastHit hit);
 
             if (isHit)
