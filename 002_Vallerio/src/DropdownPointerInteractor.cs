@@ -59,8 +59,18 @@ public class DropdownPointerInteractor : PointerInteractor, IPointerClickHandler
     {
         SetFocusStyle();
 
-        // TMP_Dropdown creates a "Blocker" under the root while open; clicking it closes the list,
-        // so the style is reset there.
+        // TMP_Dropdown creates a "Blocker" under the root while open; clicking it or picking an item
+        // closes the list, so the style is reset there.
+        Transform list = transform.Find("Dropdown List");
+
+        if (list != null)
+        {
+            foreach (Toggle toggle in list.GetComponentsInChildren<Toggle>())
+            {
+                toggle.onValueChanged.AddListener(_ => SetDefaultStyle());
+            }
+        }
+
         Transform blocker = transform.root.Find("Blocker");
 
         if (blocker != null)
