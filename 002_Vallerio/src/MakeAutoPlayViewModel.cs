@@ -66,7 +66,7 @@ public class MakeAutoPlayViewModel : Injector
     /// </summary>
     public List<ISequenceProperty> ConvertFrameToPath()
     {
-        if (OnChangePlayFrames.Value.Count <= 0)
+        if (frameCount <= 0)
         {
             return null;
         }
@@ -92,7 +92,7 @@ public class MakeAutoPlayViewModel : Injector
         {
             return null;
         }
-        if (OnChangePlayFrames.Value.Count <= index)
+        if (frameCount <= index)
         {
             return null;
         }
