@@ -43,7 +43,7 @@ public class MakerConfigView : MonoBehaviour
     {
         PlayerPrefs.DeleteKey(UsePublishedKey);
         
-        // The toggle always starts on; Done saves usePublishedUI, not usePublished.isOn.
+        // The toggle always starts on; Done saves usePublished.isOn.
         usePublished.isOn = true;
         
         // Working copies of the current settings, so Cancel can simply destroy the screen with
@@ -62,7 +62,7 @@ public class MakerConfigView : MonoBehaviour
         // effect after a restart.
         doneButton.onClick.AddListener(async () =>
         {
-            PlayerPrefs.SetInt(UsePublishedKey, Convert.ToInt32(usePublishedUI));
+            PlayerPrefs.SetInt(UsePublishedKey, Convert.ToInt32(usePublished.isOn));
             Debug.LogWarning($"env : {selecteDomainENVType}, domain : {selectedDomainType}, mode: {selectedModeValue}, step: {selectedStepValue}");
             tokenManager.SetSDKMode(selectedModeValue, selectedStepValue);
             tokenManager.Set(selecteDomainENVType, selectedDomainType);
