@@ -35,7 +35,7 @@ public class PositionBehaviour : MonoBehaviour, IPropertyTrackerBinder
                 // The group field shows all three rounded axes joined by ", ", e.g. "1.235, 0,
                 // -2.5".
                 onUpdateGroupValue.Invoke(string.Join(", ", System.Math.Round(value.x, 3), System.Math.Round(value.y, 3), System.Math.Round(value.z, 3)).ToString());
-            });
+            }).AddTo(this);
     }
     private ValueChecker valueChecker = new ValueChecker();
     public void XValueOnEndEdit(string text)
