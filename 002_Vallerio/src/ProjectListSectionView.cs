@@ -57,20 +57,23 @@ public class ProjectListSectionView : EnhancedScrollerCellView
             .ToList()
             .ForEach(e =>
             {
-                // Extra buttons beyond the data keep their previous content.
+                // Extra buttons beyond the data are hidden.
                 if(e.index > cellIndexCount)
                 {
+                    e.value.gameObject.SetActive(false);
                     return;
                 }
 
                 var data = cellData[e.index];
 
-                // Null padding slots are skipped, leaving those buttons as they were.
+                // Null padding slots are hidden.
                 if (data == null)
                 {
+                    e.value.gameObject.SetActive(false);
                     return;
                 }
 
+                e.value.gameObject.SetActive(true);
                 e.value.Configuration(e.index,data.thumbnailURL,data.title, data.lastSavedDate);
             });
     }
