@@ -181,10 +181,11 @@ public class ProjectLoadSceneViewModel : Injector
         {
             foreach (var p in projects)
             {
-                // May add null when a folder holds no preference file or the file does not load.
-                // The sort and select below then read through that null.
+                // Null when a folder holds no preference file or the file does not load.
+                // Such folders are skipped.
                 var projectPreference = LoadLocalSavedStudioProject(p);
-                savedSpaces.Add(projectPreference);
+                if (projectPreference != null)
+                    savedSpaces.Add(projectPreference);
             }
         }
 

@@ -92,9 +92,12 @@ namespace Studio.Tests
             FileMenu("Save");
             var folder = Env.savedProjectFolderPath;
             Assert.Equal(Path.Combine(Application.persistentDataPath, "SavedProjects"), Path.GetDirectoryName(folder));
+            // A folder that holds no project file is passed over.
+            Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(folder), "Unfinished"));
             CloseWithoutSaving();
 
             player.Click(View + "showSavedListButton/button");
+            Assert.Empty(player.Errors);
             Assert.Equal("Hanok walk", Text(Saved + "Cell 0/projectNameTMP"));
             Assert.Null(player.Find(Saved + "Cell 1"));
             player.Click(Saved + "Cell 0/cellButton");
