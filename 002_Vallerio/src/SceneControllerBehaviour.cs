@@ -72,8 +72,8 @@ public class SceneControllerBehaviour : InjectorBehaviour
             col.convex = true;
             col.isTrigger = true;
 
-            // Bounds are read from the prefab asset, not from the new instance.
-            var meshrenderBoundInfo = obj.GetComponent<Renderer>().bounds;
+            // Bounds are read from the new instance in the scene.
+            var meshrenderBoundInfo = inst.GetComponent<Renderer>().bounds;
             Vector3 currentObjectPosition = inst.transform.position;
 
             Vector3 meshrenderCenter = meshrenderBoundInfo.center;
