@@ -143,6 +143,7 @@ public class SelectedState : MPBaseState
         selectedRenderer = null;
         selectedMaterial = null;
         selectedObject = null;
+        isColliderTrigger = false;
     }
 
     private bool IsDroppedOnDropAreaObject() 
