@@ -59,7 +59,8 @@ public class SpaceView : InjectorBehaviour
 
     void OnDestroy()
     {
-        // OnEditItemSOAction observers added in Binding are not removed here.
+        // OnEditItemSOAction observers added in Binding are removed here as well.
+        spaceViewModel.OnEditItemSOAction.RemoveAllObserver(this);
         spaceViewModel.OnSpaceDetailAction.RemoveAllObserver(this);
         spaceViewModel.OnChangePlayState.RemoveAllObserver(this);
     }
