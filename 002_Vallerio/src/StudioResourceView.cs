@@ -462,6 +462,7 @@ public class StudioResourceView : MonoBehaviour
             })
             .Select(resource =>
             {
+                resource.directoryPaths = null;
                 SetSubResourceFilePath(resource.resourceRootPath, resource);
                 return resource;
             })

@@ -66,6 +66,13 @@ namespace Studio.Tests
             Assert.NotNull(resource.hashUri);
             Assert.Single(resource.bundleUris);
 
+            // Shown and sent again, the build's bundle goes up once more, not once for each showing.
+            int Sent() => Text(View + "logTextTMP").Split("Upload Resource File : chair.bundle ").Length - 1;
+            player.Click(View + "showUploadReadyResourceButton");
+            player.Click(View + "uploadAllResourceButton");
+            Assert.True(Host.RunUntil(() => Text(View + "logTextTMP").Split("TUS upload for all resources has been completed.").Length == 3, 3000));
+            Assert.Equal(2, Sent());
+
             player.Click(View + "downloadResourceButton");
             var titles = player.Find(View + "assetsScrollViewContent").GetComponentsInChildren<TMP_Text>().Select(t => t.text);
             Assert.Contains(item, titles);
