@@ -84,7 +84,7 @@ public class StudioSceneView : InjectorBehaviour
     private void ResizeRectTf(AllSpaceDetailView.SpaceDetailAction spaceDetailAction)
     {
         // Edit widens the detail panel to the left edge; any other action restores the offset
-        // cached at start.
+        // that follows the current menu width.
         float left = spaceDetailAction == AllSpaceDetailView.SpaceDetailAction.Edit ? 0 : detailBackgroundDefaultLeftSpace;
         detailBackgroundRT.SetLeft(left);
         // Moves the detail panel to the end of the sibling list so it draws above the side menu.
@@ -95,7 +95,7 @@ public class StudioSceneView : InjectorBehaviour
     {
         sideMenuBarRT = sideMenuBarViewObject.GetComponent<RectTransform>();
         detailBackgroundRT = detailBackGroundViewObject.GetComponent<RectTransform>();
-        // The offset captured at startup is treated as the non-edit left margin.
+        // The offset captured at startup is the initial non-edit left margin.
         detailBackgroundDefaultLeftSpace = detailBackgroundRT.offsetMin.x;
     }
 
@@ -126,6 +126,7 @@ public class StudioSceneView : InjectorBehaviour
             // This keeps the detail panel flush with the menu width, for example 260 when open and
             // 100 when closed.
             detailBackgroundRT.offsetMin = new Vector2(width, detailBackgroundRT.offsetMin.y);
+            detailBackgroundDefaultLeftSpace = width;
         });
 
         studioScnenViewModel.OnChangedDertailViewTypes.AddObserver(this, (oldViewType, newViewType) =>
