@@ -27,7 +27,7 @@ public class Style3DTracker : PropertyTracker
 
         // Polls the colour each frame; DistinctUntilChanged only passes actual changes, and a null
         // colour leaves the last value in place.
-        this
+        styleDisposable = this
             .UpdateAsObservable()
             .Select(_ => GetColor)
             .DistinctUntilChanged()
