@@ -65,6 +65,7 @@ public class TagBehaviour : MonoBehaviour
 
     public void TagRaycast()
     {
+        if (!Input.GetMouseButtonDown(0)) return;
         var cam = GameObject.Find("XRCamera").GetComponent<Camera>();
         if (Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out RaycastHit hit, cam.farClipPlane)) 
         { 
