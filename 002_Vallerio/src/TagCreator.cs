@@ -63,7 +63,6 @@ public class CustomizableTag : ICustomizableItem
     public void CreateUI(Transform slideRoot, Transform optionsRoot)
     {
         this.slideRoot = slideRoot;
-        CreateEditSlide(slideRoot);
         CreateEditOptionsView(optionsRoot);
 
         EditOptionsEventBinding();

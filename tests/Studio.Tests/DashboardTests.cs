@@ -19,7 +19,7 @@ namespace Studio.Tests
         const string AllSpace = Details + "All Space/";
         const string Detail = AllSpace + "spaceDetailView/";
         const string Space = Detail + "spaceView/";
-        const string Slide = Space + "slidePanelView/editSlideObj(Clone)#1/";
+        const string Slide = Space + "slidePanelView/editSlideObj(Clone)/";
 
         readonly Player player = new Player(TextWriter.Null);
 
