@@ -79,7 +79,7 @@ public class UniversalStateBroker : InSceneUniqueBehaviour, IStateBroker
     private void OnDisable()
     {
         ((LiveEvent<bool>)((IStateBroker)this).IsPlayAnimation).RemoveAllObserver(this);
-        ((IStateBroker)this).IsPlayAnimation = null;
+        ((LiveEvent<bool>)((IStateBroker)this).IsPlayPreview).RemoveAllObserver(this);
         ((IStateBroker)this).StopKeyControl();
     }
 
