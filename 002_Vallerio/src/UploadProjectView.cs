@@ -176,7 +176,8 @@ public class UploadProjectView : InjectorBehaviour
             // this listener, which then passes straight through.
             if (txt.Length > 100)
             {
-                descriptionInput.text = txt.Trim().Substring(0, 100);
+                var trimmed = txt.Trim();
+                descriptionInput.text = trimmed.Substring(0, Math.Min(100, trimmed.Length));
             }
 
             CharacterCount(Description);
