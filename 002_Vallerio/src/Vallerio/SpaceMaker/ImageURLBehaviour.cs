@@ -29,12 +29,10 @@ namespace Vallerio.SpaceMaker
         public void ToBind(PropertyTracker tracker)
         {
             imageURLTracker = tracker as ImageURLTracker;
-            // This subscription is not tied to the object's lifetime, so it keeps writing to the
-            // field after the object is destroyed.
             imageURLTracker.URL.Subscribe(value =>
             {
                 inputField.text = value;
-            });
+            }).AddTo(this);
         }
     }
 }
