@@ -115,8 +115,8 @@ namespace Vallerio.SpaceMaker
 
 
         /// <summary>
-        /// Rebuilds the dictionary from the bin's direct children, which include the container
-        /// itself; Insert then reparents each child under the container.
+        /// Rebuilds the dictionary from the objects held under the container; Insert keeps each
+        /// of them under the container.
         /// </summary>
         private void Restore()
         {
@@ -125,7 +125,12 @@ namespace Vallerio.SpaceMaker
             bins.Clear();
 
             // 복원때는 문제될게 없어서 Bin 등록
-            foreach (Transform child in transform)
+            var held = new List<Transform>();
+            foreach (Transform child in container.transform)
+            {
+                held.Add(child);
+            }
+            foreach (var child in held)
             {
                 Insert(child.gameObject);
             }
