@@ -56,8 +56,8 @@ namespace Vallerio.SpaceMaker
 
                 this.ProjectToFacingPlane(out var projectionPoint);
                 this.facingProjectionPoint = projectionPoint;
-                // The begin point is the arc reference for the whole drag, because RotateToArc
-                // compares every later point to it.
+                // The begin point is the first arc reference; RotateToArc compares each later
+                // point to it and then moves it forward to that point.
                 this.beginProjectionPoint = this.facingProjectionPoint;
             }
         }
@@ -185,13 +185,15 @@ namespace Vallerio.SpaceMaker
             Debug.DrawLine(pivotPoint, pivotPoint + beginDirFromPivot.normalized * 0.5f, Color.blue, 2);
             Debug.DrawLine(pivotPoint, pivotPoint + endDirFromPivot.normalized * 0.5f, Color.red, 2);
 
-            // The normalized vectors already have length one, so the divisor is one. Acos only
-            // gives 0 to 180 degrees, so the direction of the turn is lost.
-            var radian = Math.Acos(Vector3.Dot(endDirFromPivot.normalized, beginDirFromPivot.normalized) / (endDirFromPivot.normalized.magnitude * beginDirFromPivot.normalized.magnitude));
+            // The normalized vectors already have length one, so the divisor is one. The sign
+            // comes from which way the arc turns about the rotation axis.
+            var radian = Math.Acos(Mathf.Clamp(Vector3.Dot(endDirFromPivot.normalized, beginDirFromPivot.normalized) / (endDirFromPivot.normalized.magnitude * beginDirFromPivot.normalized.magnitude), -1f, 1f))
+                * Math.Sign(Vector3.Dot(Vector3.Cross(beginDirFromPivot, endDirFromPivot), rotationAxis));
             Debug.Log($">>> radian: {radian}");
             var angle = radian * (180 / Math.PI);
             Debug.Log($">>> degree: {angle}");
             rotateAmount = (float)angle;
+            beginProjectionPoint = facingProjectionPoint;
         }
 
         private Plane ConfigProjectionPlane()
