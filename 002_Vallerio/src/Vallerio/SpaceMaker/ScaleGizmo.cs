@@ -48,16 +48,20 @@ namespace Vallerio.SpaceMaker
             dragAxis = selectorSO.GetAxisType(parts);
             scaleVector = GizmoUtil.GetAxisDir(dragAxis);
             dragAxisObj = selectorSO.GetAxisObject(parts); // 선택한 축 오브젝트 안에 있는 collider 하나 받는 것
-            // The scale baseline, handle manager and drag plane are captured only for axis
+            // This must be taken before any drag update, because each update is applied on top
+            // of this snapshot.
+            prevTargetScale = gizmo.TargetObject.transform.localScale;
+            // The handle manager and drag plane are captured only for axis
             // handles, not for the center object.
             if (dragAxisObj != parts.centerObject)
             {
                 gizmoHandle = selectorSO.GetAxisObjectPart(AxisPart.Handle, parts);
                 selectGizmoScaleMgr = gizmoHandle.GetComponent<GizmoScaleMgr>();
-                // This must be taken before any drag update, because each update is applied on top
-                // of this snapshot.
-                prevTargetScale = gizmo.TargetObject.transform.localScale;
                 planeInfo = gizmo.ConfigPlane(gizmo.CurrentType.Value, dragAxis, GizmoCamera);
+            }
+            else
+            {
+                planeInfo = null;
             }
         }
 
@@ -251,15 +255,20 @@ namespace Vallerio.SpaceMaker
                 // 이동해야 할 기즈모축과 원본 위치의 거리인 offset 값을 보정하여 중심이 유지되는걸 방지
                 if (updateOffset)
                 {
-                    offset = selectorSO.ProcessingCollider.transform.position - rayPoint2;
+                    offset = gizmo.AnchorObject.transform.position - rayPoint2;
                 }
 
                 // handle이 axis 방향에 놓였는지 판단
                 var positive = IsPositiveToHandle(ref rayPoint, planeInfo,
-                    selectorSO.ProcessingCollider.transform.position - offset, out var angle2);
+                    gizmo.AnchorObject.transform.position - offset, out var angle2);
                 isPositive = positive;
 
                 var scaleDelta = scaleVector * ChangeRatio(ref rayPoint2);
+                //만약 Target2D라면 100분의 1로 줄인다.
+                if (gizmo.IsTarget2D)
+                {
+                    scaleDelta *= 0.01f;
+                }
                 universalStateBroker.UpdateLocalScale(prevTargetScale + scaleDelta);
                 // The handle manager gets the same delta so the handle visuals follow the scale.
                 // ScaleReset undoes this at drag end.
