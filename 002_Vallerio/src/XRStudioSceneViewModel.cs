@@ -490,8 +490,12 @@ public class XRStudioSceneViewModel : Injector
     private void MoveHistoryToSavedFile(string sourceFilePath, string destFilePath)
     {
         // The current file is deleted first because File.Move does not overwrite an existing
-        // destination.
+        // destination. With no history copy, as after a failed first save, it is only deleted.
         File.Delete(destFilePath);
+        if (sourceFilePath == null)
+        {
+            return;
+        }
         string source = Path.Combine(Path.Combine(Path.GetDirectoryName(destFilePath), historyDirectoryName), sourceFilePath);
         File.Move(source, destFilePath);
     }
@@ -578,13 +582,18 @@ public class XRStudioSceneViewModel : Injector
 
     public async UniTask CheckLoading()
     {
-        // Waits until both the map and the prefab have reported loading through UpdateLoadCount.
-        await new WaitUntil(() => loadCount.Value >= LOAD_COUNT);
+        // Waits until both the map and the prefab have reported loading through UpdateLoadCount,
+        // or until the load timeout is reached.
+        await UniTask.WaitUntil(() => loadCount.Value >= LOAD_COUNT || Time.timeSinceLevelLoad >= LOAD_TIMEOUT);
 
         // 로드 Timeout 검출하여 예외처리
-        if (Time.timeSinceLevelLoad < LOAD_TIMEOUT)
+        if (loadCount.Value >= LOAD_COUNT && Time.timeSinceLevelLoad < LOAD_TIMEOUT)
         {
             OnLoadSuccess();            
+        }
+        else
+        {
+            OnLoadFail();
         }      
     }
 
