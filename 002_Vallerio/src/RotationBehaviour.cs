@@ -33,7 +33,7 @@ public class RotationBehaviour : MonoBehaviour, IPropertyTrackerBinder
                 // The group text joins the three rounded angles with ", ", matching the format the
                 // group field parses back.
                 onUpdateGroupValue.Invoke(string.Join(", ", System.Math.Round(value.x, 3), System.Math.Round(value.y, 3), System.Math.Round(value.z, 3)).ToString());
-            });
+            }).AddTo(this);
     }
     private ValueChecker valueChecker = new ValueChecker();
     public void XValueOnEndEdit(string text)

@@ -29,7 +29,7 @@ public class ScaleBehaviour : MonoBehaviour, IPropertyTrackerBinder
                 onUpdateZ.Invoke(System.Math.Round(value.z, 3).ToString());
                 // Group text joins the three rounded scale values with ", ", e.g. "1, 1, 2.5".
                 onUpdateGroupValue.Invoke(string.Join(", ", System.Math.Round(value.x, 3), System.Math.Round(value.y, 3), System.Math.Round(value.z, 3)).ToString());
-            });
+            }).AddTo(this);
     }
     private ValueChecker valueChecker = new ValueChecker();
     public void XValueOnEndEdit(string text)

@@ -20,7 +20,7 @@ namespace Vallerio.SpaceMaker
             textTracker.TextColor.Subscribe(value =>
             {
                 onUpdateColor?.Invoke(value);
-            });
+            }).AddTo(this);
         }
 
         public void ColorValueOnEndEdit(string value)

@@ -66,7 +66,7 @@ namespace Vallerio.SpaceMaker
 
                     fontAssetDropdown.value = index;
                 }
-            });
+            }).AddTo(this);
         }
 
         private void ReceiveFontSizeFromDropDown(string size)

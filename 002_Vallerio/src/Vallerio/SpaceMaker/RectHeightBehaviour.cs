@@ -22,7 +22,7 @@ namespace Vallerio.SpaceMaker
             {
                 // Math.Round uses banker's rounding, so 2.5 shows as "2" and 3.5 as "4".
                 onUpdateHeight.Invoke(Math.Round(value).ToString());
-            });
+            }).AddTo(this);
         }
 
         public void HeightOnEndEdit(string text)

@@ -33,7 +33,7 @@ namespace Vallerio.SpaceMaker
                     Math.Round(value.x, 3),
                     Math.Round(value.y, 3),
                     Math.Round(value.z, 3)).ToString());
-            });
+            }).AddTo(this);
         }
 
         public void XValueOnEndEdit(string text)

@@ -24,11 +24,11 @@ namespace Vallerio.SpaceMaker
             rectTransformTracker.Width.Subscribe(value =>
             {
                 onUpdateWidth.Invoke(Math.Round(value).ToString());
-            });
+            }).AddTo(this);
             rectTransformTracker.Height.Subscribe(value =>
             {
                 onUpdateHeight.Invoke(Math.Round(value).ToString());
-            });
+            }).AddTo(this);
         }
 
         public void WidthOnEndEdit(string text)

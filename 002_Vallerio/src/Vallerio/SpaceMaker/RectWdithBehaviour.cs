@@ -22,7 +22,7 @@ namespace Vallerio.SpaceMaker
             {
                 // Banker's rounding applies here too, so 10.5 shows as "10".
                 onUpdateWidth.Invoke(Math.Round(value).ToString());
-            });
+            }).AddTo(this);
         }
 
         public void WidthOnEndEdit(string text)
