@@ -33,10 +33,15 @@ public class ToProjectButton : MonoBehaviour
     {
         this.buttonIndex = buttonIndex;
 
-        // Only null skips loading. An empty string is still passed to Davinci.
+        // Only null skips loading, and clears the preview from the button's previous use. An empty
+        // string is still passed to Davinci.
         if (preViewImageURL != null)
         {
             Davinci.get().load(preViewImageURL).setFadeTime(0).into(preViewImage).start();
+        }
+        else
+        {
+            preViewImage.sprite = null;
         }
 
         titleTMP.text = title;
