@@ -286,9 +286,9 @@ namespace Vallerio.SpaceMaker
         /// </summary>
         private void ResetAxisPartsScale(GameObject dragAxis)
         {
-            foreach (Transform VARIABLE in dragAxis.transform.parent)
+            foreach (Transform part in dragAxis.transform.parent)
             {
-                VARIABLE.localScale = Vector3.one;
+                part.localScale = Vector3.one;
             }
             gizmoHandle.transform.localPosition = Vector3.one;
         }
