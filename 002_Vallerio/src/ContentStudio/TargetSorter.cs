@@ -37,7 +37,7 @@ public class TargetSorter : MonoBehaviour
         // hit wins, and later types are not tested.
         foreach (TargetType targetType in System.Enum.GetValues(typeof(TargetType)))
         {
-            if (!targetLayerMap.TryGetValue(targetType, out _))
+            if (!targetLayerMap.ContainsKey(targetType))
             {
                 continue;
             }
