@@ -37,7 +37,6 @@ public class MakerConfigView : MonoBehaviour
     private SpaceStep selectedStepValue;
     private DomainType selectedDomainType;
     private EnvType selecteDomainENVType;
-    private bool usePublishedUI;
     private string UsePublishedKey = "MakerUsePublishedKey";
     private void Start()
     {
