@@ -554,9 +554,8 @@ public class MakeAutoPlayView : InjectorBehaviour, IEnhancedScrollerDelegate
             EnhancedScrollerCellView targetCell = null;
             RectTransform targetCellRectTR = null;
 
-            // The cell at the target index may not exist yet after a reload, so this polls each
-            // frame and falls back to the next index. targetCell is dereferenced without a null
-            // check, so it must resolve on some frame.
+            // The cell at the target index may not exist yet after a reload, or may be scrolled out
+            // of view, so this polls each frame, falling back to the next index, until one shows.
             await UniTask.WaitUntil(() =>
             {
                 targetCell = scroller.GetCellViewAtDataIndex(moveingTargetIndex);
@@ -565,7 +564,7 @@ public class MakeAutoPlayView : InjectorBehaviour, IEnhancedScrollerDelegate
                     targetCell = scroller.GetCellViewAtDataIndex(moveingTargetIndex + 1);
                 }
 
-                targetCellRectTR = targetCell.GetComponent<RectTransform>();
+                targetCellRectTR = targetCell != null ? targetCell.GetComponent<RectTransform>() : null;
 
                 return targetCellRectTR != null;
             });
@@ -828,9 +827,8 @@ public class MakeAutoPlayView : InjectorBehaviour, IEnhancedScrollerDelegate
                     scroller.SetScrollPositionImmediately(endCellViewPosition);
                 }
 
-                // Input.mousePosition is passed in raw screen pixels here, unlike other callers,
-                // which convert through ConvertScreenMousePosition first.
-                var newIndex = GetIndexOnMousePosition(Input.mousePosition);
+                ConvertScreenMousePosition(Input.mousePosition, out var mousePosition);
+                var newIndex = GetIndexOnMousePosition(mousePosition);
                 moveingTargetIndex = newIndex;
                 viewModel.InsertFrame(newIndex, targetData);
                 return;
@@ -882,7 +880,8 @@ public class MakeAutoPlayView : InjectorBehaviour, IEnhancedScrollerDelegate
                     scroller.SetScrollPositionImmediately(0);
                 }
                 
-                var newIndex = GetIndexOnMousePosition(Input.mousePosition);
+                ConvertScreenMousePosition(Input.mousePosition, out var mousePosition);
+                var newIndex = GetIndexOnMousePosition(mousePosition);
                 moveingTargetIndex = newIndex;
                 viewModel.InsertFrame(newIndex, targetData);
                 return;

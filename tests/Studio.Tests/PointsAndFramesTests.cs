@@ -147,6 +147,67 @@ namespace Studio.Tests
             Assert.Null(player.Find(Strip + "draggableComponent").GetComponent<DraggableComponent>().GetSelectedGameObject);
         }
 
+        // The strip opened with n frames, turned to its start with the wheel.
+        System.Collections.Generic.List<AutoPlayFrame> StripOf(int n)
+        {
+            player.Click(Bar + "showAutoPlayViewButton");
+            for (int i = 0; i < n; i++)
+                player.Click(Strip + "addFrameButton");
+            player.Scroll(Strip + "draggableComponent -1");
+            return Frames.ToList();
+        }
+
+        void DragTo(string from, string to)
+        {
+            player.Press(Strip + "draggableComponent @" + from);
+            player.Move(Strip + "draggableComponent @" + to);
+        }
+
+        bool Dragging => player.Find(Strip + "draggableComponent").GetComponent<DraggableComponent>().GetSelectedGameObject != null;
+
+        // The dragged frame's cell shows where the pointer at x let it go (the strip, reloaded after the drop, keeps its
+        // normalized position: the view may shift by up to a cell), the other frames kept in their order.
+        void Landed(AutoPlayFrame dragged, System.Collections.Generic.List<AutoPlayFrame> before, float x)
+        {
+            Assert.Empty(player.Errors);
+            Assert.False(Dragging);
+            var cell = player.Find(Strip + "scroller/Container").GetComponentsInChildren<AutoPlayFrameCell>().Single(c => c.dataIndex == Frames.IndexOf(dragged));
+            Assert.InRange(cell.transform.position.x - x, -250f, 250f);
+            Assert.Equal(before.Where(f => f != dragged), Frames.Where(f => f != dragged));
+        }
+
+        [Fact]
+        public void AFrameDroppedAtTheStripsEdgeWhileItScrollsLandsUnderThePointer()
+        {
+            var before = StripOf(50);
+            var first = before[0];
+            // Held at the right edge the strip scrolls on; the frame is dropped there midway.
+            DragTo("100,120", "1850,120");
+            player.Release();
+            Landed(first, before, 1850f);
+
+            // And back: a frame from the right held at the left edge.
+            before = Frames.ToList();
+            var dragged = player.Find(Strip + "scroller/Container").GetComponentsInChildren<AutoPlayFrameCell>().OrderBy(c => Mathf.Abs(c.transform.position.x - 1800f)).First().dataIndex;
+            DragTo("1800,120", "100,120");
+            player.Release();
+            Landed(before[dragged], before, 100f);
+        }
+
+        [Fact]
+        public void AFrameDroppedWhileItsPlaceIsScrolledOutOfViewLandsWhenItShowsAgain()
+        {
+            var before = StripOf(20);
+            DragTo("100,120", "960,120");
+            player.Scroll(Strip + "draggableComponent 1");
+            player.Release();
+            Assert.Empty(player.Errors);
+            Assert.True(Dragging);
+
+            player.Scroll(Strip + "draggableComponent -1");
+            Landed(before[0], before, 960f);
+        }
+
         [Fact]
         public void ThePreviewToursTheFramesWithTheEditingPanelsHidden()
         {
