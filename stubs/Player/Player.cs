@@ -189,10 +189,12 @@ public sealed class Player : IDisposable
     // A studio gizmo's handle set, the object in Gizmo's field of that name holding the GizmoBase of its class: per axis an
     // object holding its parts (of two, the first halfway along the axis; the last at its end), each a box on the gizmo
     // layer with a pointer bridge of its kind ("Handle+GizmoScaleMgr": and that class); the set's parts and bridges joined.
+    // The scale set also has a centre box at the gizmo's centre (its parts' centerObject), whose drag scales evenly.
     static string[] HandleSet(string field, params string[] kinds)
     {
         return new[] { Class(field) }.Concat(from axis in "xyz" from kind in kinds
-            select axis + "Axis/" + kind.Split('+')[0] + "/BoxCollider+GizmoPointerEventBridge" + kind.Substring(kind.Split('+')[0].Length)).ToArray();
+            select axis + "Axis/" + kind.Split('+')[0] + "/BoxCollider+GizmoPointerEventBridge" + kind.Substring(kind.Split('+')[0].Length))
+            .Concat(field == "scaleGizmo" ? new[] { "center/BoxCollider+GizmoPointerEventBridge" } : new string[0]).ToArray();
     }
 
     static string[] HandleSettings(string field, params string[] kinds)
@@ -210,6 +212,12 @@ public sealed class Player : IDisposable
                 bridges.Add("@" + field + "/" + part.Replace('.', '/'));
             }
             settings.Add(Class(field) + ".parts." + axis + "AxisObject=@" + field + "/" + axis + "Axis");
+        }
+        if (field == "scaleGizmo")
+        {
+            settings.AddRange(new[] { "center.layer=Gizmo", "center.BoxCollider.size=0.2 0.2 0.2", "center.GizmoPointerEventBridge.part=Center",
+                Class(field) + ".parts.centerObject=@" + field + "/center" });
+            bridges.Add("@" + field + "/center");
         }
         settings.Add(Class(field) + ".pointerEventBridges=" + string.Join(",", bridges));
         settings.Add(Class(field) + ".gizmoLayer=Gizmo");

@@ -14,16 +14,13 @@ namespace Studio.Tests
     /// </summary>
     public class EditingTests : StudioTest, IClassFixture<ContentServer>
     {
-        readonly StudioScene scene;
-
-        public EditingTests()
-        {
-            scene = StudioScene.Open();
-        }
+        // The scene on the first place, opened when first used (a test may open another place before).
+        StudioScene opened;
+        StudioScene scene => opened ??= StudioScene.Open();
 
         public override void Dispose()
         {
-            scene.Dispose();
+            opened?.Dispose();
             base.Dispose();
         }
 
@@ -124,6 +121,25 @@ namespace Studio.Tests
             Near(Vector3.one, chair.transform.localScale);
             scene.Drag(handle, handle.transform.position + Vector3.left * 0.5f);
             Assert.InRange(chair.transform.localScale.x, 0.4f, 0.8f);
+        }
+
+        [Fact]
+        public void DraggingTheScaleCentreGrowsTheAssetEvenlyWhereverTheCameraLooks()
+        {
+            // The second place's points look along x, across the world's xy plane: the camera taken to the first.
+            opened = StudioScene.Open(1);
+            scene.Player.Click("XRStudioSceneView/toolBarView/startPointButton");
+            scene.Player.Click("XRStudioSceneView/povListView/scroller/Container/assetsInfoCellViewPrefab(Clone)#0/button");
+            scene.Player.Click("XRStudioSceneView/povListView/dotButton");
+            var chair = scene.Place("Chair");
+            Tool(GizmoType.Scale, 0, AxisPart.Handle);
+            var center = StudioScene.Get<GameObject>(scene.Gizmo, "scaleGizmo").transform.Find("center").gameObject;
+            var view = scene.Camera.transform;
+
+            scene.Drag(center, center.transform.position + (view.right + view.up) * 0.5f);
+
+            Assert.InRange(chair.transform.localScale.x, 1.5f, 1.8f);
+            Near(Vector3.one * chair.transform.localScale.x, chair.transform.localScale);
         }
 
         [Fact]

@@ -5,8 +5,8 @@
 //   is its AddressableResourceMetaSO's data (meta.json).
 // - Upload(player, folder, builds): writes the builds under folder and uploads them all with the StudioResourceView
 //   tool scene that the Player builds (its showUploadReadyResourceButton, then uploadAllResourceButton).
-// - OpenStudio(player): ProjectLoadScene as a first run shows it (quick guide closed), a new project on the first
-//   place, until XRStudioScene has loaded (toolbox rows and their thumbnails included).
+// - OpenStudio(player, place): ProjectLoadScene as a first run shows it (quick guide closed), a new project on the first
+//   place (or the place-th), until XRStudioScene has loaded (toolbox rows and their thumbnails included).
 // StudioScene.Open(builds) does both; its Row(name) turns the list with the wheel to that row, Place(name) clicks it.
 using System;
 using System.IO;
@@ -79,12 +79,12 @@ namespace Studio.Tests
             }
         }
 
-        public static void OpenStudio(Player player)
+        public static void OpenStudio(Player player, int place = 0)
         {
             player.Load("ProjectLoadScene");
             player.Click(Load + "guideViewPrefab(Clone)/closeBtn");
             player.Click(Load + "guideViewPrefab(Clone)/doneBtn");
-            player.Click(Load + "projectListView/scroller/Container/Cell 0 to 3/toProjectButtonPrefab(Clone)#0/button");
+            player.Click(Load + "projectListView/scroller/Container/Cell 0 to 3/toProjectButtonPrefab(Clone)#" + place + "/button");
             player.TypeInto(Load + "createProjectView/nameInput", "Test");
             player.Click(Load + "createProjectView/createButton");
             // Loaded once the loading popup has gone and the toolbox's thumbnails are in (their loader done).

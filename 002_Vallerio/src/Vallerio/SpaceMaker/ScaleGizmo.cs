@@ -173,18 +173,19 @@ namespace Vallerio.SpaceMaker
         {
             // surface가 기즈모를 바라보는 씬의 평면을 기준으로 조작
             var ray = GizmoCamera.ScreenPointToRay(eventData.position);
-            // This is always the world XY plane through the axis object, whatever the camera
-            // orientation.
-            var plane = new Plane(Vector3.back, dragAxisObj.transform.position);
+            // The plane through the axis object faces the camera, whichever way the camera looks,
+            // and the drag is measured along the camera's right and up.
+            var plane = new Plane(-GizmoCamera.transform.forward, dragAxisObj.transform.position);
 
             if (plane.Raycast(ray, out var distance))
             {
                 var rayPoint = ray.GetPoint(distance);
                 var distanceFromAnchor = Vector3Ex.MagnitudeInDirection(rayPoint - dragAxisObj.transform.position,
-                    new Vector3(1, 1, 0), true);
-                // The sign comes from the ray's z direction, and the same amount goes to all three
-                // axes. Example: distanceFromAnchor 0.5 with multiplier 1 gives (0.5, 0.5, 0.5).
-                var scaleSign = ray.direction.z > 0 ? 1 : -1;
+                    GizmoCamera.transform.right + GizmoCamera.transform.up, true);
+                // The sign comes from the ray's direction along the camera's view, and the same amount
+                // goes to all three axes. Example: distanceFromAnchor 0.5 with multiplier 1 gives
+                // (0.5, 0.5, 0.5).
+                var scaleSign = Vector3.Dot(ray.direction, GizmoCamera.transform.forward) > 0 ? 1 : -1;
                 var scaleDelta = Vector3.one * scaleSign * distanceFromAnchor * scaleMultiplier;
                 //만약 Target2D라면 100분의 1로 줄인다.
                 if (gizmo.IsTarget2D)
